@@ -1,0 +1,385 @@
+using GalaSoft.MvvmLight.Messaging;
+using PC.Common;
+using PC.Controls;
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Threading;
+using System.Timers;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Documents;
+using System.Windows.Markup;
+using System.Windows.Media.Animation;
+using Xceed.Wpf.Toolkit;
+using rpc_provider.RPCModel;
+using System.Net.NetworkInformation;
+
+namespace DormeDor
+{
+	public partial class MultiManage : UserControl, IComponentConnector, IStyleConnector
+	{
+		private const string check_backup_string = "www.vendor.example @2010-2025";
+
+		private int _fortressOperateCount;
+
+		private int _fortressTotalCount;
+
+		private int _serverCount;
+
+		private int _completedCount;
+
+		private int _serverIndexPort;
+
+		private PC.Common.MachineInfo _currentMac;
+
+		private string _currentPort;
+
+		private int _scanOperateCount;
+
+		private int _scanTotalCount;
+
+		private bool _power;
+
+		private uint _time;
+
+		private uint _count;
+
+		private uint _ban_time;
+
+		private int _selfProtectCount;
+
+		private int _selfProtectTotalCount;
+
+		private int _currentMacIndex;
+
+		private int _monitorCount;
+
+		private int _monitorTotalCount;
+
+		private bool isInit;
+
+		private PC.Common.ContextMenuEx Right_Context_Menus;
+
+		private PC.Common.MainCloudViewModel tmp_cloud_main_vm;
+
+		private RoutedEventArgs UIElementEventArgs;
+
+		private ScrollViewer tmp_scrollViewer;
+
+		private ObservableCollection<PC.Common.MachineInfo> useItemSource;
+
+		private ObservableCollection<PC.Common.MachineInfo> itemSource;
+
+		private Dictionary<MultiManage.eDataGridColumnSort, ToggleButton> dic_sortColumn;
+
+		private MultiManage.eDataGridColumnSort SortColumn;
+
+		private bool SortDesc;
+
+		private bool _bach_manage;
+
+		private System.Timers.Timer tmp_timer;
+
+		/// <summary>
+		/// Returns the ids of ticked servers in the list as currently filtered, so ticked servers
+		/// hidden by the search are left out.
+		/// </summary>
+		private List<string> getSelectMachineIds()
+		{
+			List<string> list = (from A in ItemSource
+			where A.IsChecked
+			select A.newMachineId).ToList();
+			bool flag = list == null;
+			if (flag)
+			{
+				list = new List<string>();
+			}
+			return list;
+		}
+
+		private List<PC.Common.MachineInfo> getItemsByCondition()
+		{
+			List<PC.Common.MachineInfo> list = null;
+			// With no group chosen, the lookup uses the id "-2".
+			string tmp_groupid = (tmp_cloud_main_vm.SelectGroup == null) ? "-2" : tmp_cloud_main_vm.SelectGroup.id;
+			list = (from A in tmp_cloud_main_vm.ItemSource
+			where A.id == tmp_groupid
+			select A).FirstOrDefault<PC.Common.ServerGroup>().promotionMachineList.ToList<PC.Common.MachineInfo>();
+			bool flag = list == null;
+			if (flag)
+			{
+				list = new List<PC.Common.MachineInfo>();
+			}
+			// A condition of only spaces counts as no condition, so the whole group is listed.
+			bool flag2 = !string.IsNullOrEmpty(SearchCondition) && !string.IsNullOrEmpty(SearchCondition.Trim());
+			if (flag2)
+			{
+				list = (from A in list
+				where A.name.ToLower().Contains(SearchCondition) || A.ip.Contains(SearchCondition) || A.mIp.Contains(SearchCondition)
+				select A).ToList<PC.Common.MachineInfo>();
+				bool flag3 = list == null;
+				if (flag3)
+				{
+					list = new List<PC.Common.MachineInfo>();
+				}
+				bool flag4 = list.Count == 0;
+				if (flag4)
+				{
+					// An empty filter result is returned at once, since there is nothing to sort.
+					return list;
+				}
+			}
+			// With one server there is nothing to order, so sorting is skipped.
+			bool flag5 = list.Count < 2;
+			List<PC.Common.MachineInfo> result;
+			if (flag5)
+			{
+				result = list;
+			}
+			else
+			{
+				bool flag6 = SortColumn == MultiManage.eDataGridColumnSort.Name;
+				if (flag6)
+				{
+					bool sortDesc = SortDesc;
+					if (sortDesc)
+					{
+						// Each extra orderby clause re-sorts the whole sequence instead of adding
+						// a tie-breaker. LINQ's sort is stable, so the last clause becomes the
+						// primary key: online status first, and name decides only among servers
+						// with equal status. Example: B online, A offline, C online gives B, C, A.
+						list = (from A in list
+						orderby A.name descending
+						orderby A.onlineStatus descending
+						select A).ToList<PC.Common.MachineInfo>();
+					}
+					else
+					{
+						list = (from A in list
+						orderby A.name
+						orderby A.onlineStatus descending
+						select A).ToList<PC.Common.MachineInfo>();
+					}
+				}
+				else
+				{
+					bool flag7 = SortColumn == MultiManage.eDataGridColumnSort.Group;
+					if (flag7)
+					{
+						bool sortDesc2 = SortDesc;
+						if (sortDesc2)
+						{
+							list = (from A in list
+							orderby A.GroupID descending
+							orderby A.onlineStatus descending
+							select A).ToList<PC.Common.MachineInfo>();
+						}
+						else
+						{
+							list = (from A in list
+							orderby A.GroupID
+							orderby A.onlineStatus descending
+							select A).ToList<PC.Common.MachineInfo>();
+						}
+					}
+					else
+					{
+						bool flag8 = SortColumn == MultiManage.eDataGridColumnSort.mIp;
+						if (flag8)
+						{
+							bool sortDesc3 = SortDesc;
+							if (sortDesc3)
+							{
+								list = (from A in list
+								orderby A.mIp descending
+								orderby A.onlineStatus descending
+								select A).ToList<PC.Common.MachineInfo>();
+							}
+							else
+							{
+								list = (from A in list
+								orderby A.mIp
+								orderby A.onlineStatus descending
+								select A).ToList<PC.Common.MachineInfo>();
+							}
+						}
+						else
+						{
+							bool flag9 = SortColumn == MultiManage.eDataGridColumnSort.Ip;
+							if (flag9)
+							{
+								bool sortDesc4 = SortDesc;
+								if (sortDesc4)
+								{
+									list = (from A in list
+									orderby A.ip descending
+									orderby A.onlineStatus descending
+									select A).ToList<PC.Common.MachineInfo>();
+								}
+								else
+								{
+									list = (from A in list
+									orderby A.ip
+									orderby A.onlineStatus descending
+									select A).ToList<PC.Common.MachineInfo>();
+								}
+							}
+							else
+							{
+								bool flag10 = SortColumn == MultiManage.eDataGridColumnSort.OS_Version;
+								if (flag10)
+								{
+									bool sortDesc5 = SortDesc;
+									if (sortDesc5)
+									{
+										list = (from A in list
+										orderby A.os_version descending
+										orderby A.onlineStatus descending
+										select A).ToList<PC.Common.MachineInfo>();
+									}
+									else
+									{
+										list = (from A in list
+										orderby A.os_version
+										orderby A.onlineStatus descending
+										select A).ToList<PC.Common.MachineInfo>();
+									}
+								}
+								else
+								{
+									bool flag11 = SortColumn == MultiManage.eDataGridColumnSort.Server_Version;
+									if (flag11)
+									{
+										bool sortDesc6 = SortDesc;
+										if (sortDesc6)
+										{
+											list = (from A in list
+											orderby A.softwareVersion descending
+											orderby A.onlineStatus descending
+											select A).ToList<PC.Common.MachineInfo>();
+										}
+										else
+										{
+											list = (from A in list
+											orderby A.softwareVersion
+											orderby A.onlineStatus descending
+											select A).ToList<PC.Common.MachineInfo>();
+										}
+									}
+									else
+									{
+										// This branch handles any other column value. Because of
+										// the clause order, online status is the primary key, then
+										// ServerOS, then GroupID.
+										bool sortDesc7 = SortDesc;
+										if (sortDesc7)
+										{
+											list = (from A in list
+											orderby A.GroupID descending
+											orderby A.ServerOS
+											orderby A.onlineStatus descending
+											select A).ToList<PC.Common.MachineInfo>();
+										}
+										else
+										{
+											list = (from A in list
+											orderby A.GroupID
+											orderby A.ServerOS
+											orderby A.onlineStatus descending
+											select A).ToList<PC.Common.MachineInfo>();
+										}
+									}
+								}
+							}
+						}
+					}
+				}
+				result = list;
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// Rebuilds the bound collection in place rather than assigning a new one, so existing
+		/// bindings to ItemSource stay attached.
+		/// </summary>
+		private void resetBindItems()
+		{
+			List<PC.Common.MachineInfo> list = this.getItemsByCondition();
+			bool flag = list == null;
+			if (flag)
+			{
+				list = new List<PC.Common.MachineInfo>();
+			}
+			// The selection-changed handling is switched off while the list is cleared and
+			// refilled. Otherwise every Clear and Add could be taken as a user selection change.
+			IsServerSelectionChangedEnable = false;
+			ItemSource.Clear();
+			list.ForEach(delegate(PC.Common.MachineInfo A)
+			{
+				ItemSource.Add(A);
+			});
+			IsServerSelectionChangedEnable = true;
+		}
+
+		/// <summary>
+		/// Makes the grid's selection match the IsChecked flags, so the ticked rows show as
+		/// selected.
+		/// </summary>
+		private void SetDataGridServerCheckedItem()
+		{
+			// This guard must be off before SelectedItems is touched, or the selection handlers
+			// could react to the sync. It must be set back on at the end.
+			IsServerSelectionChangedEnable = false;
+			dataGridServer.SelectedItems.Clear();
+			List<PC.Common.MachineInfo> selectedMachines = ItemSource.Where((PC.Common.MachineInfo A) => A.IsChecked).ToList<PC.Common.MachineInfo>();
+			selectedMachines.ForEach(delegate(PC.Common.MachineInfo A)
+			{
+				dataGridServer.SelectedItems.Add(A);
+			});
+			// The header box and the other buttons are updated after the selection is rebuilt, so
+			// they reflect the final ticked set.
+			SetChkAllServerValue();
+			SetOtherBtnEnable();
+			IsServerSelectionChangedEnable = true;
+		}
+
+		/// <summary>
+		/// Keeps the "select all" header box in step with the rows: no rows ticked gives unchecked,
+		/// every row ticked gives checked, and some ticked gives the indeterminate (null) state. An
+		/// empty list counts as none ticked, so the box is unchecked.
+		/// </summary>
+		private void SetChkAllServerValue()
+		{
+			CheckBox CheckBox_chkAllServer = VisualTreeTool.GetChildObjects<CheckBox>(dataGridServer, typeof(CheckBox), "chkAllServer");
+			// The header box is looked up in the visual tree and may not exist yet. In that case
+			// nothing is changed.
+			bool flag = CheckBox_chkAllServer == null;
+			if (!flag)
+			{
+				int SelectedServerNumber = ItemSource.Where((PC.Common.MachineInfo A) => A.IsChecked).Count<PC.Common.MachineInfo>();
+				bool flag2 = SelectedServerNumber == 0;
+				if (flag2)
+				{
+					CheckBox_chkAllServer.IsChecked = new bool?(false);
+				}
+				else
+				{
+					bool flag3 = SelectedServerNumber == ItemSource.Count;
+					if (flag3)
+					{
+						CheckBox_chkAllServer.IsChecked = new bool?(true);
+					}
+					else
+					{
+						CheckBox_chkAllServer.IsChecked = null;
+					}
+				}
+			}
+		}
+	}
+}

@@ -1,0 +1,4 @@
+using System;
+using System.Diagnostics.CodeAnalysis;
+
+[assembly: CLSCompliant(true)]
