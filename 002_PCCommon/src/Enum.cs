@@ -47,7 +47,8 @@ namespace PC.Common
     public enum eLoginMode
     {
         Single=0,
-        Cloud=1
+        Cloud=1,
+        DOMAIN=10,    //域登录（PC客户端首次使用引导）
     }
 
     public enum eLoginVerifyMode
@@ -229,6 +230,15 @@ namespace PC.Common
         Web_Custom_Page = 200,       //首页定制
         First_User=201,                 //首页推荐
         Web_TorbeToServerPage =202,   //独立界面URL地址
+
+        Brushing = 300,      //巡检结果项的类型(扫描按钮的显示)
+        BootScan = 301,
+        FileScan = 302,
+        KillAD = 303,
+        Repair = 304,
+        RestoreOut = 305,
+        RestoreIn = 306,
+        POP_MICROPC_PROTECT = 400,   //白名单设置弹窗(POPUPDIALOG)
 
         None = 99999,
     }
@@ -512,6 +522,9 @@ namespace PC.Common
         /// Value 1 means this is not the last fortress admin; value 0 means it is the last one.
         /// </summary>
         FortressEnableNotice,           //堡垒机发生堡垒机策略发生变化,1不是最后一个堡垒机管理员,0是最后一个堡垒机管理员
+
+        POPUPDIALOG,                    //请求主窗口弹出功能设置对话框(Target为功能类型,Notification为机器ID)
+        PROGRESSSTATUSCHANGED,          //进度状态变化(Sender为状态名)
     }
 
     public enum eColumnType

@@ -39,14 +39,14 @@ namespace DormeDor.Desktop
             InitializeComponent();
             // Copy before applying port defaults so the caller's object keeps its original Port.
             server = param.JsonCopy<MachineInfo>();
-            if (server.ServerOS == OSType.Windows)
+            if (server.ServerOS == OSType.ePLANTFORM_WINDOWS)
             {
                 // A port of zero or less means unset; Windows falls back to 3389 and Linux to 22.
                 // Any other OS keeps the value as given.
                 server.Port = server.Port <= 0 ? 3389 : server.Port;
                 chkDrive.Visibility = Visibility.Visible;
             }
-            else if (server.ServerOS == OSType.Linux)
+            else if (server.ServerOS == OSType.ePLANTFORM_LINUX)
             {
                 server.Port = server.Port <= 0 ? 22 : server.Port;
                 chkDrive.Visibility = Visibility.Hidden;
@@ -72,7 +72,7 @@ namespace DormeDor.Desktop
                 server.password = lastUser.PassWord;
             }
 
-            if (Resource.LoginMode == eLoginMode.Redirect)
+            if (Resource.LoginMode == eLoginMode.Cloud)
             {
                 cmbIP.Visibility = System.Windows.Visibility.Visible;
                 txtIP.Visibility = System.Windows.Visibility.Hidden;
@@ -132,7 +132,7 @@ namespace DormeDor.Desktop
             if (!IsAutoLogin)
                 return;
 
-            if (Resource.LoginMode == eLoginMode.Normal)
+            if (Resource.LoginMode == eLoginMode.Single)
             {
                 // Port.ToString() is never empty, so that check always passes; only the address
                 // and credentials decide auto login.
@@ -141,9 +141,9 @@ namespace DormeDor.Desktop
                     btnLogin_Click(btnLogin, new RoutedEventArgs());
             }
 
-            else if (Resource.LoginMode == eLoginMode.Redirect)
+            else if (Resource.LoginMode == eLoginMode.Cloud)
             {
-                // Redirect mode reads the address from the combo box, so auto login needs a
+                // Cloud mode reads the address from the combo box, so auto login needs a
                 // selection.
                 if (cmbIP.SelectedItem == null)
                     return;
@@ -154,9 +154,9 @@ namespace DormeDor.Desktop
 
         private void btnLogin_Click(object sender, RoutedEventArgs e)
         {
-            if (Resource.LoginMode == eLoginMode.Normal)
+            if (Resource.LoginMode == eLoginMode.Single)
             {
-                // Only Normal mode has a typed address to check; Redirect takes the combo box
+                // Only Single mode has a typed address to check; Cloud takes the combo box
                 // value.
                 if (string.IsNullOrEmpty(txtIP.Text.Trim()))
                 {
@@ -194,7 +194,7 @@ namespace DormeDor.Desktop
                 IsRember = chkRemeber.IsChecked.Value,
                 AllowDrives = chkDrive.IsChecked.Value
             };
-            if (Resource.LoginMode == eLoginMode.Normal)
+            if (Resource.LoginMode == eLoginMode.Single)
             {
                 node.ip = txtIP.Text;
             }

@@ -17,8 +17,8 @@ namespace DormeDor.Desktop {
         public JCloudDesktopUI() {
             this.InitializeComponent();
             // Both registrations stay active until Unregister is called.
-            PC.Common.IMessengerEx.Register("SYVIZA-DORMEDOR-2015", this, PC.Common.eNotifyType.CLOUD_EDIT_GROUP, this.OnCloudGroupChangeNotify);
-            PC.Common.IMessengerEx.Register("SYVIZA-DORMEDOR-2015", this, PC.Common.eNotifyType.CLOUD_EDIT_SERVER, this.OnCloudServerChangeNotify);
+            PC.Common.IMessengerEx.Register("SYVIZA-DORMEDOR-2015", this, PC.Common.eNotifyType.CloudGroupChangeNotify, this.OnCloudGroupChangeNotify);
+            PC.Common.IMessengerEx.Register("SYVIZA-DORMEDOR-2015", this, PC.Common.eNotifyType.CloudServerinfoChangeNotify, this.OnCloudServerChangeNotify);
             this.tmp_cloud_cm = PC.Common.MainCloudViewModel.CreateInstance();
             int item_width = ((int)(PC.Common.Resource.PrimaryScreenWorkingArea.Width));
             item_width -= ((int)(this.LayoutRoot.ColumnDefinitions[0].Width.Value));
@@ -220,7 +220,7 @@ namespace DormeDor.Desktop {
                 // called again for the new list.
                 tmp_machine.onlineStatus = 0;
                 this.MachineItems.Add(new PC.Common.ListBoxItemExVO{tag=tmp_machine
-                , type=PC.Common.eColumnType.ITEM}
+                , type=PC.Common.eColumnType.Data}
                 );
             }
             {
@@ -233,14 +233,14 @@ namespace DormeDor.Desktop {
                             >= this.MachineItems.Count)) {
                     tmp_count = ((this.UnitWidthCount * this.UnitHeightCount) - this.MachineItems.Count);
                     for (int tmp_index = 0; (tmp_index < tmp_count); tmp_index++) {
-                        this.MachineItems.Add(new PC.Common.ListBoxItemExVO{ type = PC.Common.eColumnType.UNIT});
+                        this.MachineItems.Add(new PC.Common.ListBoxItemExVO{ type = PC.Common.eColumnType.Nomal});
                     }
                 } else {
                     tmp_count = (this.MachineItems.Count % this.UnitWidthCount);
                     if ((tmp_count != 0)) {
                         tmp_count = (this.UnitWidthCount - tmp_count);
                         for (int tmp_index = 0; (tmp_index < tmp_count); tmp_index++) {
-                            this.MachineItems.Add(new PC.Common.ListBoxItemExVO{type = PC.Common.eColumnType.UNIT});
+                            this.MachineItems.Add(new PC.Common.ListBoxItemExVO{type = PC.Common.eColumnType.Nomal});
                         }
                     }
                 }
@@ -291,7 +291,7 @@ namespace DormeDor.Desktop {
                 return;
             }
             System.Collections.Generic.List<PC.Common.MachineInfo> machine_infos = System.Linq.Enumerable.ToList(System.Linq.Enumerable.Select(System.Linq.Enumerable.Where(machines, ((System.Func<PC.Common.ListBoxItemExVO, bool>)((PC.Common.ListBoxItemExVO A) => {
-                            return (A.type == PC.Common.eColumnType.ITEM);
+                            return (A.type == PC.Common.eColumnType.Data);
                         }))), ((System.Func<PC.Common.ListBoxItemExVO, PC.Common.MachineInfo>)((PC.Common.ListBoxItemExVO A) => {
                             return (A.tag as PC.Common.MachineInfo);
                         }))));
@@ -408,7 +408,7 @@ namespace DormeDor.Desktop {
             string tmp_server_machineId = notify.Notification;
             this.Dispatcher.BeginInvoke(new System.Action(delegate () {
                         PC.Common.ListBoxItemExVO tmp_machine_vo = System.Linq.Enumerable.FirstOrDefault(this.MachineItems, ((System.Func<PC.Common.ListBoxItemExVO, bool>)((PC.Common.ListBoxItemExVO A) => {
-                                                return (((A.type == PC.Common.eColumnType.ITEM) 
+                                                return (((A.type == PC.Common.eColumnType.Data) 
                                                             && ((A.tag is PC.Common.MachineInfo) 
                                                             && ((A.tag as PC.Common.MachineInfo).newMachineId == tmp_server_machineId))));
                                             })));
@@ -429,8 +429,8 @@ namespace DormeDor.Desktop {
         /// control is discarded so the notify handlers stop running.
         /// </summary>
         internal void Unregister() {
-            PC.Common.IMessengerEx.Unregister("SYVIZA-DORMEDOR-2015", this, PC.Common.eNotifyType.CLOUD_EDIT_GROUP);
-            PC.Common.IMessengerEx.Unregister("SYVIZA-DORMEDOR-2015", this, PC.Common.eNotifyType.CLOUD_EDIT_SERVER);
+            PC.Common.IMessengerEx.Unregister("SYVIZA-DORMEDOR-2015", this, PC.Common.eNotifyType.CloudGroupChangeNotify);
+            PC.Common.IMessengerEx.Unregister("SYVIZA-DORMEDOR-2015", this, PC.Common.eNotifyType.CloudServerinfoChangeNotify);
         }
         #endregion
     }

@@ -37,7 +37,7 @@ namespace DormeDor.Desktop
 
             // Registers for cloud-center notifications under this token; OnClosing unregisters
             // with the same token and notify type, so the two must stay in step.
-            IMessengerEx.Register("SYVIZA-DORMEDOR-2015", this, eNotifyType.CLOUD_CENTER, new Action<NotificationMessage>(OnCloudServerChangeNotify));
+            IMessengerEx.Register("SYVIZA-DORMEDOR-2015", this, eNotifyType.CloudServerinfoChangeNotify, new Action<NotificationMessage>(OnCloudServerChangeNotify));
 
             this.AllowsTransparency = false;
             this.ResizeMode = System.Windows.ResizeMode.NoResize;
@@ -69,7 +69,7 @@ namespace DormeDor.Desktop
             };
             // Single mode has no home tab. Cloud mode inserts the home tab at index 0 before the
             // first server tab is added.
-            if (Resource.LoginMode == eLoginMode.SINGLE)
+            if (Resource.LoginMode == eLoginMode.Single)
             {
                 SetServer(tmp_server);
                 return;
@@ -190,12 +190,12 @@ namespace DormeDor.Desktop
             }
             // The port is forced by OS type: 3389 for Windows, 22 for Linux. Any other OS value
             // adds no tab.
-            if (tmp_server.ServerOS == OSType.WINDOWSSERVER)
+            if (tmp_server.ServerOS == OSType.ePLANTFORM_WINDOWS)
             {
                 tmp_server.Port = 3389;
                 setWindowsDesktop(tmp_server);
             }
-            else if (tmp_server.ServerOS == OSType.LINUXSERVER)
+            else if (tmp_server.ServerOS == OSType.ePLANTFORM_LINUX)
             {
                 tmp_server.Port = 22;
                 setLinuxDesktop(tmp_server);
@@ -212,7 +212,7 @@ namespace DormeDor.Desktop
             __winUI.OnClose += new EventHandlerEx(tmp_win_desktop_ui_OnClose);
             __winUI.OnStateChange += new EventHandlerEx2(tmp_win_desktop_ui_OnStateChange);
             var tmp_item = new TabItem();
-            if (Resource.LoginMode == eLoginMode.SINGLE)
+            if (Resource.LoginMode == eLoginMode.Single)
             {
                 tmp_item.HeaderTemplate = this.Resources["singleDesktopItem"] as DataTemplate;
             }
@@ -239,7 +239,7 @@ namespace DormeDor.Desktop
                 return;
             }
             var __status = (bool)sender2;
-            if (Resource.LoginMode == eLoginMode.CLOUD)
+            if (Resource.LoginMode == eLoginMode.Cloud)
             {
                 set_cloud__mainUI_setate(tmp_server.newMachineId, __status);
             }
@@ -277,7 +277,7 @@ namespace DormeDor.Desktop
             __linuxUI.OnClose += new EventHandlerEx(tmp_linux_desktop_ui_OnClose);
             __linuxUI.OnStateChange += new EventHandlerEx2(tmp_linux_desktop_ui_OnStateChange);
             var tmp_item = new TabItem();
-            if (Resource.LoginMode == eLoginMode.SINGLE)
+            if (Resource.LoginMode == eLoginMode.Single)
             {
                 tmp_item.HeaderTemplate = this.Resources["singleDesktopItem"] as DataTemplate;
             }
@@ -300,7 +300,7 @@ namespace DormeDor.Desktop
                 return;
             }
             var __status = (bool)sender2;
-            if (Resource.LoginMode == eLoginMode.CLOUD)
+            if (Resource.LoginMode == eLoginMode.Cloud)
             {
                 set_cloud__mainUI_setate(tmp_server.newMachineId, __status);
             }
@@ -442,7 +442,7 @@ namespace DormeDor.Desktop
                 }
             }
             // Runs only after the prompt is accepted; a cancelled close keeps the registration.
-            IMessengerEx.Unregister("SYVIZA-DORMEDOR-2015", this, eNotifyType.CLOUD_CENTER);
+            IMessengerEx.Unregister("SYVIZA-DORMEDOR-2015", this, eNotifyType.CloudServerinfoChangeNotify);
             base.OnClosing(e);
         }
 

@@ -11,16 +11,17 @@ namespace DormeDor.Desktop
     {
         /// <summary>
         /// The exit poll is set up only if OnCloseing already has a handler when Start is called;
-        /// handlers added afterwards are never raised.
+        /// handlers added afterwards are never raised. It starts after the process has started, so
+        /// a failed start leaves no poll running.
         /// </summary>
         public bool Start()
         {
+            bool flag = base.Start();
+
             if (OnCloseing != null)
             {
                 execTimerFunc();
             }
-
-            bool flag = base.Start();
             return flag;
         }
 

@@ -1,6 +1,5 @@
 using DormeDor.Flow.Collapsar;
 using DormeDor.ToolBox.CDN;
-using DormeDor.ToolBox.HttpHeaderProtect;
 using DormeDor.ToolBox.HttpResponseProtect;
 using DormeDor.ToolBox.Leech;
 using DormeDor.ToolBox.MultiDown;
@@ -40,10 +39,10 @@ namespace DormeDor.ProcessEx.Protect
         private List<FuncMeunVO> MenuItems { get; set; }
 
         /// <summary>
-        /// Feature type last requested through SetContentPage. ProProtect makes SetContentPage open
+        /// Feature type last requested through SetContentPage. ProcessEx makes SetContentPage open
         /// nothing, so a first load with no pending request shows only the toolbox.
         /// </summary>
-        eFuncType DefaultType = eFuncType.ProProtect;
+        eFuncType DefaultType = eFuncType.ProcessEx;
         public MainSettingUI(string machineId)
         {
             InitializeComponent();
@@ -67,15 +66,15 @@ namespace DormeDor.ProcessEx.Protect
             // template wiring and only handle a pending jump request.
             if (isInit)
             {
-                // The request is reset to Invaild after it is handled, so each jump opens its tab
+                // The request is reset to None after it is handled, so each jump opens its tab
                 // only once.
                 if ((DialogViewModel.CreateViewModel(this.newMachineId,
-                typeof(MainViewModel)) as MainViewModel).RequestFuncType != eFuncType.Invaild)
+                typeof(MainViewModel)) as MainViewModel).RequestFuncType != eFuncType.None)
                 {
                     SetContentPage((DialogViewModel.CreateViewModel(this.newMachineId,
                         typeof(MainViewModel)) as MainViewModel).RequestFuncType);
                     (DialogViewModel.CreateViewModel(this.newMachineId,
-                        typeof(MainViewModel)) as MainViewModel).RequestFuncType = eFuncType.Invaild;
+                        typeof(MainViewModel)) as MainViewModel).RequestFuncType = eFuncType.None;
 
                     (DialogViewModel.CreateViewModel(this.newMachineId,
                         typeof(DormeDor.ToolBox.High.ViewModel.MainViewModel)) as DormeDor.ToolBox.High.ViewModel.MainViewModel).IsFromJump = true;
@@ -118,16 +117,16 @@ namespace DormeDor.ProcessEx.Protect
                         this.Dispatcher.BeginInvoke((Action)(() =>
                         {
                             // Same handling of a pending jump as on later loads. Without a
-                            // request, DefaultType is used, which on a first load is ProProtect
+                            // request, DefaultType is used, which on a first load is ProcessEx
                             // and opens nothing.
                             lstMeuns.ItemsSource = MenuItems;
                             if ((DialogViewModel.CreateViewModel(this.newMachineId,
-                            typeof(MainViewModel)) as MainViewModel).RequestFuncType != eFuncType.Invaild)
+                            typeof(MainViewModel)) as MainViewModel).RequestFuncType != eFuncType.None)
                             {
                                 SetContentPage((DialogViewModel.CreateViewModel(this.newMachineId,
                                     typeof(MainViewModel)) as MainViewModel).RequestFuncType);
                                 (DialogViewModel.CreateViewModel(this.newMachineId,
-                                    typeof(MainViewModel)) as MainViewModel).RequestFuncType = eFuncType.Invaild;
+                                    typeof(MainViewModel)) as MainViewModel).RequestFuncType = eFuncType.None;
 
                                 (DialogViewModel.CreateViewModel(this.newMachineId,
                                     typeof(DormeDor.ToolBox.High.ViewModel.MainViewModel)) as DormeDor.ToolBox.High.ViewModel.MainViewModel).IsFromJump = true;
@@ -143,8 +142,8 @@ namespace DormeDor.ProcessEx.Protect
 
         private void SetContentPage(eFuncType type)
         {
-            // ProProtect stands for the toolbox itself, so no feature tab is opened.
-            if (type == eFuncType.ProProtect)
+            // ProcessEx stands for the toolbox itself, so no feature tab is opened.
+            if (type == eFuncType.ProcessEx)
             {
                 return;
             }
@@ -244,7 +243,7 @@ namespace DormeDor.ProcessEx.Protect
 
             // This type never opens a tab; the method returns right after reading the machine
             // info.
-            if (tmp_menu_vo.FType == eFuncType.ServerRequsetProtect)
+            if (tmp_menu_vo.FType == eFuncType.Web_HostProtect)
             {
                 MachineInfo info = Resource.GetMachineInfo(this.newMachineId);
                 return;
@@ -314,70 +313,70 @@ namespace DormeDor.ProcessEx.Protect
         {
             switch (eFType)
             {
-                case eFuncType.SecurityConfig:
+                case eFuncType.Web_Security:
                     {
                         var ui = new DormeDor.Web.Security.MainUI(this.newMachineId);
                         ui.HorizontalAlignment = System.Windows.HorizontalAlignment.Stretch;
                         ui.VerticalAlignment = System.Windows.VerticalAlignment.Stretch;
                         return ui;
                     }
-                case eFuncType.RedirectConfig:
+                case eFuncType.Web_Redirect:
                     {
                         var ui = new DormeDor.Web.Redirect.MainUI(this.newMachineId);
                         ui.HorizontalAlignment = System.Windows.HorizontalAlignment.Stretch;
                         ui.VerticalAlignment = System.Windows.VerticalAlignment.Stretch;
                         return ui;
                     }
-                case eFuncType.CC:
+                case eFuncType.Web_Flow_CC:
                     {
                         var ui = new DormeDor.Flow.Collapsar.MainUI(this.newMachineId);
                         ui.HorizontalAlignment = System.Windows.HorizontalAlignment.Stretch;
                         ui.VerticalAlignment = System.Windows.VerticalAlignment.Stretch;
                         return ui;
                     }
-                case eFuncType.HighConfig:
+                case eFuncType.Web_High:
                     {
                         var ui = new DormeDor.ToolBox.High.MainUI(this.newMachineId);
                         ui.HorizontalAlignment = System.Windows.HorizontalAlignment.Stretch;
                         ui.VerticalAlignment = System.Windows.VerticalAlignment.Stretch;
                         return ui;
                     }
-                case eFuncType.WordFilter:
+                case eFuncType.Web_WordFilter:
                     {
                         var ui = new DormeDor.ToolBox.WordFilter.MainUI(this.newMachineId);
                         ui.HorizontalAlignment = System.Windows.HorizontalAlignment.Stretch;
                         ui.VerticalAlignment = System.Windows.VerticalAlignment.Stretch;
                         return ui;
                     }
-                case eFuncType.LeechProtect:
+                case eFuncType.Web_Flow_Leech:
                     {
                         var ui = new DormeDor.ToolBox.Leech.MainUI(this.newMachineId);
                         ui.HorizontalAlignment = System.Windows.HorizontalAlignment.Stretch;
                         ui.VerticalAlignment = System.Windows.VerticalAlignment.Stretch;
                         return ui;
                     }
-                case eFuncType.MultiDown:
+                case eFuncType.Web_Flow_MultiDown:
                     {
                         var ui = new DormeDor.ToolBox.MultiDown.MainUI(this.newMachineId);
                         ui.HorizontalAlignment = System.Windows.HorizontalAlignment.Stretch;
                         ui.VerticalAlignment = System.Windows.VerticalAlignment.Stretch;
                         return ui;
                     }
-                case eFuncType.Go2WebP:
+                case eFuncType.ToolBox_response_protect_on:
                     {
                         var ui = new DormeDor.ToolBox.HttpResponseProtect.MainUI(this.newMachineId);
                         ui.HorizontalAlignment = System.Windows.HorizontalAlignment.Stretch;
                         ui.VerticalAlignment = System.Windows.VerticalAlignment.Stretch;
                         return ui;
                     }
-                case eFuncType.SecureHeader:
+                case eFuncType.ToolBox_rule_http_key_check:
                     {
-                        var ui = new DormeDor.ToolBox.HttpHeaderProtect.MainUI(this.newMachineId);
+                        var ui = new DormeDor.Web.Security.HttpHeadUI(this.newMachineId);
                         ui.HorizontalAlignment = System.Windows.HorizontalAlignment.Stretch;
                         ui.VerticalAlignment = System.Windows.VerticalAlignment.Stretch;
                         return ui;
                     }
-                case eFuncType.CDN_REPLACEMENT:
+                case eFuncType.ToolBox_User_CDN:
                     {
                         var ui = new DormeDor.ToolBox.CDN.MainUI(this.newMachineId);
                         ui.HorizontalAlignment = System.Windows.HorizontalAlignment.Stretch;
@@ -610,53 +609,53 @@ namespace DormeDor.ProcessEx.Protect
         {
             switch (eFuncType)
             {
-                case eFuncType.SecurityConfig:
+                case eFuncType.Web_Security:
                     {
                         var ui = "pack://application:,,,/Images/toolbox/toolbox_security.png";
                         return ui;
                     }
-                case eFuncType.RedirectConfig:
+                case eFuncType.Web_Redirect:
                     {
                         var ui = "pack://application:,,,/Images/toolbox/toolbox_rediret.png";
                         return ui;
                     }
-                case eFuncType.CC:
+                case eFuncType.Web_Flow_CC:
                     {
                         var ui = "pack://application:,,,/Images/toolbox/toolbox_cc.png";
                         return ui;
                     }
-                case eFuncType.HighConfig:
+                case eFuncType.Web_High:
                     {
                         var ui = "pack://application:,,,/Images/toolbox/toolbox_high.png";
                         return ui;
                     }
-                case eFuncType.WordFilter:
+                case eFuncType.Web_WordFilter:
                     {
                         var ui = "pack://application:,,,/Images/toolbox/toolbox_wordfilter.png";
                         return ui;
                     }
-                case eFuncType.LeechProtect:
+                case eFuncType.Web_Flow_Leech:
                     {
                         var ui = "pack://application:,,,/Images/toolbox/toolbox_leech.png";
                         return ui;
                     }
-                case eFuncType.MultiDown:
+                case eFuncType.Web_Flow_MultiDown:
                     {
                         var ui = "pack://application:,,,/Images/toolbox/toolbox_multidown.png";
                         return ui;
                     }
-                case eFuncType.Go2WebP:
+                case eFuncType.ToolBox_response_protect_on:
                     {
                         var ui = "pack://application:,,,/Images/toolbox/toolbox_httpcontent.png";
                         return ui;
                     }
-                case eFuncType.SecureHeader:
+                case eFuncType.ToolBox_rule_http_key_check:
                     {
                         var ui = "pack://application:,,,/Images/toolbox/toolbox_httpheader.png";
                         return ui;
                     }
 
-                case eFuncType.CDN_REPLACEMENT:
+                case eFuncType.ToolBox_User_CDN:
                     {
                         var ui = "pack://application:,,,/Images/toolbox/toolbox_user_cdn.png";
                         return ui;

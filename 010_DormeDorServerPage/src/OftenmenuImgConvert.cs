@@ -25,38 +25,38 @@ namespace DormeDor.ServerPage
 
                 switch (pitem)
                 {
-                    case eFuncType.OSMaintain: // 系统维护
+                    case eFuncType.System_Preotect_OS: // 系统维护
                         // Same as the default, but kept so the mapping stays explicit.
                         imgpath = "pack://application:,,,/Images/often/os.png";
                         break;
-                    case eFuncType.SelfProtect: // 自我保护免疫
+                    case eFuncType.System_Protect_DormeDor: // 自我保护免疫
                         imgpath = "pack://application:,,,/Images/often/self_safe.png";
                         break;
-                    case eFuncType.AutoScan: // 自动扫描设置
+                    case eFuncType.Setting_AutoScan: // 自动扫描设置
                         imgpath = "pack://application:,,,/Images/often/auto_scan.png";
                         break;
-                    case eFuncType.ShieldSysSecurity: // 系统安全防护
+                    case eFuncType.Web_Security: // 系统安全防护
                         imgpath = "pack://application:,,,/Images/often/security.png";
                         break;
-                    case eFuncType.ShieldRedirect: // 状态栏点击浏览器首页重定向防护
+                    case eFuncType.Web_Redirect: // 状态栏点击浏览器首页重定向防护
                         imgpath = "pack://application:,,,/Images/often/redirect.png";
                         break;
-                    case eFuncType.ShieldFileUpload: // 非法网站文件上传防护
+                    case eFuncType.Web_Fileup: // 非法网站文件上传防护
                         imgpath = "pack://application:,,,/Images/often/fileup.png";
                         break;
-                    case eFuncType.ShieldTamper: // 篡改与劫持防护
+                    case eFuncType.Web_AntiTamper: // 篡改与劫持防护
                         imgpath = "pack://application:,,,/Images/often/antiTamper.png";
                         break;
-                    case eFuncType.ShieldInfo: // 用户账号隐私和系统配置信息防护
+                    case eFuncType.Web_Flow_CC: // 用户账号隐私和系统配置信息防护
                         imgpath = "pack://application:,,,/Images/often/cc.png";
                         break;
-                    case eFuncType.ShieldUdisk: // U盘保护
+                    case eFuncType.System_Protect_USB: // U盘保护
                         imgpath = "pack://application:,,,/Images/often/disable_usb.png";
                         break;
-                    case eFuncType.ShieldLoginProtect: // 系统笔记本登录防护
+                    case eFuncType.System_Protect_Login: // 系统笔记本登录防护
                         imgpath = "pack://application:,,,/Images/often/login_protect.png";
                         break;
-                    case eFuncType.ProcWhiteList: // 程序黑白名单
+                    case eFuncType.ToolBox_ip_white_black_list: // 程序黑白名单
                         imgpath = "pack://application:,,,/Images/often/black_white_list.png";
                         break;
                 }

@@ -1,4 +1,3 @@
-using PC.Common.DataImpExp;
 using System.Windows;
 using System.Windows.Controls;
 using GalaSoft.MvvmLight.Command;

@@ -72,7 +72,7 @@ namespace DormeDor.Web.Security
         {
             // This assumes setItems has already run, since a Key entry must exist or tmp_item is
             // null.
-            ListBoxItemExVO tmp_item = items.FirstOrDefault(A => A.type == eColumnType.Key);
+            ListBoxItemExVO tmp_item = items.FirstOrDefault(A => A.type == eColumnType.Add);
             if (tmp_item.item == null || string.IsNullOrEmpty(tmp_item.item.Trim()))
             {
                 return;
@@ -107,7 +107,7 @@ namespace DormeDor.Web.Security
             }
 
             //过滤重复值
-            if (items.FirstOrDefault(A => A.type == eColumnType.NomalValue && A.item.ToLower().Trim() == tmp_item.item.ToLower()) != null)
+            if (items.FirstOrDefault(A => A.type == eColumnType.Data && A.item.ToLower().Trim() == tmp_item.item.ToLower()) != null)
             {
                 tmp_item.item = string.Empty;
                 return;
@@ -118,7 +118,7 @@ namespace DormeDor.Web.Security
             ListBoxItemExVO tmp_item_copy = new ListBoxItemExVO()
             {
                 item = tmp_item.item,
-                type = eColumnType.NomalValue
+                type = eColumnType.Data
             };
 
             // The mask stays up until the callback runs on the UI thread, which blocks further
@@ -131,7 +131,7 @@ namespace DormeDor.Web.Security
                 item = tmp_item.item
             });
             tmp_xml_vm.add_webfilter_config_async(
-                eFuncType.SecurityConfig,
+                eFuncType.Web_Security,
                 path,
                 value,
                 delegate(JResult tmp_result)
@@ -160,7 +160,7 @@ namespace DormeDor.Web.Security
                                 // If a blank cell exists, the last one is dropped so the count
                                 // stays the same. Otherwise the grid is padded to a multiple of 5;
                                 // for example, 41 cells gain 4 blanks to make 45.
-                                tmp_item_copy = items.FirstOrDefault(A => A.type == eColumnType.NomalNillValue);
+                                tmp_item_copy = items.FirstOrDefault(A => A.type == eColumnType.Nomal);
                                 if (tmp_item_copy != null)
                                 {
                                     items.RemoveAt(items.Count - 1);
@@ -203,7 +203,7 @@ namespace DormeDor.Web.Security
             string path = string.Format("//{0}/item[text()={1}]", Helper.ConvertEx(item.id), XmlDocumentHelper.ReplaceXmlResChar(tmp_item_vo.item));
 
             tmp_xml_vm.del_webfilter_config_by_xpath_async(
-                eFuncType.SecurityConfig,
+                eFuncType.Web_Security,
                 path,
                 delegate(bool tmp_result)
                 {
@@ -230,7 +230,7 @@ namespace DormeDor.Web.Security
 
                                     // Only cells that are not blank are counted, meaning the
                                     // values plus the Key entry.
-                                    int tmp_count = items.Where(A => A.type != eColumnType.NomalNillValue).Count();
+                                    int tmp_count = items.Where(A => A.type != eColumnType.Nomal).Count();
                                     if (tmp_count % 5 == 0)
                                     {
                                         // When that count is a multiple of 5, the final row now
@@ -272,7 +272,7 @@ namespace DormeDor.Web.Security
             {
                 items.Add(new ListBoxItemExVO()
                 {
-                    type = eColumnType.Key
+                    type = eColumnType.Add
                 });
                 return;
             }
@@ -282,13 +282,13 @@ namespace DormeDor.Web.Security
                             new ListBoxItemExVO()
                             {
                                 item = A,
-                                type = eColumnType.NomalValue
+                                type = eColumnType.Data
                             }
                         )
                     );
                 items.Add(new ListBoxItemExVO()
                 {
-                    type = eColumnType.Key
+                    type = eColumnType.Add
                 });
             }
             // At 40 or fewer cells the grid is filled to exactly 40. Above that, it is rounded up
@@ -319,7 +319,7 @@ namespace DormeDor.Web.Security
                 items.Add(new ListBoxItemExVO()
                 {
                     item = string.Empty,
-                    type = eColumnType.NomalNillValue
+                    type = eColumnType.Nomal
                 });
             }
         }

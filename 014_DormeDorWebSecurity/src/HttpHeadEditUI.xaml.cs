@@ -1,9 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
-using DataModel;
 using PC.Common;
 using System.Timers;
-using PC.Common.DataImpExp;
 using PC.Controls;
 using GalaSoft.MvvmLight.Command;
 
@@ -17,11 +15,20 @@ namespace DormeDor.Web.Security
         #region 初始化---------------------------------------------------------------
 
         /// <summary>
-        /// Code-behind only builds the view; all behaviour lives in HttpHeadEditVM.
+        /// Code-behind only builds the view; the behaviour lives in HttpHeadEditVM.
         /// </summary>
         public HttpHeadEditUI()
         {
             InitializeComponent();     
+            // The save button follows the typed header, rule and length.
+            this.AddHandler(System.Windows.Controls.Primitives.TextBoxBase.TextChangedEvent, new TextChangedEventHandler((sender, e) =>
+            {
+                var tmp_vm = this.DataContext as HttpHeadEditVM;
+                if (tmp_vm != null)
+                {
+                    tmp_vm.SaveCommand.RaiseCanExecuteChanged();
+                }
+            }));
         }
 
         #endregion

@@ -19,21 +19,21 @@ namespace DormeDor.Web.Security
     {
         //http环境变量监测 RULE对应的NODE为：rule_http_key_check
         private const  string NodePath = "rule_http_key_check";
-        private const eFuncType FuncType = eFuncType.HttpHeadKeyProtect;
+        private const eFuncType FuncType = eFuncType.ToolBox_rule_http_key_check;
 
         private XmlDocumentViewModel tmp_xml_vm;
         private ObservableCollection<HttpHeaderProtectRuleVO> itemSource;
         private HttpHeaderProtectRuleVO selectedItem;
 
         public ObservableCollection<HttpHeaderProtectRuleVO> ItemSource { get { return itemSource; } set { if (itemSource != value) { itemSource = value; RaisePropertyChanged("ItemSource"); } } }
-        public HttpHeaderProtectRuleVO SelectedItem { get { return selectedItem; } set { if (selectedItem != value) { selectedItem = value; RaisePropertyChanged("SelectedItem"); } } }
+        public HttpHeaderProtectRuleVO SelectedItem { get { return selectedItem; } set { if (selectedItem != value) { selectedItem = value; RaisePropertyChanged("SelectedItem"); DeleteCommand.RaiseCanExecuteChanged(); } } }
         public RelayCommand<object> EditCommand { get; private set; }
 
         public HttpHeadVM(String machineId) : base(machineId)
         {
             // Registered per machine so a configuration change for this function reloads the list;
             // Dispose unregisters the same key.
-            IMessengerEx.Register(machineId, this, eNotifyType.XmlDocumentChanged, OnXmlDocumentChanged);
+            IMessengerEx.Register(machineId, this, eNotifyType.XmlDocumentChangedNotify, OnXmlDocumentChanged);
             ItemSource = new ObservableCollection<HttpHeaderProtectRuleVO>();
             // Edit is only enabled while a row is selected, because EditRuleItem copies
             // SelectedItem without a null check.
@@ -48,7 +48,7 @@ namespace DormeDor.Web.Security
             this.ShowMask = true;
 
             tmp_xml_vm.AsyncGetXmlDocument(
-                XmlDocumentHelper.getXmlPath(eFuncType.HttpHeadKeyProtect)
+                XmlDocumentHelper.getXmlPath(eFuncType.ToolBox_rule_http_key_check)
                 , false
                 , (tmp_result) =>
                 {
@@ -124,18 +124,18 @@ namespace DormeDor.Web.Security
             // to the "@attributes" key the server expects.
             json_string = json_string.Replace("_attributes", "@attributes");
 
-            tmp_xml_vm.add_webfilter_config_async(eFuncType.HttpHeadKeyProtect
+            tmp_xml_vm.add_webfilter_config_async(eFuncType.ToolBox_rule_http_key_check
                 , "/"+NodePath
                 , json_string
                 , (tmp_result) =>
                 {
                     if (tmp_result.Result)
                     {
-                        ClientLog.UploadLogToCloudCenter(MachineId, "DataTransfer.call_set_webfilter_config_async", "新增规则-HTTP请求头防护", OperationLogType.AddWEC, tmp_result.Result, string.Format("新增规则{0}", json_string));
+                        ClientLog.UploadLogToCloudCenter(MachineId, "DataTransfer.call_set_webfilter_config_async", "新增规则-HTTP请求头防护", OperationLogType.Add, tmp_result.Result, string.Format("新增规则{0}", json_string));
                     }
                     else
                     {
-                        ClientLog.UploadLogToCloudCenter(MachineId, "DataTransfer.call_set_webfilter_config_async", "新增规则-HTTP请求头防护", OperationLogType.AddWEC, tmp_result.Result, tmp_result.Tag.Desc());
+                        ClientLog.UploadLogToCloudCenter(MachineId, "DataTransfer.call_set_webfilter_config_async", "新增规则-HTTP请求头防护", OperationLogType.Add, tmp_result.Result, ((ECR)tmp_result.Tag).Desc());
                     }
                     this.Dispatcher.BeginInvoke(
                         new Action(() =>
@@ -169,7 +169,7 @@ namespace DormeDor.Web.Security
                 {
                     string tmpXPath = string.Format("/{0}/item[@id='{1}']", NodePath, tmp_ui_vm.Content._attributes.id);
                     //has an id
-                    tmp_xml_vm.set_webfilter_attr_async(eFuncType.HttpHeadKeyProtect, tmpXPath, "is_official", "1", (tmp_callBack_result) =>
+                    tmp_xml_vm.set_webfilter_attr_async(eFuncType.ToolBox_rule_http_key_check, tmpXPath, "is_official", "1", (tmp_callBack_result) =>
                      {
                          if (tmp_callBack_result == false) { ShowMask = false; return; }
                          webfilter_config_async(tmp_ui_vm.Content);
@@ -190,7 +190,7 @@ namespace DormeDor.Web.Security
                 string tmp_old_id = tmp_ui_vm.Content._attributes.id;
                 tmp_ui_vm.Content._attributes.id = tmp_new_id;
                 string tmpXPath = string.Format("/{0}/item[@id='{1}']", NodePath, tmp_old_id);
-                tmp_xml_vm.set_webfilter_attr_async(eFuncType.HttpHeadKeyProtect, tmpXPath, "id", tmp_ui_vm.Content._attributes.id, (tmp_callBack_result) =>
+                tmp_xml_vm.set_webfilter_attr_async(eFuncType.ToolBox_rule_http_key_check, tmpXPath, "id", tmp_ui_vm.Content._attributes.id, (tmp_callBack_result) =>
                 {
                     if (tmp_callBack_result == false) { ShowMask = false; return; }
                     webfilter_config_async(tmp_ui_vm.Content);
@@ -207,11 +207,11 @@ namespace DormeDor.Web.Security
             // Deletion targets the item by its id attribute; the same selected row is removed
             // locally only when the server reports success.
             var tmpXpath = "/" + NodePath + "/item[@id='" + SelectedItem._attributes.id + "']";
-            tmp_xml_vm.del_webfilter_config_by_xpath_async(eFuncType.HttpHeadKeyProtect
+            tmp_xml_vm.del_webfilter_config_by_xpath_async(eFuncType.ToolBox_rule_http_key_check
                 , tmpXpath
                 , (tmp_result) =>
                 {
-                    ClientLog.UploadLogToCloudCenter(MachineId, "DataTransfer.call_del_webfilter_config_by_xpath_async", "删除规则-HTTP请求头防护", OperationLogType.DeleteWEC, tmp_result, string.Format("删除规则{0}，{1}", SelectedItem._attributes.id, SelectedItem.ToJsonString()));
+                    ClientLog.UploadLogToCloudCenter(MachineId, "DataTransfer.call_del_webfilter_config_by_xpath_async", "删除规则-HTTP请求头防护", OperationLogType.Delete, tmp_result, string.Format("删除规则{0}，{1}", SelectedItem._attributes.id, SelectedItem.ToJsonString()));
                     this.Dispatcher.BeginInvoke(
                         new Action(() =>
                         {
@@ -243,18 +243,18 @@ namespace DormeDor.Web.Security
             string json_string = tmp_injson.ToJsonString();
             json_string = json_string.Replace("_attributes", "@attributes");
 
-            tmp_xml_vm.modify_webfilter_config_async(eFuncType.HttpHeadKeyProtect
+            tmp_xml_vm.modify_webfilter_config_async(eFuncType.ToolBox_rule_http_key_check
                 , "/" + NodePath
                 , json_string
                 , (tmp_result) =>
                 {
                     if (tmp_result.Result)
                     {
-                        ClientLog.UploadLogToCloudCenter(MachineId, "DataTransfer.call_set_webfilter_config_async", "编辑规则-HTTP请求头防护", OperationLogType.EditWEC, tmp_result.Result, string.Format("编辑规则{0}", json_string));
+                        ClientLog.UploadLogToCloudCenter(MachineId, "DataTransfer.call_set_webfilter_config_async", "编辑规则-HTTP请求头防护", OperationLogType.Modify, tmp_result.Result, string.Format("编辑规则{0}", json_string));
                     }
                     else
                     {
-                        ClientLog.UploadLogToCloudCenter(MachineId, "DataTransfer.call_set_webfilter_config_async", "编辑规则{0}-HTTP请求头防护", OperationLogType.EditWEC, tmp_result.Result, tmp_result.Tag.Desc());
+                        ClientLog.UploadLogToCloudCenter(MachineId, "DataTransfer.call_set_webfilter_config_async", "编辑规则{0}-HTTP请求头防护", OperationLogType.Modify, tmp_result.Result, ((ECR)tmp_result.Tag).Desc());
                     }
                     this.Dispatcher.BeginInvoke(
                         new Action(() =>
@@ -277,7 +277,7 @@ namespace DormeDor.Web.Security
             try
             {
                 var target_functype = (eFuncType)notify.Target;
-                if (target_functype != eFuncType.HttpHeadKeyProtect) { return; }
+                if (target_functype != eFuncType.ToolBox_rule_http_key_check) { return; }
                 // Reset isLoaded before calling the loader, otherwise its once-only guard would
                 // skip the reload.
                 this.Dispatcher.BeginInvoke(new Action(() => { isLoaded = false; execute_ViewModel_Loaded(null); }));
@@ -309,7 +309,7 @@ namespace DormeDor.Web.Security
 
         public override void Dispose()
         {
-            IMessengerEx.Unregister(MachineId, this, eNotifyType.XmlDocumentChanged);
+            IMessengerEx.Unregister(MachineId, this, eNotifyType.XmlDocumentChangedNotify);
             base.Dispose();
         }
     }

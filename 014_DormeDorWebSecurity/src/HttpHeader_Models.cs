@@ -1,7 +1,5 @@
-using DataModel;
 using GalaSoft.MvvmLight;
 using PC.Common;
-using PC.Common.DataImpExp;
 using PC.Controls;
 using System.Xml.Serialization;
 

@@ -5,7 +5,7 @@ using System.Windows.Controls;
 using GalaSoft.MvvmLight.Messaging;
 using PC.Common;
 using PC.Controls;
-using PC.Common.YSClient;
+using static PC.Common.YSClient;
 
 namespace DormeDor.Web.Security
 {
@@ -34,7 +34,7 @@ namespace DormeDor.Web.Security
             this.Loaded += MainUI_Loaded;
             // The guide is shown only for PC clients in domain login mode, and only while the
             // marker file is absent.
-            if (ClientConfig.ClientType == eClientType.PC && Resource.LoginMode == eLoginMode.DOMAIN)
+            if (ClientConfig.ClientType == eClientType.Common && Resource.LoginMode == eLoginMode.DOMAIN)
             {
                 string path = Resource.GetFullPath(tmp_vm.MachineId, "WEB_SECURITY_PROTECT_FIRST.INI");
                 if (!File.Exists(path))
@@ -46,6 +46,8 @@ namespace DormeDor.Web.Security
 
         private void MainUI_Loaded(object sender, System.Windows.RoutedEventArgs e)
         {
+            // Every load downloads the rules and switches again.
+            tmp_vm.LoadCommand.Execute(e);
             // Loaded can fire again when the control is re-parented; the flag keeps handlers and
             // registrations from being added twice.
             if (true == isInit)

@@ -77,10 +77,10 @@ namespace DormeDor.Web.Security
             };
             list.Add(tmp2);
 
-          XmlDocumentViewModel.CreateInstance(this._machineId).set_webfilter_contents_async(PC.Common.eFuncType.ROL_DOCUMENT_set_webfilter_contents, list, (tmp_result) =>
+          XmlDocumentViewModel.CreateInstance(this._machineId).set_webfilter_contents_async(PC.Common.eFuncType.Web_Security, list, (tmp_result) =>
           {
               ClientLog.UploadLogToCloudCenter(this._machineId, "DataTransfer.call_set_webfilter_attr_async", "隐藏服务器的Web环境信息 ",
-                  OperationLogType.Config_Operation, tmp_result, tmp_result.Desc());
+                  OperationLogType.Modify, tmp_result, tmp_result.Desc());
 
               // The RPC callback may run off the UI thread, so mask, message box and model changes
               // are marshalled through the Dispatcher.

@@ -58,9 +58,7 @@ namespace DormeDor.Web.Security
                 if (_power != value)
                 {
                     _power = value;
-                    // The notification name "Power" differs in case from the property name power.
-                    // Bindings on "power" are not refreshed by this event.
-                    OnPropertyChanged("Power");
+                    OnPropertyChanged("power");
                 }
             }
         }

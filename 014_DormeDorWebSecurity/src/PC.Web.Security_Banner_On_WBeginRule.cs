@@ -5,7 +5,6 @@ namespace DormeDor.Web.Security
     using System;
     using JRpc;
     using JRpc.DataTransfer;
-    using TcpUis;
     using PC.Common;
 
     #endregion Using Directives

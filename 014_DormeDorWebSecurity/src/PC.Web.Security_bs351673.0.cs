@@ -4,9 +4,6 @@ namespace DormeDor.Web.Security
     using PC.Common;
     using JRpc;
     using JRpc.DataTransfer;
-    using History;
-    using HashPassword;
-    using TcpUis;
     using System.Text.RegularExpressions;
 
     /// <summary>

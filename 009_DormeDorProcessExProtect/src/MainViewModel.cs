@@ -1,0 +1,30 @@
+using PC.Common;
+
+namespace DormeDor.ProcessEx.Protect
+{
+    /// <summary>
+    /// Per-machine jump request of the 应用防护 toolbox: a feature set here before MainSettingUI
+    /// loads is opened as its tab, then the request goes back to None.
+    /// </summary>
+    public class MainViewModel : DialogViewModel
+    {
+        private eFuncType requestFuncType = eFuncType.None;
+        public eFuncType RequestFuncType
+        {
+            get { return requestFuncType; }
+            set
+            {
+                if (requestFuncType != value)
+                {
+                    requestFuncType = value;
+                    RaisePropertyChanged("RequestFuncType");
+                }
+            }
+        }
+
+        public MainViewModel(string machineId)
+            : base(machineId)
+        {
+        }
+    }
+}
