@@ -1,0 +1,70 @@
+// Stand-in for the agent RPC library, namespace JRpc.IpBlackListManager (IP black/white lists):
+// the calls are answered by the in-process stand-in agent (Agent.cs).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace JRpc.IpBlackListManager
+{
+    public delegate void add_ip_control_end_delegate(ECR ec, object user_param);
+    public delegate void add_ip_control2_end_delegate(ECR ec, object user_param);
+    public delegate void clear_ip_control_end_delegate(ECR ec, object user_param);
+    public delegate void clear_ip_temp_blacklist_end_delegate(ECR ec, object user_param);
+    public delegate void del_ip_control_end_delegate(ECR ec, object user_param);
+    public delegate void query_ip_control_delegate(IpScope[] black_list, ECR ec, object user_param);
+    public delegate void query_ip_control_end_delegate(ECR ec, object user_param);
+    public delegate void query_ip_control2_delegate(IpScope2[] black_list, ECR ec, object user_param);
+    public delegate void query_ip_control2_end_delegate(ECR ec, object user_param);
+    public delegate void query_ip_persis_blacklist_end_delegate(ECR ec, object user_param);
+    public delegate void query_ip_temp_blacklist_delegate(IpScope[] black_list, ECR ec, object user_param);
+    public delegate void query_ip_temp_blacklist_end_delegate(ECR ec, object user_param);
+
+    public class IpScope
+    {
+        public uint AddrBegin { get; set; }
+        public uint AddrEnd { get; set; }
+        public uint TimeOut { get; set; }
+    }
+    public class IpScope2
+    {
+        public uint AddrBegin { get; set; }
+        public uint AddrEnd { get; set; }
+        public uint TimeOut { get; set; }
+        public string Remark { get; set; }
+    }
+
+    public class IpBlackListManager
+    {
+        public event add_ip_control_end_delegate add_ip_control_end;
+        public event add_ip_control2_end_delegate add_ip_control2_end;
+        public event clear_ip_control_end_delegate clear_ip_control_end;
+        public event clear_ip_temp_blacklist_end_delegate clear_ip_temp_blacklist_end;
+        public event del_ip_control_end_delegate del_ip_control_end;
+        public event query_ip_control_delegate query_ip_control;
+        public event query_ip_control_end_delegate query_ip_control_end;
+        public event query_ip_control2_delegate query_ip_control2;
+        public event query_ip_control2_end_delegate query_ip_control2_end;
+        public event query_ip_persis_blacklist_end_delegate query_ip_persis_blacklist_end;
+        public event query_ip_temp_blacklist_delegate query_ip_temp_blacklist;
+        public event query_ip_temp_blacklist_end_delegate query_ip_temp_blacklist_end;
+
+        public void call_add_ip_control_async(string[] hids, uint ip_type, IpScope[] scopes, object user_param = null)
+            { Rpc.Post(hids, h => throw Rpc.NoImpl(), e => add_ip_control_end?.Invoke(e, user_param)); }
+        public void call_add_ip_control2_async(string[] hids, uint ip_type, IpScope2[] scopes, object user_param = null)
+            { Rpc.Post(hids, h => throw Rpc.NoImpl(), e => add_ip_control2_end?.Invoke(e, user_param)); }
+        public void call_clear_ip_control_async(string[] hids, uint ip_type, object user_param = null)
+            { Rpc.Post(hids, h => throw Rpc.NoImpl(), e => clear_ip_control_end?.Invoke(e, user_param)); }
+        public void call_clear_ip_temp_blacklist_async(string[] hids, object user_param = null)
+            { Rpc.Post(hids, h => throw Rpc.NoImpl(), e => clear_ip_temp_blacklist_end?.Invoke(e, user_param)); }
+        public void call_del_ip_control_async(string[] hids, uint ip_type, IpScope[] scopes, object user_param = null)
+            { Rpc.Post(hids, h => throw Rpc.NoImpl(), e => del_ip_control_end?.Invoke(e, user_param)); }
+        public void call_query_ip_control_async(string[] hids, uint ip_type, object user_param = null)
+            { Rpc.Post<IpScope[]>(hids, h => throw Rpc.NoImpl(), r => query_ip_control?.Invoke(r, ECR.OK, user_param), e => query_ip_control_end?.Invoke(e, user_param)); }
+        public void call_query_ip_control2_async(string[] hids, uint ip_type, object user_param = null)
+            { Rpc.Post<IpScope2[]>(hids, h => throw Rpc.NoImpl(), r => query_ip_control2?.Invoke(r, ECR.OK, user_param), e => query_ip_control2_end?.Invoke(e, user_param)); }
+        public void call_query_ip_persis_blacklist_async(string[] hids, object user_param = null)
+            { Rpc.Post(hids, h => throw Rpc.NoImpl(), e => query_ip_persis_blacklist_end?.Invoke(e, user_param)); }
+        public void call_query_ip_temp_blacklist_async(string[] hids, object user_param = null)
+            { Rpc.Post<IpScope[]>(hids, h => throw Rpc.NoImpl(), r => query_ip_temp_blacklist?.Invoke(r, ECR.OK, user_param), e => query_ip_temp_blacklist_end?.Invoke(e, user_param)); }
+    }
+}

@@ -1,0 +1,98 @@
+// Stand-in for the agent RPC library, namespace JRpc.SystemResourcesAnomalyDetection (CPU/memory/network/disk figures and alarm configs):
+// the calls are answered by the in-process stand-in agent (Agent.cs).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace JRpc.SystemResourcesAnomalyDetection
+{
+    public delegate void get_cur_cpu_state_delegate(uint cpu_usage, ECR ec, object user_param);
+    public delegate void get_cur_cpu_state_end_delegate(ECR ec, object user_param);
+    public delegate void get_cur_disk_state_delegate(DiskViewDataInfo[] disk_info, ECR ec, object user_param);
+    public delegate void get_cur_disk_state_end_delegate(ECR ec, object user_param);
+    public delegate void get_cur_mem_state_delegate(MemViewDataInfo mem_info, ECR ec, object user_param);
+    public delegate void get_cur_mem_state_end_delegate(ECR ec, object user_param);
+    public delegate void get_cur_net_state_delegate(NetViewDataInfo net_info, ECR ec, object user_param);
+    public delegate void get_cur_net_state_end_delegate(ECR ec, object user_param);
+    public delegate void get_disk_conf_info_delegate(DiskAlarmConfig[] disk_conf, ECR ec, object user_param);
+    public delegate void get_disk_conf_info_end_delegate(ECR ec, object user_param);
+    public delegate void get_net_conf_info_delegate(NetAlarmConfig net_conf, ECR ec, object user_param);
+    public delegate void get_net_conf_info_end_delegate(ECR ec, object user_param);
+    public delegate void set_disk_conf_info_end_delegate(ECR ec, object user_param);
+    public delegate void set_net_conf_info_end_delegate(ECR ec, object user_param);
+
+    public class DiskAlarmConfig
+    {
+        public string device_id { get; set; }
+        public bool power { get; set; }
+        public uint alarm_method { get; set; }
+        public uint alarm_interval { get; set; }
+        public uint sampling_interval { get; set; }
+        public uint threshold { get; set; }
+    }
+    public class DiskViewDataInfo
+    {
+        public string device_id { get; set; }
+        public string desc { get; set; }
+        public string fs_type { get; set; }
+        public long total_bytes_size { get; set; }
+        public long free_bytes_size { get; set; }
+    }
+    public class MemViewDataInfo
+    {
+        public long total_bytes_size { get; set; }
+        public long free_bytes_size { get; set; }
+    }
+    public class NetViewDataInfo
+    {
+        public long up_flow { get; set; }
+        public long down_flow { get; set; }
+    }
+    public class NetAlarmConfig
+    {
+        public bool power { get; set; }
+        public uint alarm_method { get; set; }
+        public uint alarm_interval { get; set; }
+        public uint sampling_interval { get; set; }
+        public uint duration { get; set; }
+        public uint up_threshold { get; set; }
+        public uint down_threshold { get; set; }
+    }
+
+    public class SystemResourcesAnomalyDetection
+    {
+        public event get_cur_cpu_state_delegate get_cur_cpu_state;
+        public event get_cur_cpu_state_end_delegate get_cur_cpu_state_end;
+        public event get_cur_disk_state_delegate get_cur_disk_state;
+        public event get_cur_disk_state_end_delegate get_cur_disk_state_end;
+        public event get_cur_mem_state_delegate get_cur_mem_state;
+        public event get_cur_mem_state_end_delegate get_cur_mem_state_end;
+        public event get_cur_net_state_delegate get_cur_net_state;
+        public event get_cur_net_state_end_delegate get_cur_net_state_end;
+        public event get_disk_conf_info_delegate get_disk_conf_info;
+        public event get_disk_conf_info_end_delegate get_disk_conf_info_end;
+        public event get_net_conf_info_delegate get_net_conf_info;
+        public event get_net_conf_info_end_delegate get_net_conf_info_end;
+        public event set_disk_conf_info_end_delegate set_disk_conf_info_end;
+        public event set_net_conf_info_end_delegate set_net_conf_info_end;
+
+        public void call_get_cur_cpu_state_async(string[] hids, object user_param = null)
+            { Rpc.Post<uint>(hids, h => throw Rpc.NoImpl(), r => get_cur_cpu_state?.Invoke(r, ECR.OK, user_param), e => get_cur_cpu_state_end?.Invoke(e, user_param)); }
+        public void call_get_cur_disk_state_async(string[] hids, object user_param = null)
+            { Rpc.Post<DiskViewDataInfo[]>(hids, h => throw Rpc.NoImpl(), r => get_cur_disk_state?.Invoke(r, ECR.OK, user_param), e => get_cur_disk_state_end?.Invoke(e, user_param)); }
+        public void call_get_cur_mem_state_async(string[] hids, object user_param = null)
+            { Rpc.Post<MemViewDataInfo>(hids, h => throw Rpc.NoImpl(), r => get_cur_mem_state?.Invoke(r, ECR.OK, user_param), e => get_cur_mem_state_end?.Invoke(e, user_param)); }
+        public void call_get_cur_net_state_async(string[] hids, object user_param = null)
+            { Rpc.Post<NetViewDataInfo>(hids, h => throw Rpc.NoImpl(), r => get_cur_net_state?.Invoke(r, ECR.OK, user_param), e => get_cur_net_state_end?.Invoke(e, user_param)); }
+        public void call_get_disk_conf_info_async(string[] hids, object user_param = null)
+            { Rpc.Post<DiskAlarmConfig[]>(hids, h => throw Rpc.NoImpl(), r => get_disk_conf_info?.Invoke(r, ECR.OK, user_param), e => get_disk_conf_info_end?.Invoke(e, user_param)); }
+        public void call_get_net_conf_info_async(string[] hids, object user_param = null)
+            { Rpc.Post<NetAlarmConfig>(hids, h => throw Rpc.NoImpl(), r => get_net_conf_info?.Invoke(r, ECR.OK, user_param), e => get_net_conf_info_end?.Invoke(e, user_param)); }
+        public void call_set_disk_conf_info_async(string[] hids, DiskAlarmConfig conf, object user_param = null)
+            { Rpc.Post(hids, h => throw Rpc.NoImpl(), e => set_disk_conf_info_end?.Invoke(e, user_param)); }
+        public ECR call_set_disk_conf_info(string[] hids, DiskAlarmConfig conf, bool flag, object user_param = null)
+            { return Rpc.Send(hids, h => throw Rpc.NoImpl(), e => set_disk_conf_info_end?.Invoke(e, user_param)); }
+        public void call_set_net_conf_info_async(string[] hids, NetAlarmConfig conf, object user_param = null)
+            { Rpc.Post(hids, h => throw Rpc.NoImpl(), e => set_net_conf_info_end?.Invoke(e, user_param)); }
+    }
+}

@@ -1,0 +1,88 @@
+// Stand-in for the agent RPC library, namespace JRpc.Vulfix (system patches):
+// the calls are answered by the in-process stand-in agent (Agent.cs).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace JRpc.Vulfix
+{
+    public delegate void getExpiredVuls_delegate(SysVul[] vuls, ECR ec, object user_param);
+    public delegate void getExpiredVuls_end_delegate(ECR ec, object user_param);
+    public delegate void getIgnoredVuls_delegate(SysVul[] vuls, ECR ec, object user_param);
+    public delegate void getIgnoredVuls_end_delegate(ECR ec, object user_param);
+    public delegate void getInstalledVuls_delegate(InstalledVul[] vuls, ECR ec, object user_param);
+    public delegate void getInstalledVuls_end_delegate(ECR ec, object user_param);
+    public delegate void getReplacedVuls_delegate(ReplacedVul[] vuls, ECR ec, object user_param);
+    public delegate void getReplacedVuls_end_delegate(ECR ec, object user_param);
+    public delegate void getSysVuls_delegate(SysVul[] vuls, ECR ec, object user_param);
+    public delegate void getSysVuls_end_delegate(ECR ec, object user_param);
+    public delegate void ignoreVuls_end_delegate(ECR ec, object user_param);
+    public delegate void repairVuls_delegate(ProcessState state, ECR ec, object user_param);
+    public delegate void repairVuls_end_delegate(ECR ec, object user_param);
+    public delegate void scanVul_end_delegate(ECR ec, object user_param);
+
+    public class SysVul
+    {
+        public uint nID { get; set; }
+        public string strName { get; set; }
+        public string strDownUrl { get; set; }
+        public string strWebPage { get; set; }
+        public uint nPatchSize { get; set; }
+        public uint nLevel { get; set; }
+        public string strPubDate { get; set; }
+        public string strDesc { get; set; }
+    }
+    public class InstalledVul
+    {
+        public uint nID { get; set; }
+        public string strName { get; set; }
+        public string strInstallDate { get; set; }
+    }
+    public class ReplacedVul
+    {
+        public uint nID { get; set; }
+        public string strName { get; set; }
+        public string strReplaceBy { get; set; }
+    }
+    public class ProcessState
+    {
+        public uint kbid { get; set; }
+        public uint statusType { get; set; }
+        public uint param1 { get; set; }
+    }
+
+    public class Vulfix
+    {
+        public event getExpiredVuls_delegate getExpiredVuls;
+        public event getExpiredVuls_end_delegate getExpiredVuls_end;
+        public event getIgnoredVuls_delegate getIgnoredVuls;
+        public event getIgnoredVuls_end_delegate getIgnoredVuls_end;
+        public event getInstalledVuls_delegate getInstalledVuls;
+        public event getInstalledVuls_end_delegate getInstalledVuls_end;
+        public event getReplacedVuls_delegate getReplacedVuls;
+        public event getReplacedVuls_end_delegate getReplacedVuls_end;
+        public event getSysVuls_delegate getSysVuls;
+        public event getSysVuls_end_delegate getSysVuls_end;
+        public event ignoreVuls_end_delegate ignoreVuls_end;
+        public event repairVuls_delegate repairVuls;
+        public event repairVuls_end_delegate repairVuls_end;
+        public event scanVul_end_delegate scanVul_end;
+
+        public void call_getExpiredVuls_async(string[] hids, object user_param = null)
+            { Rpc.Post<SysVul[]>(hids, h => throw Rpc.NoImpl(), r => getExpiredVuls?.Invoke(r, ECR.OK, user_param), e => getExpiredVuls_end?.Invoke(e, user_param)); }
+        public void call_getIgnoredVuls_async(string[] hids, object user_param = null)
+            { Rpc.Post<SysVul[]>(hids, h => throw Rpc.NoImpl(), r => getIgnoredVuls?.Invoke(r, ECR.OK, user_param), e => getIgnoredVuls_end?.Invoke(e, user_param)); }
+        public void call_getInstalledVuls_async(string[] hids, object user_param = null)
+            { Rpc.Post<InstalledVul[]>(hids, h => throw Rpc.NoImpl(), r => getInstalledVuls?.Invoke(r, ECR.OK, user_param), e => getInstalledVuls_end?.Invoke(e, user_param)); }
+        public void call_getReplacedVuls_async(string[] hids, object user_param = null)
+            { Rpc.Post<ReplacedVul[]>(hids, h => throw Rpc.NoImpl(), r => getReplacedVuls?.Invoke(r, ECR.OK, user_param), e => getReplacedVuls_end?.Invoke(e, user_param)); }
+        public void call_getSysVuls_async(string[] hids, object user_param = null)
+            { Rpc.Post<SysVul[]>(hids, h => throw Rpc.NoImpl(), r => getSysVuls?.Invoke(r, ECR.OK, user_param), e => getSysVuls_end?.Invoke(e, user_param)); }
+        public void call_ignoreVuls_async(string[] hids, uint[] ids, bool ignore, object user_param = null)
+            { Rpc.Post(hids, h => throw Rpc.NoImpl(), e => ignoreVuls_end?.Invoke(e, user_param)); }
+        public void call_repairVuls_async(string[] hids, uint[] ids, uint[] ids2, object user_param = null)
+            { Rpc.Post<ProcessState>(hids, h => throw Rpc.NoImpl(), r => repairVuls?.Invoke(r, ECR.OK, user_param), e => repairVuls_end?.Invoke(e, user_param)); }
+        public void call_scanVul_async(string[] hids, object user_param = null)
+            { Rpc.Post(hids, h => throw Rpc.NoImpl(), e => scanVul_end?.Invoke(e, user_param)); }
+    }
+}
