@@ -21,6 +21,8 @@ namespace JRpc
         public uint os_type { get; set; }
         public string version { get; set; } = "1.0.0";
         public string installed { get; set; }
+        /// <summary>False: the agent's protection drivers are not loaded (no zones, no IP blacklist driver).</summary>
+        public bool drivers { get; set; } = true;
         /// <summary>Optional starting state: key = store name, value = its JSON (see Host.Seed).</summary>
         public JObject seed { get; set; }
 
@@ -53,8 +55,20 @@ namespace JRpc
         public void Set<T>(string key, T value) { this.data[key] = value; }
         public List<T> List<T>(string key) { return this.Get(key, () => new List<T>()); }
         public Dictionary<string, T> Map<T>(string key) { return this.Get(key, () => new Dictionary<string, T>()); }
-        /// <summary>Per-host file store: remote path -> bytes.</summary>
+        /// <summary>Per-host file store: remote path ("script/x.xml") -> bytes.</summary>
         public Dictionary<string, byte[]> Files { get { return this.Map<byte[]>("files"); } }
+        private static string FileKey(string remote) { return (remote ?? "").Replace('\\', '/').TrimStart('/'); }
+        public void WriteFile(string remote, byte[] data) { this.Files[FileKey(remote)] = (byte[])data.Clone(); }
+        /// <summary>A stored file; a web-filter configuration the agent has not written yet is its empty document.</summary>
+        public byte[] ReadFile(string remote)
+        {
+            byte[] data;
+            string key = FileKey(remote);
+            if (this.Files.TryGetValue(key, out data)) return data;
+            string root = DataTransfer.WebConfigs.RootOfFile(key);
+            if (root == null) throw Rpc.Fail(ECR.NOT_FOUND);
+            return this.Files[key] = System.Text.Encoding.UTF8.GetBytes("<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<" + root + " />\n");
+        }
         /// <summary>Live figures are only read for a loopback host.</summary>
         public void RequireLoopback() { if (!this.Loopback) throw Rpc.NoImpl(); }
     }

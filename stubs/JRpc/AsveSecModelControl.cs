@@ -57,25 +57,31 @@ namespace JRpc.AsveSecModelControl
         public event query_zone_enable_end_delegate query_zone_enable_end;
         public event set_zone_enabled_end_delegate set_zone_enabled_end;
 
+        // Zones 1 (self protection), 2 (OS hardening) and 4 (file monitor) exist where the agent's drivers are loaded.
+        private static Dictionary<string, bool> Zones(Host h) { return h.Get("zones", () => h.Info.drivers ? new Dictionary<string, bool> { { "1", false }, { "2", false }, { "4", false } } : new Dictionary<string, bool>()); }
+        private static string Zone(Host h, uint zone_id) { if (!Zones(h).ContainsKey(zone_id.ToString())) throw Rpc.Fail(ECR.NOT_FOUND); return zone_id.ToString(); }
+        private static List<string> Subjects(Host h, uint zone_id) { return h.List<string>("zone_subjects_" + Zone(h, zone_id)); }
+        private static List<WebAntiTamperNewInfo> Rules(Host h) { return h.List<WebAntiTamperNewInfo>("anti_tamper_rules"); }
+
         public void call_add_anti_tamper_new_rule_async(string[] hids, WebAntiTamperNewInfo rule, object user_param = null)
-            { Rpc.Post<bool>(hids, h => throw Rpc.NoImpl(), r => add_anti_tamper_new_rule?.Invoke(ECR.OK, user_param), e => add_anti_tamper_new_rule_end?.Invoke(e, user_param)); }
+            { Rpc.Post<bool>(hids, h => { if (string.IsNullOrEmpty(rule?.protect_path)) throw Rpc.Fail(ECR.INVALID_PARAM); Rules(h).RemoveAll(x => x.protect_path == rule.protect_path); Rules(h).Add(Rpc.Copy(rule)); return true; }, r => add_anti_tamper_new_rule?.Invoke(ECR.OK, user_param), e => add_anti_tamper_new_rule_end?.Invoke(e, user_param)); }
         public void call_add_subjects_in_zone_async(string[] hids, uint zone_id, string[] subjects, object user_param = null)
-            { Rpc.Post(hids, h => throw Rpc.NoImpl(), e => add_subjects_in_zone_end?.Invoke(e, user_param)); }
+            { Rpc.Post(hids, h => { var l = Subjects(h, zone_id); l.AddRange((subjects ?? new string[0]).Where(x => !l.Contains(x))); }, e => add_subjects_in_zone_end?.Invoke(e, user_param)); }
         public void call_del_anti_tamper_rule_async(string[] hids, string protect_path, object user_param = null)
-            { Rpc.Post(hids, h => throw Rpc.NoImpl(), e => del_anti_tamper_rule_end?.Invoke(e, user_param)); }
+            { Rpc.Post(hids, h => { if (protect_path == "*") Rules(h).Clear(); else if (Rules(h).RemoveAll(x => x.protect_path == protect_path) == 0) throw Rpc.Fail(ECR.NOT_FOUND); }, e => del_anti_tamper_rule_end?.Invoke(e, user_param)); }
         public void call_delete_subjects_in_zone_async(string[] hids, uint zone_id, string[] subjects, object user_param = null)
-            { Rpc.Post(hids, h => throw Rpc.NoImpl(), e => delete_subjects_in_zone_end?.Invoke(e, user_param)); }
+            { Rpc.Post(hids, h => Subjects(h, zone_id).RemoveAll(x => (subjects ?? new string[0]).Contains(x)), e => delete_subjects_in_zone_end?.Invoke(e, user_param)); }
         public void call_get_anti_tamper_new_rules_async(string[] hids, object user_param = null)
-            { Rpc.Post<WebAntiTamperNewInfo[]>(hids, h => throw Rpc.NoImpl(), r => get_anti_tamper_new_rules?.Invoke(r, ECR.OK, user_param), e => get_anti_tamper_new_rules_end?.Invoke(e, user_param)); }
+            { Rpc.Post(hids, h => Rules(h).ToArray(), r => get_anti_tamper_new_rules?.Invoke(r, ECR.OK, user_param), e => get_anti_tamper_new_rules_end?.Invoke(e, user_param)); }
         public void call_query_all_anti_fileup_info_async(string[] hids, object user_param = null)
-            { Rpc.Post<WebAntiFileUpInfo[]>(hids, h => throw Rpc.NoImpl(), r => query_all_anti_fileup_info?.Invoke(r, ECR.OK, user_param), e => query_all_anti_fileup_info_end?.Invoke(e, user_param)); }
+            { Rpc.Post(hids, h => h.List<WebAntiFileUpInfo>("anti_fileup_info").ToArray(), r => query_all_anti_fileup_info?.Invoke(r, ECR.OK, user_param), e => query_all_anti_fileup_info_end?.Invoke(e, user_param)); }
         public void call_query_all_zones_async(string[] hids, object user_param = null)
-            { Rpc.Post<ZoneInfo[]>(hids, h => throw Rpc.NoImpl(), r => query_all_zones?.Invoke(r, ECR.OK, user_param), e => query_all_zones_end?.Invoke(e, user_param)); }
+            { Rpc.Post(hids, h => Zones(h).Keys.Select(k => new ZoneInfo()).ToArray(), r => query_all_zones?.Invoke(r, ECR.OK, user_param), e => query_all_zones_end?.Invoke(e, user_param)); }
         public void call_query_subjects_in_zone_async(string[] hids, uint zone_id, object user_param = null)
-            { Rpc.Post<string[]>(hids, h => throw Rpc.NoImpl(), r => query_subjects_in_zone?.Invoke(r, ECR.OK, user_param), e => query_subjects_in_zone_end?.Invoke(e, user_param)); }
+            { Rpc.Post(hids, h => Subjects(h, zone_id).ToArray(), r => query_subjects_in_zone?.Invoke(r, ECR.OK, user_param), e => query_subjects_in_zone_end?.Invoke(e, user_param)); }
         public void call_query_zone_enable_async(string[] hids, uint zone_id, object user_param = null)
-            { Rpc.Post<bool>(hids, h => throw Rpc.NoImpl(), r => query_zone_enable?.Invoke(r, ECR.OK, user_param), e => query_zone_enable_end?.Invoke(e, user_param)); }
+            { Rpc.Post(hids, h => Zones(h)[Zone(h, zone_id)], r => query_zone_enable?.Invoke(r, ECR.OK, user_param), e => query_zone_enable_end?.Invoke(e, user_param)); }
         public void call_set_zone_enabled_async(string[] hids, uint zone_id, bool enabled, object user_param = null)
-            { Rpc.Post(hids, h => throw Rpc.NoImpl(), e => set_zone_enabled_end?.Invoke(e, user_param)); }
+            { Rpc.Post(hids, h => { Zones(h)[Zone(h, zone_id)] = enabled; }, e => set_zone_enabled_end?.Invoke(e, user_param)); }
     }
 }
