@@ -26,6 +26,18 @@ namespace JRpc
         /// <summary>Optional starting state: key = store name, value = its JSON (see Host.Seed).</summary>
         public JObject seed { get; set; }
 
+        /// <summary>The agent's machine id: a hash of its address, the same however the host is reached.</summary>
+        public string MachineId
+        {
+            get
+            {
+                using (var md5 = System.Security.Cryptography.MD5.Create())
+                    return BitConverter.ToString(md5.ComputeHash(System.Text.Encoding.UTF8.GetBytes(address + ":" + port))).Replace("-", "");
+            }
+        }
+        /// <summary>Days since the agent was installed (installed: "yyyy-MM-dd").</summary>
+        public uint ProtectDays { get { DateTime d; return DateTime.TryParse(installed, out d) && d < DateTime.Now ? (uint)(DateTime.Now - d).TotalDays : 0; } }
+
         public bool Loopback { get { return address == "127.0.0.1" || address == "::1" || string.Equals(address, "localhost", StringComparison.OrdinalIgnoreCase); } }
     }
 

@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 
 namespace JRpc.Public
 {
@@ -41,15 +42,48 @@ namespace JRpc.QueryLog
         public event show_warning_window_delegate show_warning_window;
         public event show_warning_window_end_delegate show_warning_window_end;
 
+        /// <summary>A stored log row; name is the type text shown to the user (default: the type number).</summary>
+        internal sealed class LogRow { public uint id, type; public string name, time, desc; }
+        // Interceptions are the kernel (0) and web (30) protection logs.
+        private static readonly uint[] attack_types = { 0, 30 };
+
+        /// <summary>The host's log rows, numbered from 1 in the order they are stored.</summary>
+        private static List<LogRow> Logs(Host h)
+        {
+            var logs = h.List<LogRow>("logs");
+            for (int i = 0; i < logs.Count; i++) if (logs[i].id == 0) logs[i].id = (uint)(i == 0 ? 1 : logs[i - 1].id + 1);
+            return logs;
+        }
+        /// <summary>Rows of a type within the condition's id bound ("id <= N"), newest first.</summary>
+        private static IEnumerable<LogRow> Select(Host h, uint type, string condition)
+        {
+            Match m = Regex.Match(condition ?? "", @"\bid\s*<=\s*(\d+)");
+            uint max = m.Success ? uint.Parse(m.Groups[1].Value) : uint.MaxValue;
+            return Logs(h).Where(l => l.type == type && l.id <= max).OrderByDescending(l => l.id);
+        }
+        private static QueryLogInfo[] Query(Host h, uint type, string limit)
+        {
+            var rows = Select(h, type, limit);
+            Match m = Regex.Match(limit ?? "", @"\blimit\s+(\d+)\s*,\s*(\d+)\s*$");
+            if (m.Success) rows = rows.Skip(int.Parse(m.Groups[1].Value)).Take(int.Parse(m.Groups[2].Value));
+            return rows.Select(l => new QueryLogInfo { type = l.name ?? l.type.ToString(), time = l.time, desc = l.desc }).ToArray();
+        }
+        private static (long, long) Attacks(Host h)
+        {
+            var rows = Logs(h).Where(l => attack_types.Contains(l.type)).ToList();
+            string today = DateTime.Now.ToString("yyyy-MM-dd");
+            return (rows.Count, rows.Count(l => (l.time ?? "").StartsWith(today)));
+        }
+
         public void call_get_intercept_attack_times_async(string[] hids, object user_param = null)
-            { Rpc.Post<(long, long)>(hids, h => throw Rpc.NoImpl(), r => get_intercept_attack_times?.Invoke(r.Item1, r.Item2, ECR.OK, user_param), null); }
+            { Rpc.Post(hids, Attacks, r => get_intercept_attack_times?.Invoke(r.Item1, r.Item2, ECR.OK, user_param), null); }
         public void call_query_log_async(string[] hids, uint type, string limit, object user_param = null)
-            { Rpc.Post<QueryLogInfo[]>(hids, h => throw Rpc.NoImpl(), r => query_log?.Invoke(r, ECR.OK, user_param), e => query_log_end?.Invoke(e, user_param)); }
+            { Rpc.Post(hids, h => Query(h, type, limit), r => query_log?.Invoke(r, ECR.OK, user_param), e => query_log_end?.Invoke(e, user_param)); }
         public void call_query_preview_log_async(string[] hids, uint type, string condition, object user_param = null)
-            { Rpc.Post<(uint, uint)>(hids, h => throw Rpc.NoImpl(), r => query_preview_log?.Invoke(r.Item1, r.Item2, ECR.OK, user_param), e => query_preview_log_end?.Invoke(e, user_param)); }
+            { Rpc.Post(hids, h => { var rows = Select(h, type, condition).ToList(); return (rows.Count == 0 ? 0u : rows.Max(l => l.id), (uint)rows.Count); }, r => query_preview_log?.Invoke(r.Item1, r.Item2, ECR.OK, user_param), e => query_preview_log_end?.Invoke(e, user_param)); }
         public void call_show_warning_window_async(string[] hids, object user_param = null)
-            { Rpc.Post<JRpc.Public.WarningWindow[]>(hids, h => throw Rpc.NoImpl(), r => show_warning_window?.Invoke(r, ECR.OK, user_param), e => show_warning_window_end?.Invoke(e, user_param)); }
+            { Rpc.Post(hids, h => h.List<JRpc.Public.WarningWindow>("warnings").ToArray(), r => show_warning_window?.Invoke(r, ECR.OK, user_param), e => show_warning_window_end?.Invoke(e, user_param)); }
         public void call_undo_warning_window_async(string[] hids, bool flag, object user_param = null)
-            { Rpc.Post(hids, h => throw Rpc.NoImpl(), null); }
+            { Rpc.Post(hids, h => { if (flag) h.List<JRpc.Public.WarningWindow>("warnings").Clear(); }, null); }
     }
 }

@@ -21,9 +21,9 @@ namespace JRpc.QueryRpcInterface
         public event start_update_end_delegate start_update_end;
 
         public void call_check_update_async(string[] hids, object user_param = null)
-            { Rpc.Post<(string, string)>(hids, h => throw Rpc.NoImpl(), r => check_update?.Invoke(r.Item1, r.Item2, ECR.OK, user_param), e => check_update_end?.Invoke(e, user_param)); }
+            { Rpc.Post(hids, h => (h.Info.version, h.Info.version), r => check_update?.Invoke(r.Item1, r.Item2, ECR.OK, user_param), e => check_update_end?.Invoke(e, user_param)); }
         public void call_get_version_async(string[] hids, object user_param = null)
-            { Rpc.Post<string>(hids, h => throw Rpc.NoImpl(), r => get_version?.Invoke(r, ECR.OK, user_param), e => get_version_end?.Invoke(e, user_param)); }
+            { Rpc.Post(hids, h => h.Info.version, r => get_version?.Invoke(r, ECR.OK, user_param), e => get_version_end?.Invoke(e, user_param)); }
         public void call_start_update_async(string[] hids, string version, object user_param = null)
             { Rpc.Post(hids, h => throw Rpc.NoImpl(), e => start_update_end?.Invoke(e, user_param)); }
     }

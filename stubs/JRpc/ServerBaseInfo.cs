@@ -23,11 +23,11 @@ namespace JRpc.ServerBaseInfo
         public event restart_computer_end_delegate restart_computer_end;
 
         public void call_get_machine_id_async(string[] hids, object user_param = null)
-            { Rpc.Post<string>(hids, h => throw Rpc.NoImpl(), r => get_machine_id?.Invoke(r, ECR.OK, user_param), e => get_machine_id_end?.Invoke(e, user_param)); }
+            { Rpc.Post(hids, h => h.Info.MachineId, r => get_machine_id?.Invoke(r, ECR.OK, user_param), e => get_machine_id_end?.Invoke(e, user_param)); }
         public void call_get_os_type_async(string[] hids, object user_param = null)
-            { Rpc.Post<uint>(hids, h => throw Rpc.NoImpl(), r => get_os_type?.Invoke(r, ECR.OK, user_param), e => get_os_type_end?.Invoke(e, user_param)); }
+            { Rpc.Post(hids, h => h.Info.os_type, r => get_os_type?.Invoke(r, ECR.OK, user_param), e => get_os_type_end?.Invoke(e, user_param)); }
         public void call_get_protect_day_async(string[] hids, object user_param = null)
-            { Rpc.Post<uint>(hids, h => throw Rpc.NoImpl(), r => get_protect_day?.Invoke(r, ECR.OK, user_param), null); }
+            { Rpc.Post(hids, h => h.Info.ProtectDays, r => get_protect_day?.Invoke(r, ECR.OK, user_param), null); }
         public void call_restart_computer_async(string[] hids, bool force, object user_param = null)
             { Rpc.Post(hids, h => throw Rpc.NoImpl(), e => restart_computer_end?.Invoke(e, user_param)); }
         public ECR call_restart_computer(string[] hids, bool force, bool flag)

@@ -3,6 +3,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 
 namespace JRpc.ServiceManager
 {
@@ -22,6 +24,6 @@ namespace JRpc.ServiceManager
         public event get_service_info_end_delegate get_service_info_end;
 
         public void call_get_service_info_async(string[] hids, uint port, int arg1, object user_param = null)
-            { Rpc.Post<string>(hids, h => throw Rpc.NoImpl(), r => get_service_info?.Invoke(r, ECR.OK, user_param), e => get_service_info_end?.Invoke(e, user_param)); }
+            { Rpc.Post(hids, h => JsonConvert.SerializeObject(new { websites = h.Map<JArray>("websites").TryGetValue(port.ToString(), out JArray l) ? l : new JArray() }), r => get_service_info?.Invoke(r, ECR.OK, user_param), e => get_service_info_end?.Invoke(e, user_param)); }
     }
 }

@@ -17,8 +17,8 @@ namespace JRpc.SystemCheck
         public event start_system_check_end_delegate start_system_check_end;
 
         public void call_preview_system_check_async(string[] hids, object user_param = null)
-            { Rpc.Post<(uint, bool)>(hids, h => throw Rpc.NoImpl(), r => preview_system_check?.Invoke(r.Item1, r.Item2, ECR.OK, user_param), e => preview_system_check_end?.Invoke(e, user_param)); }
+            { Rpc.Post(hids, h => ((uint)h.List<string>("system_check_items").Count, true), r => preview_system_check?.Invoke(r.Item1, r.Item2, ECR.OK, user_param), e => preview_system_check_end?.Invoke(e, user_param)); }
         public void call_start_system_check_async(string[] hids, object user_param = null)
-            { Rpc.Post(hids, h => throw Rpc.NoImpl(), e => start_system_check_end?.Invoke(e, user_param)); }
+            { Rpc.Post(hids, h => h.Set("last_system_check", DateTime.Now), e => start_system_check_end?.Invoke(e, user_param)); }
     }
 }

@@ -76,23 +76,31 @@ namespace JRpc.SystemResourcesAnomalyDetection
         public event set_disk_conf_info_end_delegate set_disk_conf_info_end;
         public event set_net_conf_info_end_delegate set_net_conf_info_end;
 
+        private static void SetDisk(Host h, DiskAlarmConfig conf)
+        {
+            if (string.IsNullOrEmpty(conf?.device_id)) throw Rpc.Fail(ECR.INVALID_PARAM);
+            var l = h.List<DiskAlarmConfig>("disk_conf");
+            l.RemoveAll(x => x.device_id == conf.device_id);
+            l.Add(Rpc.Copy(conf));
+        }
+
         public void call_get_cur_cpu_state_async(string[] hids, object user_param = null)
-            { Rpc.Post<uint>(hids, h => throw Rpc.NoImpl(), r => get_cur_cpu_state?.Invoke(r, ECR.OK, user_param), e => get_cur_cpu_state_end?.Invoke(e, user_param)); }
+            { Rpc.Post(hids, h => { h.RequireLoopback(); return Local.Cpu(); }, r => get_cur_cpu_state?.Invoke(r, ECR.OK, user_param), e => get_cur_cpu_state_end?.Invoke(e, user_param)); }
         public void call_get_cur_disk_state_async(string[] hids, object user_param = null)
-            { Rpc.Post<DiskViewDataInfo[]>(hids, h => throw Rpc.NoImpl(), r => get_cur_disk_state?.Invoke(r, ECR.OK, user_param), e => get_cur_disk_state_end?.Invoke(e, user_param)); }
+            { Rpc.Post(hids, h => { h.RequireLoopback(); return Local.Drives().Select(d => new DiskViewDataInfo { device_id = d.Name.TrimEnd((char)92), desc = d.VolumeLabel, fs_type = d.DriveFormat, total_bytes_size = d.TotalSize, free_bytes_size = d.AvailableFreeSpace }).ToArray(); }, r => get_cur_disk_state?.Invoke(r, ECR.OK, user_param), e => get_cur_disk_state_end?.Invoke(e, user_param)); }
         public void call_get_cur_mem_state_async(string[] hids, object user_param = null)
-            { Rpc.Post<MemViewDataInfo>(hids, h => throw Rpc.NoImpl(), r => get_cur_mem_state?.Invoke(r, ECR.OK, user_param), e => get_cur_mem_state_end?.Invoke(e, user_param)); }
+            { Rpc.Post(hids, h => { h.RequireLoopback(); long t, f; Local.Memory(out t, out f); return new MemViewDataInfo { total_bytes_size = t, free_bytes_size = f }; }, r => get_cur_mem_state?.Invoke(r, ECR.OK, user_param), e => get_cur_mem_state_end?.Invoke(e, user_param)); }
         public void call_get_cur_net_state_async(string[] hids, object user_param = null)
-            { Rpc.Post<NetViewDataInfo>(hids, h => throw Rpc.NoImpl(), r => get_cur_net_state?.Invoke(r, ECR.OK, user_param), e => get_cur_net_state_end?.Invoke(e, user_param)); }
+            { Rpc.Post(hids, h => { h.RequireLoopback(); long u, d; Local.Network(out u, out d); return new NetViewDataInfo { up_flow = u, down_flow = d }; }, r => get_cur_net_state?.Invoke(r, ECR.OK, user_param), e => get_cur_net_state_end?.Invoke(e, user_param)); }
         public void call_get_disk_conf_info_async(string[] hids, object user_param = null)
-            { Rpc.Post<DiskAlarmConfig[]>(hids, h => throw Rpc.NoImpl(), r => get_disk_conf_info?.Invoke(r, ECR.OK, user_param), e => get_disk_conf_info_end?.Invoke(e, user_param)); }
+            { Rpc.Post(hids, h => h.List<DiskAlarmConfig>("disk_conf").ToArray(), r => get_disk_conf_info?.Invoke(r, ECR.OK, user_param), e => get_disk_conf_info_end?.Invoke(e, user_param)); }
         public void call_get_net_conf_info_async(string[] hids, object user_param = null)
-            { Rpc.Post<NetAlarmConfig>(hids, h => throw Rpc.NoImpl(), r => get_net_conf_info?.Invoke(r, ECR.OK, user_param), e => get_net_conf_info_end?.Invoke(e, user_param)); }
+            { Rpc.Post(hids, h => h.Get("net_conf", () => new NetAlarmConfig()), r => get_net_conf_info?.Invoke(r, ECR.OK, user_param), e => get_net_conf_info_end?.Invoke(e, user_param)); }
         public void call_set_disk_conf_info_async(string[] hids, DiskAlarmConfig conf, object user_param = null)
-            { Rpc.Post(hids, h => throw Rpc.NoImpl(), e => set_disk_conf_info_end?.Invoke(e, user_param)); }
+            { Rpc.Post(hids, h => SetDisk(h, conf), e => set_disk_conf_info_end?.Invoke(e, user_param)); }
         public ECR call_set_disk_conf_info(string[] hids, DiskAlarmConfig conf, bool flag, object user_param = null)
-            { return Rpc.Send(hids, h => throw Rpc.NoImpl(), e => set_disk_conf_info_end?.Invoke(e, user_param)); }
+            { return Rpc.Send(hids, h => SetDisk(h, conf), e => set_disk_conf_info_end?.Invoke(e, user_param)); }
         public void call_set_net_conf_info_async(string[] hids, NetAlarmConfig conf, object user_param = null)
-            { Rpc.Post(hids, h => throw Rpc.NoImpl(), e => set_net_conf_info_end?.Invoke(e, user_param)); }
+            { Rpc.Post(hids, h => h.Set("net_conf", Rpc.Copy(conf)), e => set_net_conf_info_end?.Invoke(e, user_param)); }
     }
 }

@@ -22,6 +22,6 @@ namespace JRpc.UnixSysInfoUser
         public event get_users_info_end_delegate get_users_info_end;
 
         public void call_get_users_info_async(string[] hids, object user_param = null)
-            { Rpc.Post<UnixSysUserData[]>(hids, h => throw Rpc.NoImpl(), r => get_users_info?.Invoke(r, ECR.OK, user_param), e => get_users_info_end?.Invoke(e, user_param)); }
+            { Rpc.Post(hids, h => { h.RequireLoopback(); return Local.Users().Select(u => new UnixSysUserData { pw_uid = uint.TryParse(u[0], out uint id) ? id : 0, pw_name = u[1], pw_shell = u[3] }).ToArray(); }, r => get_users_info?.Invoke(r, ECR.OK, user_param), e => get_users_info_end?.Invoke(e, user_param)); }
     }
 }

@@ -68,21 +68,43 @@ namespace JRpc.Vulfix
         public event repairVuls_end_delegate repairVuls_end;
         public event scanVul_end_delegate scanVul_end;
 
+        // Patch lists per host (from the data file); ignoring moves patches between lists, and a repair, in memory only,
+        // reports download and install progress and moves the patch to the installed list.
+        private static void Move(List<SysVul> from, List<SysVul> to, uint[] ids)
+        {
+            foreach (var v in from.Where(v => (ids ?? new uint[0]).Contains(v.nID)).ToList()) { from.Remove(v); to.Add(v); }
+        }
+        private static ProcessState[] Repair(Host h, uint[] ids)
+        {
+            var sys = h.List<SysVul>("vuls");
+            var states = new List<ProcessState>();
+            if ((ids ?? new uint[0]).Any(id => !sys.Any(x => x.nID == id))) throw Rpc.Fail(ECR.NOT_FOUND);
+            foreach (uint id in ids ?? new uint[0])
+            {
+                SysVul v = sys.FirstOrDefault(x => x.nID == id);
+                foreach (var st in new[] { 3u, 4u, 5u, 7u, 9u }) // DownloadBegin, DownloadProcess, DownloadEnd, InstallBegin, InstallEnd
+                    states.Add(new ProcessState { kbid = id, statusType = st, param1 = st == 4 ? v.nPatchSize : 0 });
+                sys.Remove(v);
+                h.List<InstalledVul>("vuls_installed").Add(new InstalledVul { nID = v.nID, strName = v.strName, strInstallDate = DateTime.Now.ToString("yyyy-MM-dd") });
+            }
+            return states.ToArray();
+        }
+
         public void call_getExpiredVuls_async(string[] hids, object user_param = null)
-            { Rpc.Post<SysVul[]>(hids, h => throw Rpc.NoImpl(), r => getExpiredVuls?.Invoke(r, ECR.OK, user_param), e => getExpiredVuls_end?.Invoke(e, user_param)); }
+            { Rpc.Post(hids, h => h.List<SysVul>("vuls_expired").ToArray(), r => getExpiredVuls?.Invoke(r, ECR.OK, user_param), e => getExpiredVuls_end?.Invoke(e, user_param)); }
         public void call_getIgnoredVuls_async(string[] hids, object user_param = null)
-            { Rpc.Post<SysVul[]>(hids, h => throw Rpc.NoImpl(), r => getIgnoredVuls?.Invoke(r, ECR.OK, user_param), e => getIgnoredVuls_end?.Invoke(e, user_param)); }
+            { Rpc.Post(hids, h => h.List<SysVul>("vuls_ignored").ToArray(), r => getIgnoredVuls?.Invoke(r, ECR.OK, user_param), e => getIgnoredVuls_end?.Invoke(e, user_param)); }
         public void call_getInstalledVuls_async(string[] hids, object user_param = null)
-            { Rpc.Post<InstalledVul[]>(hids, h => throw Rpc.NoImpl(), r => getInstalledVuls?.Invoke(r, ECR.OK, user_param), e => getInstalledVuls_end?.Invoke(e, user_param)); }
+            { Rpc.Post(hids, h => h.List<InstalledVul>("vuls_installed").ToArray(), r => getInstalledVuls?.Invoke(r, ECR.OK, user_param), e => getInstalledVuls_end?.Invoke(e, user_param)); }
         public void call_getReplacedVuls_async(string[] hids, object user_param = null)
-            { Rpc.Post<ReplacedVul[]>(hids, h => throw Rpc.NoImpl(), r => getReplacedVuls?.Invoke(r, ECR.OK, user_param), e => getReplacedVuls_end?.Invoke(e, user_param)); }
+            { Rpc.Post(hids, h => h.List<ReplacedVul>("vuls_replaced").ToArray(), r => getReplacedVuls?.Invoke(r, ECR.OK, user_param), e => getReplacedVuls_end?.Invoke(e, user_param)); }
         public void call_getSysVuls_async(string[] hids, object user_param = null)
-            { Rpc.Post<SysVul[]>(hids, h => throw Rpc.NoImpl(), r => getSysVuls?.Invoke(r, ECR.OK, user_param), e => getSysVuls_end?.Invoke(e, user_param)); }
+            { Rpc.Post(hids, h => h.List<SysVul>("vuls").ToArray(), r => getSysVuls?.Invoke(r, ECR.OK, user_param), e => getSysVuls_end?.Invoke(e, user_param)); }
         public void call_ignoreVuls_async(string[] hids, uint[] ids, bool ignore, object user_param = null)
-            { Rpc.Post(hids, h => throw Rpc.NoImpl(), e => ignoreVuls_end?.Invoke(e, user_param)); }
+            { Rpc.Post(hids, h => Move(h.List<SysVul>(ignore ? "vuls" : "vuls_ignored"), h.List<SysVul>(ignore ? "vuls_ignored" : "vuls"), ids), e => ignoreVuls_end?.Invoke(e, user_param)); }
         public void call_repairVuls_async(string[] hids, uint[] ids, uint[] ids2, object user_param = null)
-            { Rpc.Post<ProcessState>(hids, h => throw Rpc.NoImpl(), r => repairVuls?.Invoke(r, ECR.OK, user_param), e => repairVuls_end?.Invoke(e, user_param)); }
+            { Rpc.Post(hids, h => Repair(h, ids), r => Array.ForEach(r, st => repairVuls?.Invoke(st, ECR.OK, user_param)), e => repairVuls_end?.Invoke(e, user_param)); }
         public void call_scanVul_async(string[] hids, object user_param = null)
-            { Rpc.Post(hids, h => throw Rpc.NoImpl(), e => scanVul_end?.Invoke(e, user_param)); }
+            { Rpc.Post(hids, h => { }, e => scanVul_end?.Invoke(e, user_param)); }
     }
 }

@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text;
 
 namespace JRpc.WebScan
 {
@@ -37,21 +38,26 @@ namespace JRpc.WebScan
         public event preview_start_scan_delegate preview_start_scan;
         public event preview_start_scan_end_delegate preview_start_scan_end;
 
+        // A scan runs at once over the host's stored findings (from the data file), so the status is never "scanning";
+        // fixing or ignoring a finding removes it.
+        private static List<WebScanFileInfo> Findings(Host h) { return h.List<WebScanFileInfo>("webscan_findings"); }
+        private static void Remove(Host h, IEnumerable<string> names) { var n = names.ToList(); Findings(h).RemoveAll(f => n.Contains(f.file_name)); }
+
         public void call_add_white_domain_async(string[] hids, string[] domains, object user_param = null)
-            { Rpc.Post(hids, h => throw Rpc.NoImpl(), e => add_white_domain_end?.Invoke(e, user_param)); }
+            { Rpc.Post(hids, h => { var l = h.List<string>("white_domains"); l.AddRange((domains ?? new string[0]).Where(d => !l.Contains(d)).Distinct()); }, e => add_white_domain_end?.Invoke(e, user_param)); }
         public void call_del_white_domain_async(string[] hids, string[] domains, object user_param = null)
-            { Rpc.Post(hids, h => throw Rpc.NoImpl(), e => del_white_domain_end?.Invoke(e, user_param)); }
+            { Rpc.Post(hids, h => h.List<string>("white_domains").RemoveAll(d => (domains ?? new string[0]).Contains(d)), e => del_white_domain_end?.Invoke(e, user_param)); }
         public void call_fix_items_async(string[] hids, WebScanFileInfo[] items, object user_param = null)
-            { Rpc.Post(hids, h => throw Rpc.NoImpl(), null); }
+            { Rpc.Post(hids, h => Remove(h, (items ?? new WebScanFileInfo[0]).Select(i => i.file_name)), null); }
         public void call_get_scan_status_async(string[] hids, object user_param = null)
-            { Rpc.Post<(bool, uint, uint, uint, uint)>(hids, h => throw Rpc.NoImpl(), r => get_scan_status?.Invoke(r.Item1, r.Item2, r.Item3, r.Item4, r.Item5, ECR.OK, user_param), e => get_scan_status_end?.Invoke(e, user_param)); }
+            { Rpc.Post(hids, h => { uint n = (uint)Findings(h).Count; return (false, h.Get("last_scan", () => 0u), n, n, n); }, r => get_scan_status?.Invoke(r.Item1, r.Item2, r.Item3, r.Item4, r.Item5, ECR.OK, user_param), e => get_scan_status_end?.Invoke(e, user_param)); }
         public void call_ignore2_async(string[] hids, WebScanFileInfo2[] items, object user_param = null)
-            { Rpc.Post(hids, h => throw Rpc.NoImpl(), null); }
+            { Rpc.Post(hids, h => Remove(h, (items ?? new WebScanFileInfo2[0]).Select(i => Encoding.UTF8.GetString(i.file_name ?? new byte[0]))), null); }
         public void call_ls_white_domain_async(string[] hids, object user_param = null)
-            { Rpc.Post<string[]>(hids, h => throw Rpc.NoImpl(), r => ls_white_domain?.Invoke(r, ECR.OK, user_param), e => ls_white_domain_end?.Invoke(e, user_param)); }
+            { Rpc.Post(hids, h => h.List<string>("white_domains").ToArray(), r => ls_white_domain?.Invoke(r, ECR.OK, user_param), e => ls_white_domain_end?.Invoke(e, user_param)); }
         public void call_preview_start_scan_async(string[] hids, object user_param = null)
-            { Rpc.Post<(bool, uint)>(hids, h => throw Rpc.NoImpl(), r => preview_start_scan?.Invoke(r.Item1, r.Item2, ECR.OK, user_param), e => preview_start_scan_end?.Invoke(e, user_param)); }
+            { Rpc.Post(hids, h => (true, (uint)Findings(h).Count), r => preview_start_scan?.Invoke(r.Item1, r.Item2, ECR.OK, user_param), e => preview_start_scan_end?.Invoke(e, user_param)); }
         public void call_start_scan2_async(string[] hids, object user_param = null)
-            { Rpc.Post(hids, h => throw Rpc.NoImpl(), null); }
+            { Rpc.Post(hids, h => h.Set("last_scan", (uint)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds), null); }
     }
 }

@@ -22,6 +22,6 @@ namespace JRpc.WinSysInfoUser
         public event get_all_user_info_end_delegate get_all_user_info_end;
 
         public void call_get_all_user_info_async(string[] hids, object user_param = null)
-            { Rpc.Post<WinSysUserInfo[]>(hids, h => throw Rpc.NoImpl(), r => get_all_user_info?.Invoke(r, ECR.OK, user_param), e => get_all_user_info_end?.Invoke(e, user_param)); }
+            { Rpc.Post(hids, h => { h.RequireLoopback(); return Local.Users().Select(u => new WinSysUserInfo { uid = u[0], uname = u[1], desc = u[2] }).ToArray(); }, r => get_all_user_info?.Invoke(r, ECR.OK, user_param), e => get_all_user_info_end?.Invoke(e, user_param)); }
     }
 }
