@@ -23,7 +23,6 @@ namespace JRpc
             public List<string> rights = new List<string>();
             public List<Group> groups = new List<Group>();
             public List<Server> servers = new List<Server>();
-            public List<JToken> logs = new List<JToken>();
         }
 
         private static readonly object sync = new object();
@@ -31,8 +30,8 @@ namespace JRpc
         private static List<Account> accounts;
         private static readonly Dictionary<string, Account> tokens = new Dictionary<string, Account>();
         private static readonly List<JToken> messages = new List<JToken>();
-        // APIs the client calls without a token.
-        private static readonly string[] open_apis = { "leavemsg", "AddWinClientExceptionLog", "client_error_log" };
+        // APIs that take no token: feedback, client error reports and operation logs (sent in single login mode too).
+        private static readonly string[] open_apis = { "leavemsg", "AddWinClientExceptionLog", "client_error_log", "uploadOperationLog" };
 
         private static void Load()
         {
@@ -103,13 +102,14 @@ namespace JRpc
             string api = new Uri(url).AbsolutePath.Trim('/').Split('/').Last();
             JObject msg;
             try { msg = Message(body); }
-            catch (Exception) { return Tuple.Create(200, Reply("-1", "bad request")); }
+            catch (Exception) { msg = null; }
             lock (sync)
             {
                 Load();
+                if (open_apis.Contains(api)) { messages.Add(msg ?? (JToken)body); return Tuple.Create(200, Reply("0", "")); }
+                if (msg == null) return Tuple.Create(200, Reply("-1", "bad request"));
                 Account a;
                 tokens.TryGetValue((string)msg["token"] ?? "", out a);
-                if (open_apis.Contains(api)) { messages.Add(msg); return Tuple.Create(200, Reply("0", "")); }
                 if (a == null) return Tuple.Create(200, Reply("40", "login expired"));
                 string r = Api(a, api, msg);
                 return r == null ? Tuple.Create(404, "unknown API: " + api) : Tuple.Create(200, r);
@@ -204,9 +204,6 @@ namespace JRpc
                     return Reply("28", "function not opened");
                 case "get_token_to_single_login":
                     return Reply("0", "", new { Sign = Guid.NewGuid().ToString("N") });
-                case "uploadOperationLog":
-                    a.logs.Add(m["log"]);
-                    return Reply("0", "");
                 default:
                     return null;
             }
