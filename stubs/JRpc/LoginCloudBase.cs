@@ -1,5 +1,5 @@
 // Stand-in for the agent RPC library, namespace JRpc.LoginCloudBase (cloud-centre login and HTTP channel):
-// the calls are answered by the in-process stand-in agent (Agent.cs).
+// URLs on the cloud-centre address and cloud logins are answered by the cloud-centre stand-in (CloudCenter.cs).
 using System;
 using System.Collections.Generic;
 using System.Linq;
