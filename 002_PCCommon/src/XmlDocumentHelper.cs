@@ -164,7 +164,8 @@ namespace PC.Common
         /// </summary>
         public static string getXPath(this eFuncType funcType)
         {
-            if (funcType == eFuncType.Web_Security)
+            // The HTTP request-header rules (rule_http_key_check) are kept in the web_secure file.
+            if (funcType == eFuncType.Web_Security || funcType == eFuncType.ToolBox_rule_http_key_check)
             {
                 return "/webfilter_secure";
             }
@@ -213,6 +214,7 @@ namespace PC.Common
             {
                 switch (fType)
                 {
+                    case eFuncType.ToolBox_rule_http_key_check:
                     case eFuncType.Web_Security:
                         return @"script/rentevan_config_web_secure.xml";
                     case eFuncType.Web_Redirect:
@@ -237,6 +239,7 @@ namespace PC.Common
             {
                 switch (fType)
                 {
+                    case eFuncType.ToolBox_rule_http_key_check:
                     case eFuncType.Web_Security:
                         return @"script/agent_config_web_secure.xml";
                     case eFuncType.Web_Redirect:
