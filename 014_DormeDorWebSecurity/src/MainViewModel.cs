@@ -246,7 +246,15 @@ namespace DormeDor.Web.Security
             RuleSettingViewModel tmp_ui_vm = new RuleSettingViewModel(MachineId) { Content = tmp_add_vo };
             var result = DialogHelper.ShowSubDialog(new RuleSettingUI(), "添加规则", tmp_ui_vm, ViewBaseWin);
             if (result.HasValue == false || result.Value == false) { return; }
+            addRule(tmp_add_vo);
+        }
 
+        /// <summary>
+        /// Sends a new rule; the row is listed once the server has taken it, with the id from the
+        /// reply.
+        /// </summary>
+        internal void addRule(SecurityItemVO tmp_add_vo)
+        {
             string json_string = getRuleJson(tmp_add_vo, false);
             ShowMask = true;
             tmp_xml_vm.add_webfilter_config_async(eFuncType.Web_Security, "/" + Helper.ConvertEx(tmp_add_vo.RType), json_string, (tmp_result) =>
@@ -265,8 +273,7 @@ namespace DormeDor.Web.Security
         }
 
         /// <summary>
-        /// 编辑规则 (double-click in MainUI); the dialog edits a copy, the row takes the values
-        /// once the server has them.
+        /// 编辑规则 (double-click in MainUI); the dialog edits a copy.
         /// </summary>
         private void execute_Edit(object param)
         {
@@ -275,8 +282,15 @@ namespace DormeDor.Web.Security
             RuleSettingViewModel tmp_ui_vm = new RuleSettingViewModel(MachineId) { Content = tmp_select_vo.JsonCopy<SecurityItemVO>() };
             var result = DialogHelper.ShowSubDialog(new RuleSettingUI(), "编辑规则", tmp_ui_vm, ViewBaseWin);
             if (result.HasValue == false || result.Value == false) { return; }
+            editRule(tmp_select_vo, tmp_ui_vm.Content);
+        }
 
-            SecurityItemVO tmp_edit_vo = tmp_ui_vm.Content;
+        /// <summary>
+        /// Sends the edited copy of a rule (matched by its id); the row takes the values once the
+        /// server has them.
+        /// </summary>
+        internal void editRule(SecurityItemVO tmp_select_vo, SecurityItemVO tmp_edit_vo)
+        {
             string json_string = getRuleJson(tmp_edit_vo, true);
             ShowMask = true;
             tmp_xml_vm.modify_webfilter_config_async(eFuncType.Web_Security, "/" + Helper.ConvertEx(tmp_edit_vo.RType), json_string, (tmp_result) =>

@@ -147,14 +147,35 @@ namespace DormeDor.Web.Security
         }
 
         /// <summary>
-        /// Writes the white list (the old node is removed, then the whole list added again) and,
-        /// when it changed, the message.
+        /// Writes the message when it changed, then the white list (the old node is removed and
+        /// the whole list added again).
         /// </summary>
         public void SaveConfigEx()
         {
             List<CheckKeyValue> tmp_white_list = WhiteList.Select(A => new CheckKeyValue { Key = A.Key, Value = A.Value, Tag = A.Tag }).ToList();
             string tmp_hold_msg = HoldMsg ?? string.Empty;
+            ShowMask = true;
+            if (tmp_hold_msg == tmp_saved_hold_msg)
+            {
+                saveWhiteList(tmp_white_list);
+                return;
+            }
+            WebXmlConent tmp_content = new WebXmlConent { is_attr = false, path = string.Empty, name = HoldMsgNode, value = tmp_hold_msg };
+            tmp_xml_vm.set_webfilter_contents_async(FuncType, tmp_content, (ec) =>
+            {
+                ClientLog.UploadLogToCloudCenter(MachineId, "DataTransfer.call_set_webfilter_contents_async", "保存提示信息", OperationLogType.Modify, ec, ec.Desc());
+                if (!ec)
+                {
+                    saveFailed(ec.Desc());
+                    return;
+                }
+                tmp_saved_hold_msg = tmp_hold_msg;
+                saveWhiteList(tmp_white_list);
+            });
+        }
 
+        private void saveWhiteList(List<CheckKeyValue> tmp_white_list)
+        {
             // A whole-site entry covers its pages, so such a site is written without pages.
             List<XmlJson_WebConfigVO> tmp_sites = tmp_white_list.GroupBy(A => A.Value).Select(G => new XmlJson_WebConfigVO
             {
@@ -165,7 +186,6 @@ namespace DormeDor.Web.Security
             }).ToList();
             string json_string = getWhiteListVO(new XmlJsonItemVO { item = tmp_sites }).ToJsonString();
 
-            ShowMask = true;
             tmp_xml_vm.del_webfilter_config_by_xpath_async(FuncType, "/" + WhiteListNode, (tmp_del_result) =>
             {
                 tmp_xml_vm.add_webfilter_config_async(FuncType, string.Empty, json_string, (tmp_result) =>
@@ -173,33 +193,22 @@ namespace DormeDor.Web.Security
                     ClientLog.UploadLogToCloudCenter(MachineId, "DataTransfer.call_set_webfilter_config_async", "保存白名单", OperationLogType.Modify, tmp_result.Result, tmp_result.Result ? json_string : ((ECR)tmp_result.Tag).Desc());
                     if (!tmp_result.Result)
                     {
-                        ShowMask = false;
-                        PC.Common.MessageBox.Show(ViewBaseWin, "保存失败！" + ((ECR)tmp_result.Tag).Desc());
+                        saveFailed(((ECR)tmp_result.Tag).Desc());
                         return;
                     }
+                    ShowMask = false;
                     tmp_saved_white_list = tmp_white_list;
-                    if (tmp_hold_msg == tmp_saved_hold_msg)
-                    {
-                        ShowMask = false;
-                        return;
-                    }
-                    WebXmlConent tmp_content = new WebXmlConent { is_attr = false, path = string.Empty, name = HoldMsgNode, value = tmp_hold_msg };
-                    tmp_xml_vm.set_webfilter_contents_async(FuncType, tmp_content, (ec) =>
-                    {
-                        ClientLog.UploadLogToCloudCenter(MachineId, "DataTransfer.call_set_webfilter_contents_async", "保存提示信息", OperationLogType.Modify, ec, ec.Desc());
-                        this.Dispatcher.BeginInvoke(new Action(() =>
-                        {
-                            ShowMask = false;
-                            if (!ec)
-                            {
-                                PC.Common.MessageBox.Show(ViewBaseWin, "保存失败！" + ec.Desc());
-                                return;
-                            }
-                            tmp_saved_hold_msg = tmp_hold_msg;
-                        }));
-                    });
                 });
             });
+        }
+
+        private void saveFailed(string desc)
+        {
+            this.Dispatcher.BeginInvoke(new Action(() =>
+            {
+                ShowMask = false;
+                PC.Common.MessageBox.Show(ViewBaseWin, "保存失败！" + desc);
+            }));
         }
 
         /// <summary>
