@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using JRpc.LoginDesk;
 
 namespace PC.Common
 {

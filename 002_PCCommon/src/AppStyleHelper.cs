@@ -1,4 +1,3 @@
-using JRpc.ConfigOEM;
 using System;
 using System.Collections.Generic;
 using System.Linq;

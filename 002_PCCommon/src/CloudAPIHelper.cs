@@ -99,11 +99,11 @@ namespace PC.Common
         }
 
         /// <summary>
-        /// In emAuth login mode the restart right is reported as granted without asking the server.
+        /// In single login mode the restart right is reported as granted without asking the server.
         /// </summary>
         public static void ExistResetServerRightsAsync(Action<HttpsResult> callBack)
         {
-            if(Resource.LoginMode == ePCLoginMode.emAuth)
+            if(Resource.LoginMode == eLoginMode.Single)
             {
                 if (callBack != null)
                 {

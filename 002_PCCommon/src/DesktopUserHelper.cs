@@ -1,4 +1,3 @@
-using JRpc.LoginDesk;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;

@@ -10,7 +10,6 @@ using System.Windows.Markup;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
-using Xceed.Wpf.Toolkit;
 
 using JRpc;
 using PC.Common;

@@ -47,7 +47,10 @@ namespace PC.Common
     public enum eLoginMode
     {
         Single=0,
-        Cloud=1
+        Cloud=1,
+        MainMode=2,
+        JRemote = Single, OfflinePasswordAgain = Single, Local = Single, Simple = Single, LOCAL = Single,
+        CENTER = Cloud,
     }
 
     public enum eLoginVerifyMode
@@ -150,7 +153,8 @@ namespace PC.Common
         account_customizedfunc=21,
 
         pc_realtimemonitoring=22,
-        uploadOperationLog = 23
+        uploadOperationLog = 23,
+        func_exist = 24,
     }
 
     public enum ePayCode
@@ -231,6 +235,10 @@ namespace PC.Common
         Web_TorbeToServerPage =202,   //独立界面URL地址
 
         None = 99999,
+
+        牧马人 = 203, MultiServerManager = 204,
+        WebSecurity = Web_Security, WordFilter = Web_WordFilter, FlowCC = Web_Flow_CC, WebRedirect = Web_Redirect,
+        ToolBoxMultiDown = Web_Flow_MultiDown, ToolBoxLeech = Web_Flow_Leech, InvalidZone = System_Fortress,
     }
 
     public enum eWebserverType
@@ -512,6 +520,13 @@ namespace PC.Common
         /// Value 1 means this is not the last fortress admin; value 0 means it is the last one.
         /// </summary>
         FortressEnableNotice,           //堡垒机发生堡垒机策略发生变化,1不是最后一个堡垒机管理员,0是最后一个堡垒机管理员
+        MultiServerManager_Complete,
+        NoneRemind,
+
+        NotifyCPU = MonitorCPUNotify, OnMemoryMonitored = MonitorMemortNotify, MonitorNetworkNotifyKey = MonitorNetworkNotify,
+        CheckServerVersionCompleted = ServerCheckVersionCompletedNotify, CHECK_SERVER_VERSION_COMPLETED = ServerCheckVersionCompletedNotify,
+        ServerSendUpdtCompleted = ServerSendUpdtCompletedNotify, UPDATE_SERVER_VERSION_COMPLETED = ServerSendUpdtCompletedNotify,
+        ServerOffLine = CloudServerOffLine, UPDATE_LOGIN_CENTER_STATUS = CloudServerOffLine, UPDATE_SERVER_STATUS = SignleOffLine,
     }
 
     public enum eColumnType
@@ -519,6 +534,7 @@ namespace PC.Common
         Add=0,
         Data=1,
         Nomal=2,
+        MainText = Data,
     }
 
     public enum eClientType
@@ -537,6 +553,7 @@ namespace PC.Common
         ePLANTFORM_HPUX = 4,
         ePLANTFORM_FREEBSD = 5,
         None = 6,
+        OS_WINDOWS = ePLANTFORM_WINDOWS, WIN = ePLANTFORM_WINDOWS,
     }
 
     public enum eCloudMonitorType
@@ -544,6 +561,12 @@ namespace PC.Common
         MonitorCPU = 0,
         MonitorMemory = 1,
         MonitorNetwork = 2,
+    }
+
+    public enum eOnLineStatus
+    {
+        Offline = 0,
+        Online = 1,
     }
 
     public enum AsyncStatus

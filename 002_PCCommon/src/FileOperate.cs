@@ -2,8 +2,6 @@ using System;
 using System.IO;
 using System.Text;
 
-using rpc_provider;
-
 namespace PC.Common
 {
     public static class FileOperate
@@ -151,7 +149,7 @@ namespace PC.Common
             }
             // The object is serialized to encrypted JSON text and then written with Save using the
             // ANSI encoding.
-            string txtContent = rpc_provider.JsonHelper.Encrypt<object>(param);
+            string txtContent = JsonHelper.Encrypt(param);
             return FileOperate.Save(file_path, txtContent);
         }
         /// <summary>
@@ -168,7 +166,7 @@ namespace PC.Common
                 // null.
                 return default(T);
             }
-            return rpc_provider.JsonHelper.Decrypt<T>(jsonContent);
+            return JsonHelper.Decrypt<T>(jsonContent);
         }
     }
 }

@@ -2,13 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using YSClient;
-using YSClient.AssetsCollection;
-using YSClient.AssetsCollection.FileCheck;
-using YSClient.AssetsCollection.Person.Struct;
-using YSClient.Rpc.Monitor.Protection;
-using YSClient.Rpc.Monitor.System;
-using YSClient.Rpc.System;
 
 namespace PC.Common
 {
@@ -197,7 +190,7 @@ namespace PC.Common
             }
             // Vulnerability repair is listed only for Win64 servers with known machine info; with
             // null info it is left out.
-            if (info != null && info.ServerOS == eServerOS.Win64 && !(YSClient.HiddenModule.Contains(eFuncType.Opt_ServerLeak.ToString())))
+            if (info != null && info.ServerOS == OSType.ePLANTFORM_WINDOWS && !(YSClient.HiddenModule.Contains(eFuncType.Opt_ServerLeak.ToString())))
             {
                 lst.Add(GetMeunByType(eFuncType.Opt_ServerLeak));
             }
@@ -446,12 +439,12 @@ namespace PC.Common
             // Win64 servers get the Windows list of blocked actions, and any other known OS gets
             // the passwd/shadow list; the text is XAML FlowDocument markup, so the view must parse
             // it as a document and not show it as plain text.
-            if (info != null && info.ServerOS == eServerOS.Win64)
+            if (info != null && info.ServerOS == OSType.ePLANTFORM_WINDOWS)
             {
                 menu.FuncDesc = "<FlowDocument xmlns=\"http://schemas.microsoft.com/winfx/2006/xaml/presentation\" xmlns:x=\"http://schemas.microsoft.com/winfx/2006/xaml\"><Paragraph>操作系统加固开启后，将<Bold Foreground=\"Red\">禁止</Bold>以下操作：<LineBreak/>(1)在系统目录下对可执行类型文件进行写操作;<LineBreak/>(2)第三方工具修改hosts文件;<LineBreak/>(3)添加启动项;<LineBreak/>(4)加载没有数字签名的驱动;<LineBreak/>如果您有以上需求，可暂时关闭操作系统加固。</Paragraph></FlowDocument>";
             }
 
-            if (info != null && info.ServerOS != eServerOS.Win64)
+            if (info != null && info.ServerOS != OSType.ePLANTFORM_WINDOWS)
             {
                 menu.FuncDesc = "<FlowDocument xmlns=\"http://schemas.microsoft.com/winfx/2006/xaml/presentation\" xmlns:x=\"http://schemas.microsoft.com/winfx/2006/xaml\"><Paragraph>操作系统加固后，将<Bold Foreground=\"Red\">禁止</Bold>以下操作：<LineBreak/>(1)修改passwd及shadow文件;<LineBreak/>(2)添加系统自启动项;<LineBreak/>(3)在系统目录下创建及修改可执行文件;<LineBreak/>(4)临时目录执行脚本及二进制文件;<LineBreak/>如果您有以上需求，可暂时关闭操作系统加固。</Paragraph></FlowDocument>";
             }

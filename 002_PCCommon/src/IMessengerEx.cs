@@ -70,6 +70,11 @@ namespace PC.Common
             }
         }
 
+        public static void Register<T>(string machineId, object recipient, eNotifyType token, Action<T> action) where T : NotificationMessage
+        {
+            Register(machineId, recipient, token, A => action((T)A));
+        }
+
         /// <summary>
         /// 注销消息
         /// </summary>
@@ -170,6 +175,11 @@ namespace PC.Common
                 string tmp_message = ex.Message;
                 ClientLog.ConsoleLog("IMessenger Send ：" + tmp_message);
             }
+        }
+
+        public static void Send<T>(T message, eNotifyType token) where T : NotificationMessage
+        {
+            Send((NotificationMessage)message, token);
         }
 
         private static MessengerVO getRegisterVO(string machineId, object recipient, eNotifyType token)

@@ -2,7 +2,6 @@ using GalaSoft.MvvmLight.Messaging;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using System.Windows.Xps;
 
 namespace PC.Common
 {

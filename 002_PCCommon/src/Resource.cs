@@ -811,7 +811,7 @@ namespace PC.Common
             {
                 return para;
             }
-            if (model.ServerOS == eOperatingSystem.Windows)
+            if (model.ServerOS == OSType.ePLANTFORM_WINDOWS)
             {
                 para = para.Replace("/", "\\");
                 para = para.Replace("\\\\", "\\");

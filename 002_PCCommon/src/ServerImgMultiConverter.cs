@@ -30,7 +30,7 @@ namespace PC.Common
             {
                 // values[0] has to be a boxed OSType; if it is any other type the cast throws and
                 // the fallback path is returned.
-                if ((OSType)values[0] == OSType.ePLANTFORM_WIN)
+                if ((OSType)values[0] == OSType.ePLANTFORM_WINDOWS)
                 {
                     // The online flag is compared by its text, so only a value whose ToString is
                     // "1" counts as online; the _2 images are for offline.

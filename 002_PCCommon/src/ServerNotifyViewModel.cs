@@ -548,7 +548,7 @@ namespace PC.Common
 					return;
 				}
 				//判断是否在线
-				if (tmp_server.onlineStatus != (int)eOnlineStatus.ONLINE)
+				if (tmp_server.onlineStatus != (int)eOnLineStatus.Online)
 				{
 					rpcState = false;
 					return;

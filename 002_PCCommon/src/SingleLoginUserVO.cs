@@ -2,18 +2,6 @@ using System;
 using System.Xml.Serialization;
 using System.Windows;
 using JRpc;
-using JRpc.Common;
-using JRpc.LogViewer;
-using JRpc.MapIp;
-using JRpc.ServerBaseInfo;
-using JRpc.ServerDog;
-using JRpc.AsveSecModelControl;
-using JRpc.SysConfig;
-using JRpc.FileTransServer;
-using JRpc.resetsys;
-using JRpc.JrCmd;
-using JRpc.RunCmd;
-using JRpc.SysData;
 using GalaSoft.MvvmLight.Command;
 using Newtonsoft.Json;
 

@@ -17,6 +17,7 @@ namespace PC.Common
         /// window really closes after the animation.
         /// </summary>
         private bool? dialogResultEx = null;
+        private bool ii = false;
         public StoryboardBaseWindow()
         {
             if (Application.Current != null)

@@ -58,7 +58,7 @@ namespace PC.Common
         /// <param name="typename">指定控件对象类型的Type</param>
         /// <param name="name">控件的Name</param>
         /// <returns>控件对象，如果查找失败则返回null</returns>
-        public static T GetChildObjects<T>(DependencyObject obj, Type typename, string name) where T : FrameworkElement
+        public static T GetChildObjects<T>(this DependencyObject obj, Type typename, string name) where T : FrameworkElement
         {
             List<T> items = GetChildObjects<T>(obj, typename);
             if (items == null || items.Count == 0)

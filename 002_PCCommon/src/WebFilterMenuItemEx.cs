@@ -81,7 +81,7 @@ namespace PC.Common
                 {
                     // The servers are copied through a JSON round trip, so later changes to the
                     // view model's list do not reach the merged list.
-                    tmp_list.AddRange(JsonHelper.JsonCopy(tmp_vmodel.WebServers));
+                    tmp_list.AddRange(JsonHelper.JsonCopy<List<WebServiceVO>>(tmp_vmodel.WebServers));
                 }
             }
 

@@ -1,5 +1,4 @@
 using JRpc.ServiceManager;
-using JRpc.WebService;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -2,7 +2,6 @@ using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using JRpc.DataTransfer;
 using JRpc.ServiceManager;
-using JWebsiteDiag;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -106,7 +105,7 @@ namespace PC.Common
                     return;
                 }
                 // Works on a copy so removing Other servers leaves the shared list untouched.
-                List<WebServiceVO> tmp_web_service = JsonHelper.JsonCopy(tmp_web_filter_vm.WebServers);
+                List<WebServiceVO> tmp_web_service = JsonHelper.JsonCopy<List<WebServiceVO>>(tmp_web_filter_vm.WebServers);
                 tmp_web_service.RemoveAll(A => A.Type == eWebserverType.Other);
                 if (tmp_web_service.Count == 0)
                 {

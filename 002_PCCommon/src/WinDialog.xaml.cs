@@ -5,7 +5,6 @@ using System.Windows.Data;
 using System.Windows.Media.Animation;
 using System.Windows.Shapes;
 
-using TorvaZo;
 
 namespace PC.Common
 {
@@ -35,6 +34,7 @@ namespace PC.Common
             }
         }
         private bool? dialogResult = null;
+        private bool _IsLoaded = false;
         public WinDialog()
         {
             InitializeComponent();
@@ -48,8 +48,8 @@ namespace PC.Common
 
             Left = Application.Current.MainWindow.Left;
             Top = Application.Current.MainWindow.Top;
-            Title = OEMConfig.Title;
-            txtCaption.Text = OEMConfig.Title;
+            Title = YSClient.OEMConfig.Title;
+            txtCaption.Text = YSClient.OEMConfig.Title;
             this.Loaded += new RoutedEventHandler(WinDialog_Loaded);
             //右上角关闭点击事件
             btnClose.Click += (a, e) => { Close(); };
@@ -140,7 +140,7 @@ namespace PC.Common
                 }
 
                 // In main mode the backdrop is inset by 2 with rounded corners.
-                if (Resource.LoginMode == LoginMode.MainMode)
+                if (Resource.LoginMode == eLoginMode.MainMode)
                 {
                     panelBG.Margin = new Thickness(2);
                     panelBG.CornerRadius = new CornerRadius(2);

@@ -117,7 +117,7 @@ namespace PC.Common
             if (string.IsNullOrEmpty(txtCaption.Text))
             {
                 // The OEM title fills an empty caption, so the check below always returns early.
-                txtCaption.Text = TorvaZo.OEMConfig.Title;
+                txtCaption.Text = YSClient.OEMConfig.Title;
             }
 
             if (!string.IsNullOrEmpty(this.Caption))
@@ -131,7 +131,7 @@ namespace PC.Common
             }
             else
             {
-                Caption = TorvaZo.OEMConfig.Title;
+                Caption = YSClient.OEMConfig.Title;
             }
         }
     }

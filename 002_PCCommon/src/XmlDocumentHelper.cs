@@ -5,9 +5,7 @@ using System.Text;
 using System.Xml;
 using System.Windows;
 using System.IO;
-using PC.Core;
 using JRpc.FileTransferSeal;
-using JRpc.Parameter;
 
 namespace PC.Common
 {
