@@ -709,9 +709,9 @@ namespace PC.Common
             }
             try
             {
-                // The type needs a public constructor taking one String machine id. A failure is
-                // logged and returns null, so callers must check for null.
-                Object new_vm = Activator.CreateInstance(vm_type, machineId);
+                // The type needs a constructor, public or not, taking one String machine id. A
+                // failure is logged and returns null, so callers must check for null.
+                Object new_vm = Activator.CreateInstance(vm_type, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, null, new Object[] { machineId }, null);
                 return new_vm;
             }
             catch (Exception ex)
