@@ -288,8 +288,7 @@ namespace PC.Common
                 {
                     Thread.Sleep(ResetConnectTime);
                 }
-                // This retry passes the password without the "utf8:" prefix that Connect adds.
-                this.login.start_login(this.LoginMachine.singlehids[0], this.LoginMachine.userName, this.LoginMachine.password, this.LoginMachine.passwordAgain);
+                this.login.start_login(this.LoginMachine.singlehids[0], this.LoginMachine.userName, string.Format("utf8:{0}", this.LoginMachine.password), this.LoginMachine.passwordAgain);
                 this.ConnectCount++;
                 IMessengerEx.Send(new NotificationMessage(this, this.LoginMachine, this.LoginMachine.newMachineId), eNotifyType.SignleOffLine);
             }

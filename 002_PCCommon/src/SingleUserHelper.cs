@@ -125,8 +125,7 @@ namespace PC.Common
         }
 
         /// <summary>
-        /// If no entry has the given machineId, or it is not remembered, nothing is saved. The
-        /// passwordAgain argument is not used; the field is cleared instead.
+        /// If no entry has the given machineId, or it is not remembered, nothing is saved.
         /// </summary>
         internal static void SetPasswordAgain(string machineId, string passwordAgain)
         {
@@ -140,7 +139,7 @@ namespace PC.Common
             {
                 return;
             }
-            tmp_curr_user.PasswordAgain = string.Empty;
+            tmp_curr_user.PasswordAgain = passwordAgain;
             SaveUser(tmp_curr_user);
         }
 
