@@ -237,8 +237,6 @@ namespace PC.Common
         None = 99999,
 
         牧马人 = 203, MultiServerManager = 204,
-        WebSecurity = Web_Security, WordFilter = Web_WordFilter, FlowCC = Web_Flow_CC, WebRedirect = Web_Redirect,
-        ToolBoxMultiDown = Web_Flow_MultiDown, ToolBoxLeech = Web_Flow_Leech, InvalidZone = System_Fortress,
     }
 
     public enum eWebserverType
