@@ -44,6 +44,9 @@ namespace PC.Common
             ItemSource = new ObservableCollection<ServerGroup>();
             OperateLogItems = new ObservableCollection<OperateLogVO>();
             setGroups(new List<ServerGroup>());
+            YSCloudLogin tmp_login = YSCloudLogin.CreateInstance();
+            tmp_login.OnServerOnLine += (sender, session) => setServerState(session as string, true);
+            tmp_login.OnServerOffLine += (sender, session) => setServerState(session as string, false);
             ReferGroup();
         }
 
@@ -67,6 +70,20 @@ namespace PC.Common
         public MachineInfo getServerByKey(string newMachineId)
         {
             return getAllServers().FirstOrDefault(A => A.newMachineId == newMachineId);
+        }
+
+        /// <summary>
+        /// The cloud reports a server (by its session) going on or off line.
+        /// </summary>
+        private void setServerState(string session, bool isOnLine)
+        {
+            MachineInfo tmp_server = getAllServers().FirstOrDefault(A => A.session == session);
+            if (tmp_server == null)
+            {
+                return;
+            }
+            tmp_server.onlineStatus = isOnLine ? (int)eOnLineStatus.Online : (int)eOnLineStatus.Offline;
+            IMessengerEx.Send(new NotificationMessage(this, tmp_server, tmp_server.newMachineId), isOnLine ? eNotifyType.CloudServerOnLine : eNotifyType.CloudServerOffLine);
         }
 
         /// <summary>
