@@ -182,21 +182,21 @@ namespace PC.Common
                     callBack(tmp_result);
                 }
             },
-            new HttpsPostParam { Key = "machineId", Value = newMachineId },
+            new HttpsPostParam { Key = "newMachineId", Value = newMachineId },
             new HttpsPostParam { Key = "name", Value = name });
         }
 
         public void RemoveServer(List<string> newMachineIds, Action<HttpsResult> callBack)
         {
             ExecAndRefer(eCloudAPIType.machine_delete, string.Format("删除{0}台服务器", newMachineIds.Count), callBack,
-                new HttpsPostParam { Key = "machineIds", Value = newMachineIds.ToJsonString() });
+                new HttpsPostParam { Key = "newMachineIds", Value = newMachineIds.ToJsonString() });
         }
 
         public void MoveServer(List<string> newMachineIds, string groupId, Action<HttpsResult> callBack)
         {
             ServerGroup tmp_group = ItemSource.FirstOrDefault(A => A.id == groupId);
             ExecAndRefer(eCloudAPIType.machine_move, string.Format("移动{0}台服务器至分组[{1}]", newMachineIds.Count, tmp_group == null ? groupId : tmp_group.name), callBack,
-                new HttpsPostParam { Key = "machineIds", Value = newMachineIds.ToJsonString() },
+                new HttpsPostParam { Key = "newMachineIds", Value = newMachineIds.ToJsonString() },
                 new HttpsPostParam { Key = "groupId", Value = groupId });
         }
 

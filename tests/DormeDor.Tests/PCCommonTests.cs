@@ -1,4 +1,5 @@
 using System.Text;
+using JRpc;
 using PC.Common;
 using Xunit;
 
@@ -19,7 +20,7 @@ namespace DormeDor.Tests
         [Fact]
         public void ConfigXml_NamesTheCloudApiUrlAndTheRequestBody()
         {
-            Assert.Equal("https://cloud.test/client/func_exist", eCloudAPIType.func_exist.GetPostUrl());
+            Assert.Equal("https://cloudcenter.local/client/func_exist", eCloudAPIType.func_exist.GetPostUrl());
 
             Resource.LoginCloudUser = new CloudUser { accessToken = "tok" };
             string body = new List<HttpsPostParam> { new HttpsPostParam { Key = "func", Value = "machine_restart" } }.getCloudPostParamData();
@@ -63,8 +64,8 @@ namespace DormeDor.Tests
 
             Resource.LoginMode = eLoginMode.Cloud;
             Assert.Equal(new[] { "" }, server.hids);
-            Resource.LoginCloudUser = new CloudUser { ip = "tcp:cloud.test:8080" };
-            Assert.Equal(new[] { "tcp:cloud.test:8080", "s-1" }, server.hids);
+            Resource.LoginCloudUser = new CloudUser { ip = "tcp:cloudcenter.local:8080" };
+            Assert.Equal(new[] { "tcp:cloudcenter.local:8080", "s-1" }, server.hids);
         }
 
         [Fact]
@@ -99,6 +100,151 @@ namespace DormeDor.Tests
             if (message != null) Assert.Equal(message, result.errormeg);
         }
 
+        [Fact]
+        public void DirectLogin_ListsTheServerWithTheAgentsIdAndOs()
+        {
+            var vm = Login("127.0.0.1", "admin", "Admin@123", "");
+            try
+            {
+                MachineInfo server = Resource.GetMachineInfo(vm.MachineId);
+                Assert.Same(vm.LoginMachine, server);
+                Assert.NotEqual("127.0.0.1", server.newMachineId);
+                Assert.Equal((1, OSType.ePLANTFORM_WINDOWS), (server.onlineStatus, server.ServerOS));
+                Assert.Contains(server, Resource.getAllServers());
+                Assert.True(Resource.ExistOnLine(server.newMachineId).Result);
+            }
+            finally { vm.Release(); }
+        }
+
+        [Theory]
+        [InlineData("tcp:127.0.0.1:5555", "admin", "bad", "", "wrong password")]
+        [InlineData("tcp:linuxhost:5555", "root", "Linux@123", "bad", "wrong second password")]
+        [InlineData("tcp:unknownhost:5555", "admin", "Admin@123", "", "unknown host")]
+        public void DirectLogin_IsRefused(string address, string user, string password, string passwordAgain, string reason)
+        {
+            var failed = new TaskCompletionSource<object>();
+            var vm = MainSingleViewModel.CreateInstance(address);
+            vm.OnConnectFail += (sender, error) => failed.TrySetResult(error);
+            Connect(vm, new[] { address }, user, password, passwordAgain);
+
+            Assert.True(failed.Task.Wait(5000));
+            Assert.Equal(reason, ((ECR)failed.Task.Result).Desc());
+            Assert.DoesNotContain(MainSingleViewModel.getAllServers(), A => A.ip == vm.LoginMachine.ip);
+            vm.Release();
+        }
+
+        [Fact]
+        public void SecondPasswordChange_IsKeptForTheServerAndTheRememberedLogin()
+        {
+            var vm = Login("linuxhost", "root", "Linux@123", "Again@123");
+            try
+            {
+                var remembered = User(vm.MachineId, "linuxhost", true);
+                SingleUserHelper.SaveUser(remembered);
+
+                IMessengerEx.Send(new GalaSoft.MvvmLight.Messaging.NotificationMessage(this, vm.MachineId, "New@456"), eNotifyType.PasswordAgainChangedNotify);
+
+                Assert.Equal("New@456", vm.LoginMachine.passwordAgain);
+                Assert.Equal("New@456", SingleUserHelper.GetAllUsers().Single(A => A.machineId == vm.MachineId).PasswordAgain);
+            }
+            finally { vm.Release(); }
+        }
+
+        [Fact]
+        public void WebServersAndSites_ComeFromTheAgent()
+        {
+            var vm = Login("127.0.0.1", "admin", "Admin@123", "");
+            try
+            {
+                var loaded = new TaskCompletionSource<JResult>();
+                var filter = WebFilterViewModel.CreateInstance(vm.MachineId);
+                filter.AsyncLoaded(A => loaded.TrySetResult(A));
+                Assert.True(loaded.Task.Wait(5000) && loaded.Task.Result.Result);
+                var web = Assert.Single(filter.WebServers);
+                Assert.Equal(("IIS", eWebserverType.IIS, "80"), (web.Name, web.Type, web.Key));
+
+                var sites = WebSiteViewModel.CreateInstance(vm.MachineId);
+                var listed = new TaskCompletionSource<bool>();
+                sites.getWebSitesAsync(true, () => listed.TrySetResult(true));
+                Assert.True(listed.Task.Wait(5000));
+                var site = Assert.Single(sites.CacheWebSites);
+                Assert.Equal(("www.example.local", @"C:\inetpub\wwwroot", "80", eWebserverType.IIS), (site.SiteName, site.Path, site.Port, site.WebType));
+                Assert.Equal("www.example.local/img/a.png", sites.getWebPathByPath(@"C:\inetpub\wwwroot\img\a.png"));
+            }
+            finally { vm.Release(); }
+        }
+
+        [Fact]
+        public void TemporaryBlacklist_IsQueriedAndCleared_OnlyOnAConnectedServer()
+        {
+            var offline = IPBlackWhiteListViewModel.CreateInstance("m-not-connected");
+            var refused = Query(offline);
+            Assert.Equal(("host not connected", 0), (refused.Item1, refused.Item2.Count));
+
+            var vm = Login("127.0.0.1", "admin", "Admin@123", "");
+            try
+            {
+                var lists = IPBlackWhiteListViewModel.CreateInstance(vm.MachineId);
+                var before = Query(lists);
+                Assert.Equal("0", before.Item1);
+                Assert.Equal("10.0.0.1", Assert.Single(before.Item2).IPAddress);
+
+                var cleared = new TaskCompletionSource<string>();
+                lists.call_clear_ip_temp_blacklist_async(A => cleared.TrySetResult(A));
+                Assert.True(cleared.Task.Wait(5000));
+                Assert.Equal("0", cleared.Task.Result);
+                Assert.Empty(Query(lists).Item2);
+            }
+            finally { vm.Release(); }
+        }
+
+        [Fact]
+        public void CpuSampler_ReachesTheChartsThatListenUnderTheOtherName()
+        {
+            var vm = Login("127.0.0.1", "admin", "Admin@123", "");
+            try
+            {
+                var sample = new TaskCompletionSource<MonitorCPUVO>();
+                IMessengerEx.Register(vm.MachineId, this, eNotifyType.NotifyCPU, A => sample.TrySetResult(A.Target as MonitorCPUVO));
+                MonitorCPUViewModel.CreateInstance(vm.MachineId);
+                Assert.True(sample.Task.Wait(5000));
+                Assert.InRange(sample.Task.Result.UseValue, 0, 100);
+                IMessengerEx.Unregister(vm.MachineId, this, eNotifyType.NotifyCPU);
+            }
+            finally { vm.Release(); }
+        }
+
+        /// <summary>
+        /// Direct login as the login window starts it; done when the server is listed as online.
+        /// </summary>
+        private static MainSingleViewModel Login(string host, string user, string password, string passwordAgain)
+        {
+            string[] address = { "tcp:" + host + ":5555" };
+            var vm = MainSingleViewModel.CreateInstance(host);
+            Connect(vm, address, user, password, passwordAgain);
+            Assert.True(SpinWait.SpinUntil(() => MainSingleViewModel.getAllServers().Any(A => A == vm.LoginMachine && A.onlineStatus == 1), 5000));
+            return vm;
+        }
+
+        /// <summary>
+        /// Connect takes a named mutex per address, owned by the calling thread; on Linux such a mutex
+        /// outlives its closing while the owner thread lives, so each login starts on a thread of its own.
+        /// </summary>
+        private static void Connect(MainSingleViewModel vm, string[] address, string user, string password, string passwordAgain)
+        {
+            var starter = new Thread(() => vm.Connect(address, user, password, passwordAgain));
+            starter.Start();
+            starter.Join();
+        }
+
+        private static Tuple<string, List<IpScopeEx>> Query(IPBlackWhiteListViewModel lists)
+        {
+            var done = new TaskCompletionSource<Tuple<string, List<IpScopeEx>>>();
+            lists.call_query_ip_temp_blacklist_async((code, items) => done.TrySetResult(Tuple.Create(code, items)));
+            Assert.True(done.Task.Wait(5000));
+            return done.Task.Result;
+        }
+
         private static SingleLoginUserVO User(string machineId, string ip, bool remember)
         {
             return new SingleLoginUserVO
@@ -127,7 +273,7 @@ namespace DormeDor.Tests
                 Directory.CreateDirectory(dir);
                 Directory.SetCurrentDirectory(dir);
                 File.WriteAllText(Resource.GetCurrentDirectory() + "config.xml",
-                    "<yunsuo><Process><Data><var name=\"cloud_center\" value=\"cloud.test\"/></Data></Process></yunsuo>");
+                    "<yunsuo><Process><Data><var name=\"cloud_center\" value=\"cloudcenter.local\"/></Data></Process></yunsuo>");
                 Resource.LoginMode = eLoginMode.Single;
                 Assert.True(YSClient.CheckConfig());
                 done = true;
