@@ -72,7 +72,9 @@ namespace PC.Common
 
         public static void Register<T>(string machineId, object recipient, eNotifyType token, Action<T> action) where T : NotificationMessage
         {
-            Register(machineId, recipient, token, A => action((T)A));
+            // Passed on as it is: the messenger holds handlers weakly, so a wrapping closure would be
+            // collected at the next GC.
+            Register(machineId, recipient, token, action as Action<NotificationMessage> ?? (A => action((T)A)));
         }
 
         /// <summary>

@@ -204,14 +204,23 @@ namespace DormeDor.Tests
             var vm = Login("127.0.0.1", "admin", "Admin@123", "");
             try
             {
-                var sample = new TaskCompletionSource<MonitorCPUVO>();
-                IMessengerEx.Register(vm.MachineId, this, eNotifyType.NotifyCPU, A => sample.TrySetResult(A.Target as MonitorCPUVO));
+                IMessengerEx.Register(vm.MachineId, this, eNotifyType.NotifyCPU, OnCpuSample);
                 MonitorCPUViewModel.CreateInstance(vm.MachineId);
-                Assert.True(sample.Task.Wait(5000));
-                Assert.InRange(sample.Task.Result.UseValue, 0, 100);
+                Assert.True(cpuSample.Task.Wait(5000));
+                Assert.InRange(cpuSample.Task.Result.UseValue, 0, 100);
                 IMessengerEx.Unregister(vm.MachineId, this, eNotifyType.NotifyCPU);
             }
             finally { vm.Release(); }
+        }
+
+        private readonly TaskCompletionSource<MonitorCPUVO> cpuSample = new TaskCompletionSource<MonitorCPUVO>();
+
+        /// <summary>
+        /// A method of a live object, as the charts register: the messenger holds handlers weakly.
+        /// </summary>
+        private void OnCpuSample(GalaSoft.MvvmLight.Messaging.NotificationMessage notify)
+        {
+            cpuSample.TrySetResult(notify.Target as MonitorCPUVO);
         }
 
         /// <summary>
