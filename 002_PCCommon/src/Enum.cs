@@ -155,6 +155,7 @@ namespace PC.Common
         pc_realtimemonitoring=22,
         uploadOperationLog = 23,
         func_exist = 24,
+        AddWinClientExceptionLog = 25,
     }
 
     public enum ePayCode
