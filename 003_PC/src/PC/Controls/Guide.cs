@@ -30,12 +30,8 @@ namespace PC.Controls
             }
         }
 
-        /// <summary>
-        /// Registered under "DescProperty", not "Desc", so bindings by name must use that
-        /// registered name.
-        /// </summary>
         public static readonly DependencyProperty DescProperty
-            = DependencyProperty.Register("DescProperty"
+            = DependencyProperty.Register("Desc"
             , typeof(string)
             , typeof(Guide)
             , new PropertyMetadata(OnDescPropertyChanged)
@@ -70,7 +66,7 @@ namespace PC.Controls
         /// Only "Left" and "Right" change the arrow image; any other value keeps the current one.
         /// </summary>
         public static readonly DependencyProperty ArrowOrientationProperty
-            = DependencyProperty.Register("ArrowOrientationProperty"
+            = DependencyProperty.Register("ArrowOrientation"
             , typeof(string)
             , typeof(Guide)
             , new PropertyMetadata(OnArrowOrientationPropertyChanged)
@@ -113,7 +109,7 @@ namespace PC.Controls
         /// Null leaves the current button caption in place.
         /// </summary>
         public static readonly DependencyProperty ButtonTextProperty
-            = DependencyProperty.Register("ButtonTextProperty"
+            = DependencyProperty.Register("ButtonText"
             , typeof(string)
             , typeof(Guide)
             , new PropertyMetadata(OnButtonTextPropertyChanged)

@@ -152,7 +152,7 @@ namespace PC.Controls
             this.txtNowVersion3.Text = this.tmp_vm.NowVersion;
             this.txtNewVersion.Text = this.tmp_vm.NewVersion;
             PC.Common.MachineInfo tmp_machine = PC.Common.Resource.GetMachineInfo(MachineId);
-            if (tmp_machine.onlineStatus != (int)eServerOnlineStatus.OnLine)
+            if (tmp_machine.onlineStatus != (int)eOnLineStatus.Online)
             {
                 this.setOffLineUI();
                 return;
@@ -166,7 +166,7 @@ namespace PC.Controls
         }
         private void setOnLineUI()
         {
-            this.jLoading1.Show = false;
+            this.jLoading1.ShowMask = false;
             if (!this.tmp_vm.ExistNewVersion)
             {
                 this.btnNewVer.Visibility = Visibility.Collapsed;
@@ -181,7 +181,7 @@ namespace PC.Controls
         }
         private void setOffLineUI()
         {
-            this.jLoading1.Show = false;
+            this.jLoading1.ShowMask = false;
             this.btnNewVer.Visibility = Visibility.Collapsed;
             this.btnUpdting.Visibility = Visibility.Collapsed;
             this.txtNowVersion1.Visibility = Visibility.Visible;
@@ -191,7 +191,7 @@ namespace PC.Controls
             this.txtNowVersion1.Visibility = Visibility.Collapsed;
             this.btnNewVer.Visibility = Visibility.Collapsed;
             this.btnUpdting.Visibility = Visibility.Visible;
-            this.jLoading1.Show = true;
+            this.jLoading1.ShowMask = true;
         }
     }
 }

@@ -14,7 +14,8 @@ namespace PC.Controls
     {
         All = 0,
         WEB = 1,
-        SysDic = 2
+        SysDic = 2,
+        MIX = All
     }
 
     #endregion

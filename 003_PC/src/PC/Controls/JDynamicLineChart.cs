@@ -157,9 +157,9 @@ namespace PC.Controls
             // arrives out of order.
             this.DynamicItems = this.DynamicItems.OrderByDescending(A => A.CreateTime).ToList();
 
-            // Only one item is removed per call. A batch larger than the window can therefore
-            // leave more than VerticalLineCount + 1 points until later calls trim it down.
-            if (this.DynamicItems.Count > VerticalLineCount + 1)
+            // The oldest items are dropped until the window holds VerticalLineCount + 1 points,
+            // so a seeded batch of 30 samples does not draw past the left edge.
+            while (this.DynamicItems.Count > VerticalLineCount + 1)
             {
                 this.DynamicItems.RemoveAt(this.DynamicItems.Count - 1);
             }

@@ -124,7 +124,7 @@ namespace PC.Controls
             this.panelChking.Visibility = Visibility.Visible;
 
             this.txtMsg.Text = "正在发送更新通知...";
-            this.jLoading1.Show = true;
+            this.jLoading1.ShowMask = true;
 
             tmp_vm.AsyncUpdtServer((JResult tmp_result) =>
             {
@@ -137,7 +137,7 @@ namespace PC.Controls
 
                 // These two lines touch UI elements directly inside the callback, while the later
                 // restore goes through the Dispatcher.
-                this.jLoading1.Show = false;
+                this.jLoading1.ShowMask = false;
                 this.txtMsg.Text = "异常：" + tmp_result.Message;
                 Resource.ThreadSleep(SleepCount,()=>
                 {
@@ -249,7 +249,7 @@ namespace PC.Controls
             this.panelNewVer.Visibility = Visibility.Collapsed;
             this.panelChking.Visibility = Visibility.Visible;
             this.txtMsg.Text = "正在检查新版本...";
-            this.jLoading1.Show = true;
+            this.jLoading1.ShowMask = true;
         }
         /// <summary>
         /// Shows either the update button with the new version or the check button, never both.
@@ -257,7 +257,7 @@ namespace PC.Controls
         void setOnLineUI()
         {
             this.txtNowVersion.Text = tmp_vm.NowVersion;
-            this.jLoading1.Show = false;
+            this.jLoading1.ShowMask = false;
             this.txtMsg.Text = string.Empty;
 
             this.panelChking.Visibility = Visibility.Collapsed;
@@ -279,13 +279,13 @@ namespace PC.Controls
         {
             this.panelNewVer.Visibility = Visibility.Collapsed;
             this.panelChking.Visibility = Visibility.Collapsed;
-            this.jLoading1.Show = false;
+            this.jLoading1.ShowMask = false;
             this.txtMsg.Text = string.Empty;
         }
         void setUpdtUI()
         {
             this.txtMsg.Text = "正在升级新版本...";
-            this.jLoading1.Show = true;
+            this.jLoading1.ShowMask = true;
             this.panelNewVer.Visibility = Visibility.Collapsed;
             this.panelChking.Visibility = Visibility.Visible;
         }

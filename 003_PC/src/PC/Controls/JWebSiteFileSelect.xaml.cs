@@ -227,16 +227,6 @@ namespace PC.Controls
                 return;
             }
 
-            //检查是否存在
-            if (this.AdvancedItemSource.FirstOrDefault(A => A.Key == tmp_item) != null)
-            {
-                // A duplicate just clears the box and adds nothing.
-                txtAdvancedPath.Text = String.Empty;
-                txtAdvancedPath.Focus();
-                txtAdvancedPath.SelectionStart = 0;
-                return;
-            }
-
             //检查格式
             if (tmp_item.ToLower().IndexOf("http://") == 0)
                 tmp_item = tmp_item.Substring("http://".Length);
@@ -246,6 +236,16 @@ namespace PC.Controls
             // Everything from the first "?" on is dropped, so query strings never reach the Key.
             if (tmp_item.IndexOf("?") != -1)
                 tmp_item = tmp_item.Substring(0, tmp_item.IndexOf("?"));
+
+            //检查是否存在 (after the scheme and query are stripped, so "http://a/b" and "a/b" are one entry)
+            if (this.AdvancedItemSource.FirstOrDefault(A => A.Key == tmp_item) != null)
+            {
+                // A duplicate just clears the box and adds nothing.
+                txtAdvancedPath.Text = String.Empty;
+                txtAdvancedPath.Focus();
+                txtAdvancedPath.SelectionStart = 0;
+                return;
+            }
 
             var tmp_web_domain_name = String.Empty;
             var tmp_file_path = String.Empty;

@@ -11,6 +11,7 @@ namespace PC.Controls
         File,
         PhyRoot = 999,
         WebRoot = 998,
-        WebSitePath = 997
+        WebSitePath = 997,
+        Root = PhyRoot
     }
 }

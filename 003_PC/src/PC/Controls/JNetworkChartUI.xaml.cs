@@ -17,7 +17,7 @@ namespace PC.Controls {
     /// <summary>
     /// JNetworkChartUI
     /// </summary>
-    public class JNetworkChartUI : System.Windows.Controls.UserControl, System.Windows.Markup.IComponentConnector {
+    public partial class JNetworkChartUI : System.Windows.Controls.UserControl {
         
         private string machineId;
 
@@ -305,7 +305,7 @@ namespace PC.Controls {
 
             this.DynamicItems = this.DynamicItems.OrderByDescending(A => A.CreateTime).ToList();
 
-            if ((this.DynamicItems.Count > (this.VerticalLineCount + 2))) {
+            while ((this.DynamicItems.Count > (this.VerticalLineCount + 2))) {
                 this.DynamicItems.RemoveAt((this.DynamicItems.Count - 1));
             }
 
@@ -779,76 +779,6 @@ namespace PC.Controls {
                 get;
                 set;
             }
-        }
-
-        internal System.Windows.Controls.Grid LayoutRoot;
-
-        internal System.Windows.Controls.TextBlock txtTitle;
-
-        internal System.Windows.Controls.TextBlock txtMessage;
-
-        internal System.Windows.Controls.StackPanel panelLegend;
-
-        internal System.Windows.Controls.Grid panelGridLine;
-
-        internal System.Windows.Controls.Grid panelBorderParent;
-
-        internal System.Windows.Controls.Border panelBorder;
-
-        internal System.Windows.Shapes.Path pathNetDownFill;
-
-        internal System.Windows.Shapes.Path pathNetUpFill;
-
-        private bool _contentLoaded;
-
-        /// <summary>
-        /// InitializeComponent
-        /// </summary>
-        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        public void InitializeComponent() {
-            if (_contentLoaded) {
-                return;
-            }
-            _contentLoaded = true;
-            System.Uri resourceLocater = new System.Uri("/PC.Controls;component/jnetworkchartui.xaml", System.UriKind.Relative);
-            System.Windows.Application.LoadComponent(this, resourceLocater);
-        }
-
-        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-        void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target) {
-            switch (connectionId) {
-            case 1:
-                this.LayoutRoot = ((System.Windows.Controls.Grid)(target));
-                return;
-            case 2:
-                this.txtTitle = ((System.Windows.Controls.TextBlock)(target));
-                return;
-            case 3:
-                this.txtMessage = ((System.Windows.Controls.TextBlock)(target));
-                return;
-            case 4:
-                this.panelLegend = ((System.Windows.Controls.StackPanel)(target));
-                return;
-            case 5:
-                this.panelGridLine = ((System.Windows.Controls.Grid)(target));
-                return;
-            case 6:
-                this.panelBorderParent = ((System.Windows.Controls.Grid)(target));
-                return;
-            case 7:
-                this.panelBorder = ((System.Windows.Controls.Border)(target));
-                return;
-            case 8:
-                this.pathNetDownFill = ((System.Windows.Shapes.Path)(target));
-                return;
-            case 9:
-                this.pathNetUpFill = ((System.Windows.Shapes.Path)(target));
-                return;
-            }
-            this._contentLoaded = true;
         }
     }
 }
