@@ -96,8 +96,8 @@ namespace PC.Controls
 
             string str = this.Content.IPAddress;
             str = str.Replace(" ", "");
-            // "*" is checked as "0" but stored as typed, e.g. "192.168.1.*".
-            var ret = Resource.IsMatchIPList(str.Replace('*', '0'));
+            str = str.Replace('*', '0');
+            var ret = Resource.IsMatchIPList(str);
             // An errorcode of "0" means the address was accepted. Any other code shows errormeg
             // and keeps the dialog open.
             if (ret.errorcode != "0")

@@ -1,0 +1,67 @@
+using PC.Common;
+using PC.Controls;
+using Xunit;
+
+namespace DormeDor.Tests
+{
+    /// <summary>
+    /// PC.Controls (003) jobs whose logic runs without WPF; the controls themselves are checked by
+    /// reading.
+    /// </summary>
+    public class PCControlsTests
+    {
+        public PCControlsTests()
+        {
+            PCCommonSetup.Ensure();
+            Resource.LoginMode = eLoginMode.Single;
+        }
+
+        [Fact]
+        public void BatchIpListRow_StartsAsAnAdd()
+        {
+            var row = new IpAddressEx2 { IPAddress = "10.4.0.1" };
+            Assert.Equal((int)eIpScopeEx2OperateType.Add, row.OperateType);
+            Assert.Equal("新增", row.OperateDesc);
+        }
+
+        [Fact]
+        public void IpScopeText_ConvertsToNumbersAndBack_AWildcardIsNoNumber()
+        {
+            long begin = "192.168.1.0".ConvertIPToInt();
+            Assert.Equal(0xC0A80100L, begin);
+            Assert.Equal("192.168.1.0", begin.ConvertIntToIP());
+            // Why the batch editor checks and keeps "192.168.1.*" as "192.168.1.0".
+            Assert.Equal(-999L, "192.168.1.*".ConvertIPToInt());
+            Assert.Equal("0", "192.168.1.*".Replace('*', '0').IsMatchIPList().errorcode);
+        }
+
+        [Fact]
+        public void AlertLogLine_GivesIpAndFileLinks()
+        {
+            var ip = "来自 10.5.0.7 的登录已被拦截".SplitLog();
+            Assert.Equal(new[] { "来自 ", "10.5.0.7", " 的登录已被拦截" }, ip.Select(A => A.KeyWord));
+            Assert.Equal(new[] { false, true, false }, ip.Select(A => A.IsIPAddress));
+
+            var file = "网页浏览实时防护:D:\\site\\x.html 文件已被拦截".SplitLog();
+            Assert.Equal("D:\\site\\x.html", file.Single(A => A.IsFile).KeyWord.Trim());
+        }
+
+        [Fact]
+        public void CrashReport_CarriesTheExceptionToTheClientErrorLogApi()
+        {
+            Assert.Equal("https://cloud.test/client/client_error_log", eCloudAPIType.client_error_log.GetPostUrl());
+            ClientLogVO report = new InvalidOperationException("boom").Convert();
+            Assert.Equal("boom", report.Message.Message);
+            Assert.Null(new Exception("").Convert());
+        }
+
+        [Fact]
+        public void FeedbackReply_OnlyErrorCodeZeroCloses()
+        {
+            Assert.Equal("0", new JResult { Result = true, Message = "{\"errorcode\":\"0\"}" }.Convert().errorcode);
+            var failed = new JResult { Result = false, Message = "timeout" }.Convert();
+            Assert.Equal(("-1", "timeout"), (failed.errorcode, failed.errormeg));
+            Assert.Equal("远程服务器未返回异常信息.", new JResult { Result = true, Message = "<html/>" }.Convert().errormeg);
+        }
+    }
+}
