@@ -68,7 +68,7 @@ namespace PC.Controls
 
             // Only online servers are listed. A pre-checked server that is offline does not appear
             // and cannot be returned.
-            List<PC.Common.MachineInfo> tmp_onLineServerList = Resource.getAllServers().Where(A => A.onlineStatus == (int)eOnLineStatus.Online).ToList();
+            List<PC.Common.MachineInfo> tmp_onLineServerList = MainCloudViewModel.CreateInstance().getAllServers().Where(A => A.onlineStatus == (int)eOnLineStatus.Online).ToList();
             tmp_onLineServerList.ForEach((A) =>
                 {
                     TreeItemExt tmp_TreeItemExt = new TreeItemExt() { DisplayName = A.name, Key = A.newMachineId, IsExpanded = false, Tag = A };
