@@ -1,17 +1,17 @@
+using System;
 using System.Windows;
-using System.Windows.Controls;
 using System.Windows.Media;
-using System.Windows.Shapes;
 
 namespace PC.Controls
 {
     /// <summary>
     /// 数独的一个点: JSudoku reads Tag as the dot's key and sets IsChecked while a stroke joins it.
+    /// The dot is drawn by the element itself, so mouse events over it have this element as Source.
     /// </summary>
-    public class JUnitSudoku : UserControl
+    public class JUnitSudoku : FrameworkElement
     {
         public static readonly DependencyProperty IsCheckedProperty =
-            DependencyProperty.Register("IsChecked", typeof(bool), typeof(JUnitSudoku), new PropertyMetadata(false, OnIsCheckedPropertyChanged));
+            DependencyProperty.Register("IsChecked", typeof(bool), typeof(JUnitSudoku), new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.AffectsRender));
 
         public bool IsChecked
         {
@@ -19,18 +19,12 @@ namespace PC.Controls
             set { SetValue(IsCheckedProperty, value); }
         }
 
-        private static void OnIsCheckedPropertyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
+        protected override void OnRender(DrawingContext drawingContext)
         {
-            JUnitSudoku objSudo = sender as JUnitSudoku;
             // A checked dot takes the stroke colour of the lines; an unchecked one stays hollow.
-            objSudo.dot.Fill = (bool)e.NewValue ? (Application.Current.Resources["ControlNormalBrush"] as Brush ?? Brushes.SteelBlue) : Brushes.Transparent;
-        }
-
-        private readonly Ellipse dot = new Ellipse { Stroke = Brushes.Gray, StrokeThickness = 2, Fill = Brushes.Transparent };
-
-        public JUnitSudoku()
-        {
-            this.Content = this.dot;
+            Brush fill = this.IsChecked ? (Application.Current.Resources["ControlNormalBrush"] as Brush ?? Brushes.SteelBlue) : Brushes.Transparent;
+            double radius = Math.Max(0, Math.Min(this.ActualWidth, this.ActualHeight) / 2 - 1);
+            drawingContext.DrawEllipse(fill, new Pen(Brushes.Gray, 2), new Point(this.ActualWidth / 2, this.ActualHeight / 2), radius, radius);
         }
     }
 }
