@@ -76,7 +76,7 @@ namespace PC.Controls
                 return;
             }
 
-            string apiUrl = CloudAPIHelper.GetPostUrl(eCloudAPIType.client_error_log);
+            string apiUrl = CloudAPIHelper.GetPostUrl(eCloudAPIType.AddWinClientExceptionLog);
             string json = JsonHelper.ToJsonString(vo);
             // The JSON is encoded as UTF-8, then Base64, then URL-escaped. Base64 output can
             // contain '+', '/' and '=', which would be misread in a form-encoded body.
