@@ -190,6 +190,12 @@ namespace JRpc
                     if (us == null || string.IsNullOrEmpty(name)) return Reply("-1", "server not found");
                     us.name = name;
                     return Reply("0", "");
+                case "machine_register":
+                    string host = (string)m["ip"] + ":" + ((string)m["port"] ?? "5555"), into = (string)m["groupId"] ?? (string)m["groupid"];
+                    if (!a.groups.Any(g => g.id == into)) return Reply("-1", "group not found");
+                    if (a.servers.Any(s => s.host == host)) return Reply("-1", "server already registered");
+                    a.servers.Add(new Server { host = host, name = name, group = into });
+                    return Reply("0", "");
                 case "machine_delete":
                     var del = Ids(m["ids"] ?? m["newMachineIds"] ?? m["newMachineId"]).Select(x => ServerById(a, x)).ToList();
                     if (del.Count == 0 || del.Contains(null)) return Reply("-1", "server not found");
