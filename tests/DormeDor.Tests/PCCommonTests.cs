@@ -71,14 +71,14 @@ namespace DormeDor.Tests
         [Fact]
         public void ViewModelCache_KeepsOnePerMachineAndType_UntilCleared()
         {
-            var first = ServiceViewModel.CreateInstance("m-cache");
-            Assert.Same(first, ServiceViewModel.CreateInstance("m-cache"));
-            Assert.Same(first, DialogViewModel.CreateViewModel("m-cache", typeof(ServiceViewModel)));
-            Assert.NotSame(first, ServiceViewModel.CreateInstance("m-cache-2"));
+            var first = IPBlackWhiteListViewModel.CreateInstance("m-cache");
+            Assert.Same(first, IPBlackWhiteListViewModel.CreateInstance("m-cache"));
+            Assert.Same(first, DialogViewModel.CreateViewModel("m-cache", typeof(IPBlackWhiteListViewModel)));
+            Assert.NotSame(first, IPBlackWhiteListViewModel.CreateInstance("m-cache-2"));
 
             DialogViewModel.ClearViewModel("m-cache");
-            Assert.Null(DialogViewModel.GetViewModel("m-cache", typeof(ServiceViewModel)));
-            Assert.NotSame(first, ServiceViewModel.CreateInstance("m-cache"));
+            Assert.Null(DialogViewModel.GetViewModel("m-cache", typeof(IPBlackWhiteListViewModel)));
+            Assert.NotSame(first, IPBlackWhiteListViewModel.CreateInstance("m-cache"));
         }
 
         [Fact]
