@@ -49,7 +49,7 @@ namespace DormeDor.Tests
         [Fact]
         public void CrashReport_CarriesTheExceptionToTheClientErrorLogApi()
         {
-            Assert.Equal("https://cloud.test/client/client_error_log", eCloudAPIType.client_error_log.GetPostUrl());
+            Assert.Equal("https://cloudcenter.local/client/client_error_log", eCloudAPIType.client_error_log.GetPostUrl());
             ClientLogVO report = new InvalidOperationException("boom").Convert();
             Assert.Equal("boom", report.Message.Message);
             Assert.Null(new Exception("").Convert());
