@@ -6,8 +6,6 @@ using System.Windows.Threading;
 using PC.Common;
 using Microsoft.Win32;
 using System.Windows.Media.Effects;
-using rpc_provider;
-using rpc_provider_ex;
 using PC.Login;
 using PC.Controls;
 using GalaSoft.MvvmLight.Messaging;

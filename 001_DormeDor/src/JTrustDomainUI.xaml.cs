@@ -1,42 +1,24 @@
 namespace DormeDor
 {
     using JRpc.WebScan;
-    using PC;
     using PC.Common;
     using System;
-    using System.CodeDom.Compiler;
     using System.Collections.Generic;
     using System.Collections.ObjectModel;
-    using System.ComponentModel;
-    using System.Diagnostics;
     using System.Linq;
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Input;
-    using System.Windows.Markup;
 
     /// <summary>
     /// Trusted-domain settings panel. It has a view mode for adding domains and an edit mode for
     /// selecting and deleting them. All server calls show jLoading until they finish.
     /// </summary>
-    public class JTrustDomainUI : UserControl, IComponentConnector, IStyleConnector
+    public partial class JTrustDomainUI : UserControl
     {
         private bool isInit;
         private BaseWindow baseWin;
         private ObservableCollection<CheckKeyValue> lstSource;
-        internal TextBlock txtCount;
-        internal Button btnEdit;
-        internal Button btnCancel;
-        internal ListBox lstbox;
-        internal Grid panelAdd;
-        internal Xceed.Wpf.Toolkit.WatermarkTextBox txtDomain;
-        internal Button btnAdd;
-        internal StackPanel panelEdit;
-        internal CheckBox chkAll;
-        internal TextBlock txtCheckedCount;
-        internal Button btnDelAll;
-        internal JLoadingView jLoading;
-        private bool _contentLoaded;
 
         public JTrustDomainUI()
         {
@@ -235,92 +217,6 @@ namespace DormeDor
                 this.btnDelAll.IsEnabled = true;
                 this.chkAll.IsChecked = null;
                 this.setCheckedText();
-            }
-        }
-
-        [DebuggerNonUserCode, GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        void IComponentConnector.Connect(int connectionId, object target)
-        {
-            switch (connectionId)
-            {
-                case 3:
-                    this.txtCount = (TextBlock) target;
-                    return;
-
-                case 4:
-                    this.btnEdit = (Button) target;
-                    return;
-
-                case 5:
-                    this.btnCancel = (Button) target;
-                    return;
-
-                case 6:
-                    this.lstbox = (ListBox) target;
-                    return;
-
-                case 7:
-                    this.panelAdd = (Grid) target;
-                    return;
-
-                case 8:
-                    this.txtDomain = (Xceed.Wpf.Toolkit.WatermarkTextBox) target;
-                    return;
-
-                case 9:
-                    this.btnAdd = (Button) target;
-                    return;
-
-                case 10:
-                    this.panelEdit = (StackPanel)target;
-                    break;
-
-                case 11:
-                    this.chkAll = (CheckBox) target;
-                    this.chkAll.Click += new RoutedEventHandler(this.chkAll_Click);
-                    break;
-
-                case 12:
-                    this.txtCheckedCount = (TextBlock) target;
-                    return;
-
-                case 13:
-                    this.btnDelAll = (Button) target;
-                    return;
-
-                case 14:
-                    this.jLoading = (JLoadingView) target;
-                    return;
-
-                default:
-                    this._contentLoaded = true;
-                    return;
-            }
-        }
-
-        [DebuggerNonUserCode, EditorBrowsable(EditorBrowsableState.Never), GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        void IStyleConnector.Connect(int connectionId, object target)
-        {
-            switch (connectionId)
-            {
-                case 1:
-                    ((Button) target).Click += new RoutedEventHandler(this.btnDel_Click);
-                    break;
-
-                case 2:
-                    ((CheckBox) target).Click += new RoutedEventHandler(this.chkItem_Click);
-                    break;
-            }
-        }
-
-        [DebuggerNonUserCode, GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        public void InitializeComponent()
-        {
-            if (!this._contentLoaded)
-            {
-                this._contentLoaded = true;
-                Uri resourceLocator = new Uri("/PC;component/singlesettingcenter/jtrustdomainui.xaml", UriKind.Relative);
-                Application.LoadComponent(this, resourceLocator);
             }
         }
 

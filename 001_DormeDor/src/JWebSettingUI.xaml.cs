@@ -1,7 +1,6 @@
 #pragma warning disable 1591
 
 namespace DormeDor {
-    using PC;
     using PC.Common;
     using PC.Controls;
     using System;

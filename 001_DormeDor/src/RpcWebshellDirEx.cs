@@ -123,12 +123,12 @@ namespace DormeDor
         /// the collection raises "FileChecked", but edits inside it raise only the collection's own
         /// events.
         /// </summary>
-        private ObservableCollection<FileTypeChecked> fileChecked;
+        private ObservableCollection<CheckKeyValue> fileChecked;
 
         /// <summary>
         /// 文件类型
         /// </summary>
-        public ObservableCollection<FileTypeChecked> FileChecked
+        public ObservableCollection<CheckKeyValue> FileChecked
         {
             get
             {

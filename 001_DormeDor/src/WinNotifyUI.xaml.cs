@@ -139,8 +139,25 @@ namespace DormeDor
             this.Left = LeftValue;
         }
 
+        /// <summary>
+        /// "不再提醒" switches the current alert's type off for this server (on again when
+        /// unchecked), as the alert list's no-remind button does.
+        /// </summary>
         protected virtual void chkRemind_Click(object sender, RoutedEventArgs e)
         {
+            if (ItemDataContent == null)
+            {
+                return;
+            }
+            ItemDataContent.noRemind = chkAlertMsg.IsChecked == true;
+            ServerNotifyViewModel tmp_vm = ServerNotifyViewModel.CreateInstance(machineId);
+            AlertNotifyVO tmp_item = tmp_vm.getNotifyType(ItemDataContent.type);
+            if (tmp_item == null)
+            {
+                return;
+            }
+            tmp_item.IsChecked = !ItemDataContent.noRemind;
+            tmp_vm.SaveNotifySetting(new List<AlertNotifyVO>() { tmp_item }, null);
         }
 
         protected void btnNext_Click(object sender, RoutedEventArgs e)
@@ -271,10 +288,18 @@ namespace DormeDor
 
         protected virtual void setNoRemindValue()
         {
+            chkAlertMsg.IsChecked = ItemDataContent != null && ItemDataContent.noRemind;
         }
 
+        /// <summary>
+        /// Shows the current alert: type, description and advice, its source and time.
+        /// </summary>
         protected virtual void setNotify()
         {
+            txtPropose.Text = string.Join(Environment.NewLine, ItemDataContent.type, ItemDataContent.desc, ItemDataContent.propose);
+            txtFrom.Text = ItemDataContent.from;
+            txtFrom2.Text = ItemDataContent.time;
+            setNoRemindValue();
         }
     }
 }

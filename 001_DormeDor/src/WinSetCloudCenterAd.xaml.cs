@@ -1,5 +1,4 @@
 using PC.Common;
-using rpc_provider_ex;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media.Effects;

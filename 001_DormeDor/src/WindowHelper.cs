@@ -7,8 +7,6 @@ using System.Windows.Forms;
 using System.Windows;
 using PC.Common;
 
-using DormeDor.Desktop;
-
 namespace DormeDor
 {
     #region 窗体助手类
@@ -17,7 +15,7 @@ namespace DormeDor
     /// dictionary maps a key to the single open window for that key, so a repeat request is
     /// forwarded to that window instead of creating a second one.
     /// </summary>
-    public static class WindowHelper
+    public static partial class WindowHelper
     {
         #region  窗体全局列表
         private static Dictionary<string, Window> tmp_dic_win;
@@ -146,107 +144,6 @@ namespace DormeDor
         }
         #endregion
 
-        #region  远程桌面
-
-        private static object WinMstscLock = new object();
-        public static void ShowWinMstsc(MachineInfo param)
-        {
-            InitWindows();
-            System.Threading.Thread tmp_thread_rpt = new System.Threading.Thread(ExecThreadShowWinMstsc);
-            tmp_thread_rpt.SetApartmentState(System.Threading.ApartmentState.STA);
-            tmp_thread_rpt.Priority = ThreadPriority.Highest;
-            tmp_thread_rpt.IsBackground = true;
-            tmp_thread_rpt.Start(param);
-        }
-        private static void ExecThreadShowWinMstsc(object param)
-        {
-            try
-            {
-                ExecThreadShowWinMstscEx(param);
-            }
-            catch (Exception ex)
-            {
-                ExecThreadCloseWinMstsc();
-                ClientLog.ConsoleLog(ex);
-            }
-        }
-        private static void ExecThreadShowWinMstscEx(object param)
-        {
-            MachineInfo tmp_server = param as MachineInfo;
-            if (tmp_server == null)
-            {
-                return;
-            }
-            lock (WinMstscLock)
-            {
-                MainDesktopUI tmp_win = null;
-                if (tmp_dic_win.ContainsKey(eWindowType.WinManageMstsc.ToString()))
-                {
-                    tmp_win = tmp_dic_win[eWindowType.WinManageMstsc.ToString()] as MainDesktopUI;
-                    tmp_win.Dispatcher.BeginInvoke(new Action(() =>
-                    {
-                        tmp_win.SetServer(tmp_server);
-                    }));
-                    return;
-                }
-                tmp_win = new MainDesktopUI(tmp_server);
-                tmp_dic_win.Add(eWindowType.WinManageMstsc.ToString(), tmp_win);
-                tmp_win.Closed += new EventHandler((a, b) =>
-                {
-                    lock (WinMstscLock)
-                    {
-                        tmp_dic_win.Remove(eWindowType.WinManageMstsc.ToString());
-                    }
-                    try { Dispatcher.CurrentDispatcher.InvokeShutdown(); }
-                    catch { }
-                    try { tmp_win.Dispatcher.InvokeShutdown(); }
-                    catch { }
-                    GC2.Collect();
-                });
-                tmp_win.Show();
-            }
-            
-            System.Windows.Threading.Dispatcher.Run();
-        }
-        private static void ExecThreadCloseWinMstsc()
-        {
-            try
-            {
-                lock (WinMstscLock)
-                {
-                    if (!tmp_dic_win.ContainsKey(eWindowType.WinManageMstsc.ToString())) return;
-                    MainDesktopUI tmp_win = tmp_dic_win[eWindowType.WinManageMstsc.ToString()] as MainDesktopUI;
-                    if (tmp_win == null) return;
-                    try
-                    {
-                        tmp_win.IsBaseClose = true;
-                        tmp_win.Close();
-                    }
-                    catch (Exception ex)
-                    {
-                        ClientLog.ConsoleLog(ex);
-                    }
-                    try
-                    {
-                        tmp_win.Dispatcher.InvokeShutdown();
-                    }
-                    catch (Exception ex)
-                    {
-                        ClientLog.ConsoleLog(ex);
-                    }
-                    try { tmp_win = null; }
-                    catch (Exception ex) { ClientLog.ConsoleLog(ex); }
-                }
-            }
-            catch
-            { }
-            finally {
-                tmp_dic_win.Remove(eWindowType.WinManageMstsc.ToString());
-                GC2.Collect();
-            }
-        }
-        #endregion
-
         #region  更新代理管理
         public static void ShowWinManageUpdt(object param)
         {
@@ -340,14 +237,14 @@ namespace DormeDor
             {
                 if (tmp_dic_win.ContainsKey(win_key_machineId))
                 {
-                    WinServerNotifyUI tmp_win = tmp_dic_win[win_key_machineId] as WinServerNotifyUI;
+                    WinNotifyUI tmp_win = tmp_dic_win[win_key_machineId] as WinNotifyUI;
                     tmp_win.Dispatcher.BeginInvoke(new Action(() =>
                     {
                         tmp_win.AddNotify(notify_vo.subItems.ToList());
                     }));
                     return;
                 }
-                WinServerNotifyUI win = new WinServerNotifyUI(tmp_machineId);
+                WinNotifyUI win = new WinNotifyUI(tmp_machineId);
                 tmp_dic_win.Add(win_key_machineId, win);
                 win.Closed += new EventHandler((a, b) =>
                 {
@@ -382,7 +279,7 @@ namespace DormeDor
                 if (!tmp_dic_win.ContainsKey(win_key_machineId)) return;
                 try
                 {
-                    WinServerNotifyUI tmp_win = tmp_dic_win[win_key_machineId] as WinServerNotifyUI;
+                    WinNotifyUI tmp_win = tmp_dic_win[win_key_machineId] as WinNotifyUI;
                     // Without a dispatcher the window is closed on the calling thread. Otherwise
                     // the close is posted to the window's thread and runs asynchronously after
                     // this lock is released.

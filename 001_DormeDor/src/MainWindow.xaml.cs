@@ -1,0 +1,234 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using GalaSoft.MvvmLight.Messaging;
+using PC.Common;
+using MessageBox = PC.Common.MessageBox;
+
+namespace DormeDor
+{
+    /// <summary>
+    /// Main window after login. Direct mode shows the logged-in server's function menu and the
+    /// page of the chosen entry; cloud mode shows the multi-server console. It receives the
+    /// messages the view models send for the whole client.
+    /// </summary>
+    public partial class MainWindow : BaseMainWindow
+    {
+        private const string MessageKey = "SYVIZA-DORMEDOR-2015";
+
+        private readonly MachineInfo server;
+
+        private bool isRelogin = false;
+
+        /// <summary>
+        /// server is the logged-in server in direct mode, null in cloud mode.
+        /// </summary>
+        public MainWindow(MachineInfo server)
+        {
+            InitializeComponent();
+            this.server = server;
+            this.txtTitle.Text = YSClient.OEMConfig.Title;
+            this.Width = YSClient.ClockLockConfig.WindowSize.Width;
+            this.Height = YSClient.ClockLockConfig.WindowSize.Height;
+
+            this.notifyIcon = new System.Windows.Forms.NotifyIcon
+            {
+                Icon = System.Drawing.Icon.ExtractAssociatedIcon(System.Reflection.Assembly.GetEntryAssembly().Location),
+                Text = YSClient.OEMConfig.Title,
+                Visible = true,
+                ContextMenu = new System.Windows.Forms.ContextMenu(new[]
+                {
+                    new System.Windows.Forms.MenuItem("退出", (s, e) => { this.Show(); this.Close(); })
+                })
+            };
+            this.notifyIcon.DoubleClick += (s, e) => { this.Show(); this.Activate(); };
+            this.tmp_client_version_vm = ClientVersionViewModel.CreateInstance();
+
+            IMessengerEx.Register(MessageKey, this, eNotifyType.RecMessageNotify, OnRecMessageNotify);
+            IMessengerEx.Register(MessageKey, this, eNotifyType.SignleOffLine, OnSignleOffLine);
+            IMessengerEx.Register(MessageKey, this, eNotifyType.SignleOnLine, OnSignleOnLine);
+            IMessengerEx.Register(MessageKey, this, eNotifyType.SignleDisconnnet, OnSignleDisconnnet);
+            IMessengerEx.Register(MessageKey, this, eNotifyType.SignleLoginFail, OnSignleLoginFail);
+            IMessengerEx.Register(MessageKey, this, eNotifyType.CloudDisconnect, OnCloudDisconnect);
+            IMessengerEx.Register(MessageKey, this, eNotifyType.ClientCheckUpdtCompletedNotify, OnClientCheckUpdtCompleted);
+            IMessengerEx.Register(MessageKey, this, eNotifyType.ClientExecUpdtBeginNotify, OnClientExecUpdtBegin);
+            IMessengerEx.Register(MessageKey, this, eNotifyType.ClientExecUpdtCompletedNotify, OnClientExecUpdtCompleted);
+            this.RegisterPopupDialog();
+
+            if (server == null)
+            {
+                this.gridSingle.Visibility = Visibility.Collapsed;
+                YSCloudLogin.CreateInstance().OnLoginDisconnect += (s, msg) => this.Relogin(msg as string);
+                this.ShowMultiManage();
+            }
+            else
+            {
+                this.txtTitle.Text += " - " + server.name;
+                this.txtStatus.Text = "在线";
+                this.lstMenus.ItemsSource = FuncMeunViewModel.CreateInstance(server.newMachineId).Menus;
+                // Starts the alert polling of the server; its alerts come back as RecMessageNotify.
+                ServerNotifyViewModel.CreateInstance(server.newMachineId);
+            }
+
+            this.SourceInitialized += (s, e) => this.AddHook();
+            this.SizeChanged += (s, e) => IMessengerEx.Send(new NotificationMessage(this, e.NewSize, MessageKey), eNotifyType.WindowSizeChangeNotify);
+            this.Loaded += (s, e) => this.tmp_client_version_vm.getNewClientVer();
+        }
+
+        /// <summary>
+        /// Cloud mode: the multi-server console (MainWindow.Cloud.cs, built with MultiManage).
+        /// </summary>
+        partial void ShowMultiManage();
+
+        /// <summary>
+        /// POPUPDIALOG handler (MainWindow.Popup.cs, built with JWebSettingUI).
+        /// </summary>
+        partial void RegisterPopupDialog();
+
+        /// <summary>
+        /// The page for one function-menu entry of a server, used by the main window and by
+        /// WinManageServer; null for an entry with no page in the build. Each part adds the case
+        /// of its own entry: case eFuncType.X: return new Part.MainUI(machineId);
+        /// </summary>
+        public static UIElement GetFuncPage(eFuncType type, string machineId)
+        {
+            switch (type)
+            {
+                default:
+                    return null;
+            }
+        }
+
+        private void lstMenus_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            FuncMeunVO menu = this.lstMenus.SelectedItem as FuncMeunVO;
+            this.panelContent.Child = menu == null ? null : GetFuncPage(menu.FType, this.server.newMachineId);
+        }
+
+        private void BgTitle_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            this.DragMove();
+        }
+
+        private void btnSetting_Click(object sender, RoutedEventArgs e)
+        {
+            new JSingleSettingUI().ShowDialog("客户端设置");
+        }
+
+        private void btnMin_Click(object sender, RoutedEventArgs e)
+        {
+            this.WindowState = WindowState.Minimized;
+        }
+
+        /// <summary>
+        /// Close mode "0" exits (BaseMainWindow asks first); any other mode hides to the tray.
+        /// </summary>
+        private void btnClose_Click(object sender, RoutedEventArgs e)
+        {
+            if (YSClient.ClockLockConfig.CloseMode == "0")
+            {
+                this.Close();
+                return;
+            }
+            this.Hide();
+        }
+
+        protected override void OnClosed(EventArgs e)
+        {
+            this.RemoveHook();
+            this.notifyIcon.Dispose();
+            base.OnClosed(e);
+        }
+
+        /// <summary>
+        /// Shows the message, then starts a new client (with its login window) and closes this
+        /// one; only the first request counts.
+        /// </summary>
+        private void Relogin(string msg)
+        {
+            if (this.isRelogin)
+            {
+                return;
+            }
+            this.isRelogin = true;
+            YSClient.RunClient(msg);
+        }
+
+        private void OnRecMessageNotify(NotificationMessage notify)
+        {
+            // "不显示提示" keeps receiving alerts without the popup.
+            if (YSClient.NotifyMode == eRecNotifyMode.RecNotNotify)
+            {
+                return;
+            }
+            WindowHelper.ShowWinSingleMessageNotify(notify.Target);
+        }
+
+        private void OnSignleOffLine(NotificationMessage notify)
+        {
+            this.Dispatcher.BeginInvoke(new Action(() => this.txtStatus.Text = "离线，正在重新连接..."));
+        }
+
+        private void OnSignleOnLine(NotificationMessage notify)
+        {
+            this.Dispatcher.BeginInvoke(new Action(() => this.txtStatus.Text = "在线"));
+        }
+
+        private void OnSignleDisconnnet(NotificationMessage notify)
+        {
+            this.Dispatcher.BeginInvoke(new Action(() => this.Relogin("与服务器的连接已断开，请重新登录。")));
+        }
+
+        private void OnSignleLoginFail(NotificationMessage notify)
+        {
+            this.Dispatcher.BeginInvoke(new Action(() =>
+                MessageBox.Show(this, "登录失败", notify.Target is ECR ? (notify.Target as ECR).Desc() : notify.Notification)));
+        }
+
+        private void OnCloudDisconnect(NotificationMessage notify)
+        {
+            HttpsResult result = notify.Target as HttpsResult;
+            this.Dispatcher.BeginInvoke(new Action(() =>
+                this.Relogin(result == null || string.IsNullOrEmpty(result.errormeg) ? "与云中心的连接已断开，请重新登录。" : result.errormeg)));
+        }
+
+        private void OnClientCheckUpdtCompleted(NotificationMessage notify)
+        {
+            this.Dispatcher.BeginInvoke(new Action(() =>
+            {
+                if (!this.tmp_client_version_vm.ExistNewVersion)
+                {
+                    return;
+                }
+                string tmp_msg = string.Format("客户端存在新版本：{0}，是否立即更新？", this.tmp_client_version_vm.NewVersion);
+                if (MessageBox.Show(this, tmp_msg, MessageBoxButton.OKCancel) == MessageBoxResult.OK)
+                {
+                    this.tmp_client_version_vm.UpdtClientAsync();
+                }
+            }));
+        }
+
+        private void OnClientExecUpdtBegin(NotificationMessage notify)
+        {
+            this.Dispatcher.BeginInvoke(new Action(() => this.txtStatus.Text = "客户端更新中..."));
+        }
+
+        /// <summary>
+        /// Target is whether the updater ran; the updated client is started in place of this one.
+        /// </summary>
+        private void OnClientExecUpdtCompleted(NotificationMessage notify)
+        {
+            this.Dispatcher.BeginInvoke(new Action(() =>
+            {
+                if (notify.Target is bool && (bool)notify.Target)
+                {
+                    this.Relogin("客户端更新完成，将重新启动。");
+                    return;
+                }
+                this.txtStatus.Text = string.Empty;
+                MessageBox.Show(this, "客户端更新失败");
+            }));
+        }
+    }
+}
