@@ -39,10 +39,10 @@ namespace DormeDor
             }
             switch (YSClient.NotifyMode) 
             {
-                case eRecNotifyMode.op_notify_show:
+                case eRecNotifyMode.RecNotify:
                     rdoNotify2.IsChecked = true;
                     break;
-                case eRecNotifyMode.op_notify_not_show:
+                case eRecNotifyMode.RecNotNotify:
                     rdoNotify3.IsChecked = true;
                     break;
                 // Any unrecognized stored mode falls back to the default option.
@@ -59,14 +59,14 @@ namespace DormeDor
                 YSClient.SaveClockLockConfig();
                 // With no notify button checked, the normal mode is saved; if both are somehow
                 // checked, rdoNotify3 wins because it is tested last.
-                eRecNotifyMode notify = eRecNotifyMode.op_notify_noraml;
+                eRecNotifyMode notify = eRecNotifyMode.RecNotify;
                 if (rdoNotify2.IsChecked == true)
                 {
-                    notify = eRecNotifyMode.op_notify_show;
+                    notify = eRecNotifyMode.RecNotify;
                 }
                 if (rdoNotify3.IsChecked == true)
                 {
-                    notify = eRecNotifyMode.op_notify_not_show;
+                    notify = eRecNotifyMode.RecNotNotify;
                 }
 
 
