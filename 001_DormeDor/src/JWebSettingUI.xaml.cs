@@ -19,7 +19,7 @@ namespace DormeDor {
         /// Chosen module; read once on first Loaded, so set it before the control is loaded.
         /// Changing it afterwards does not rebuild the view model or the layout.
         /// </summary>
-        private eFuncType webFuncType = eFuncType.WebSecurity;
+        private eFuncType webFuncType = eFuncType.Web_Security;
         public eFuncType WebFuncType {
             get { return this.webFuncType; }
             set {
@@ -77,11 +77,11 @@ namespace DormeDor {
 
             // WebRedirect has a view model branch and save/reset handlers below, but it is
             // rejected here, so those branches are not reached from this point.
-            if (WebFuncType != eFuncType.WebSecurity
-                && WebFuncType != eFuncType.WordFilter
-                && WebFuncType != eFuncType.FlowCC
-                && WebFuncType != eFuncType.ToolBoxMultiDown
-                && WebFuncType != eFuncType.ToolBoxLeech
+            if (WebFuncType != eFuncType.Web_Security
+                && WebFuncType != eFuncType.Web_WordFilter
+                && WebFuncType != eFuncType.Web_Flow_CC
+                && WebFuncType != eFuncType.Web_Flow_MultiDown
+                && WebFuncType != eFuncType.Web_Flow_Leech
                 ) {
                 // Replaces the whole layout with an error text; returning skips view model
                 // creation, so tmp_content_vm stays null and every save/reset helper returns
@@ -97,9 +97,9 @@ namespace DormeDor {
             }
 
             // These modules have no block message, so the message row is hidden.
-            if (WebFuncType == eFuncType.WordFilter
-                || WebFuncType == eFuncType.ToolBoxMultiDown
-                || WebFuncType == eFuncType.FlowCC
+            if (WebFuncType == eFuncType.Web_WordFilter
+                || WebFuncType == eFuncType.Web_Flow_MultiDown
+                || WebFuncType == eFuncType.Web_Flow_CC
                 ) {
                 this.gridHoldMsg.Visibility = Visibility.Collapsed;
             }
@@ -120,23 +120,23 @@ namespace DormeDor {
         /// as a side effect.
         /// </summary>
         private DialogViewModel setViewModel() {
-            if (WebFuncType == eFuncType.WebSecurity) {
+            if (WebFuncType == eFuncType.Web_Security) {
                 return DialogViewModel.CreateViewModel(baseWin.machineId, typeof(Web.Security.MainViewModel)) as Web.Security.MainViewModel;
             }
-            if (WebFuncType == eFuncType.WebRedirect) {
+            if (WebFuncType == eFuncType.Web_Redirect) {
                 return DialogViewModel.CreateViewModel(baseWin.machineId, typeof(Web.Redirect.MainViewModel)) as Web.Redirect.MainViewModel;
             }            
-            if (WebFuncType == eFuncType.WordFilter) {
+            if (WebFuncType == eFuncType.Web_WordFilter) {
                 return DialogViewModel.CreateViewModel(baseWin.machineId, typeof(ToolBox.WordFilter.MainViewModel)) as ToolBox.WordFilter.MainViewModel;
             }
-            if (WebFuncType == eFuncType.FlowCC) {
+            if (WebFuncType == eFuncType.Web_Flow_CC) {
                 this.gridJumpType.Visibility = Visibility.Visible;
                 return DialogViewModel.CreateViewModel(baseWin.machineId, typeof(Flow.Collapsar.MainViewModel)) as Flow.Collapsar.MainViewModel;
             }
-            if (WebFuncType == eFuncType.ToolBoxLeech) {
+            if (WebFuncType == eFuncType.Web_Flow_Leech) {
                 return DialogViewModel.CreateViewModel(baseWin.machineId, typeof(ToolBox.Leech.MainViewModel)) as ToolBox.Leech.MainViewModel;
             }
-            if (WebFuncType == eFuncType.ToolBoxMultiDown) {
+            if (WebFuncType == eFuncType.Web_Flow_MultiDown) {
                 return DialogViewModel.CreateViewModel(baseWin.machineId, typeof(ToolBox.MultiDown.MainViewModel)) as ToolBox.MultiDown.MainViewModel;
             }
             return null;
@@ -335,22 +335,22 @@ namespace DormeDor {
         /// Runs the chosen module's restore-default command. An unmatched module does nothing.
         /// </summary>
         private void btnResetFile_Click(object sender, RoutedEventArgs e) {
-            if (WebFuncType == eFuncType.WebSecurity) {
+            if (WebFuncType == eFuncType.Web_Security) {
                 resetWebSecurityFile();
             }
-            if (WebFuncType == eFuncType.WebRedirect) {
+            if (WebFuncType == eFuncType.Web_Redirect) {
                 resetWebRedirectFile();
             }
-            if (WebFuncType == eFuncType.WordFilter) {
+            if (WebFuncType == eFuncType.Web_WordFilter) {
                 resetToolboxWordFilterFile();
             }
-            if (WebFuncType == eFuncType.FlowCC) {
+            if (WebFuncType == eFuncType.Web_Flow_CC) {
                 resetFlowCCFile();
             }
-            if (WebFuncType == eFuncType.ToolBoxLeech) {
+            if (WebFuncType == eFuncType.Web_Flow_Leech) {
                 resetToolboxLeenchFile();
             }
-            if (WebFuncType == eFuncType.ToolBoxMultiDown) {
+            if (WebFuncType == eFuncType.Web_Flow_MultiDown) {
                 resetToolboxMultiDownFile();
             }
         }
@@ -359,22 +359,22 @@ namespace DormeDor {
         /// Saves through the chosen module's view model.
         /// </summary>
         private void btnSave_Click(object sender, RoutedEventArgs e) {
-            if (WebFuncType == eFuncType.WebSecurity) {
+            if (WebFuncType == eFuncType.Web_Security) {
                 saveWebSecurity();
             }
-            if (WebFuncType == eFuncType.WebRedirect) {
+            if (WebFuncType == eFuncType.Web_Redirect) {
                 saveWebRedirect();
             }
-            if (WebFuncType == eFuncType.WordFilter) {
+            if (WebFuncType == eFuncType.Web_WordFilter) {
                 saveToolboxWordFilter();
             }
-            if (WebFuncType == eFuncType.FlowCC) {
+            if (WebFuncType == eFuncType.Web_Flow_CC) {
                 saveFlowCC();
             }
-            if (WebFuncType == eFuncType.ToolBoxLeech) {
+            if (WebFuncType == eFuncType.Web_Flow_Leech) {
                 saveToolboxLeench();
             }
-            if (WebFuncType == eFuncType.ToolBoxMultiDown) {
+            if (WebFuncType == eFuncType.Web_Flow_MultiDown) {
                 saveToolboxMultiDown();
             }
         }
@@ -383,22 +383,22 @@ namespace DormeDor {
         /// the stored state.
         /// </summary>
         private void btnClose_Click(object sender, RoutedEventArgs e) {
-            if (WebFuncType == eFuncType.WebSecurity) {
+            if (WebFuncType == eFuncType.Web_Security) {
                 resetWebSecurity();
             }
-            if (WebFuncType == eFuncType.WebRedirect) {
+            if (WebFuncType == eFuncType.Web_Redirect) {
                 resetWebRedirect();
             }
-            if (WebFuncType == eFuncType.WordFilter) {
+            if (WebFuncType == eFuncType.Web_WordFilter) {
                 resetToolboxWordFilter();
             }
-            if (WebFuncType == eFuncType.FlowCC) {
+            if (WebFuncType == eFuncType.Web_Flow_CC) {
                 resetFlowCC();
             }
-            if (WebFuncType == eFuncType.ToolBoxLeech) {
+            if (WebFuncType == eFuncType.Web_Flow_Leech) {
                 resetToolboxLeench();
             }
-            if (WebFuncType == eFuncType.ToolBoxMultiDown) {
+            if (WebFuncType == eFuncType.Web_Flow_MultiDown) {
                 resetToolboxMultiDown();
             }
 
