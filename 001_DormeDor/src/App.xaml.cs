@@ -7,22 +7,20 @@ using PC.Login;
 namespace DormeDor
 {
     /// <summary>
-    /// The start: configuration, style and the single-instance check come before any window or
-    /// view model, then the login window opens. ShutdownMode is OnMainWindowClose: the login
-    /// window is the main window until a login succeeds and hands that role to the main window.
+    /// The start: configuration and style come before any window or view model, then the login
+    /// window opens. ShutdownMode is OnMainWindowClose: the login window is the main window until
+    /// a login succeeds and hands that role to the main window. Several clients may run at once
+    /// (the login keeps one per server address through JMutex).
     /// </summary>
     public partial class App : Application
     {
-        private const string MutexName = "SYVIZA-DORMEDOR-2015";
-
         protected override void OnStartup(StartupEventArgs e)
         {
             base.OnStartup(e);
             Resource.ApplicationStartTime = DateTime.Now;
             // Every path the client builds starts from the working directory.
             Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
-            // The default title depends on the mode, so it is set before the config is loaded;
-            // a cloud login switches it later.
+            // The default title depends on the mode, so the mode is set before the config is loaded.
             Resource.LoginMode = eLoginMode.Single;
             if (!YSClient.CheckConfig())
             {
@@ -32,12 +30,6 @@ namespace DormeDor
                 return;
             }
             AppStyleHelper.SetAppSyle();
-            if (JMutex.ExistMutex(MutexName))
-            {
-                Shutdown();
-                return;
-            }
-            JMutex.CreateMutex(MutexName);
             new WinLogin().Show();
         }
     }

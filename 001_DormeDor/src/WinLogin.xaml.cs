@@ -35,7 +35,7 @@ namespace PC.Login
             if (YSClient.OEMConfig.ShowCloudLogin && YSClient.JudgeIsIntranet()
                 && new WinSetCloudCenterAd { Owner = this }.ShowDialog() == true)
             {
-                YSClient.RunClient();
+                YSClient.RunClient("云中心地址已修改，客户端将重新启动。");
             }
         }
 
