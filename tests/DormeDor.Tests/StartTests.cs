@@ -1,6 +1,5 @@
 using System.Runtime.Loader;
 using System.Xml.Linq;
-using JRpc;
 using Newtonsoft.Json.Linq;
 using PC.Common;
 using Xunit;
@@ -8,8 +7,8 @@ using Xunit;
 namespace DormeDor.Tests
 {
     /// <summary>
-    /// The start (001) without WPF: the shipped config.xml, direct login against the stand-in agent,
-    /// remembered cloud accounts. The login and main windows themselves are checked by reading.
+    /// The start (001) without WPF: the shipped config.xml and the remembered cloud accounts of the
+    /// login window (direct login: PCCommonTests). The windows themselves are checked by reading.
     /// </summary>
     public class StartTests
     {
@@ -50,32 +49,6 @@ namespace DormeDor.Tests
                 YSClient.SetCloudCenterAddress("centre.intranet");
                 var vars = XDocument.Load(path).Descendants("var").ToDictionary(A => (string)A.Attribute("name"), A => (string)A.Attribute("value"));
                 Assert.Equal(("centre.intranet", "555"), (vars["cloud_center"], vars["port"]));
-            });
-        }
-
-        [Fact]
-        public Task DirectLogin_WrongPasswordIsRefused_RightOneRegistersTheServer()
-        {
-            // The refused login frees its per-address mutex on the RPC thread; on Linux a named mutex
-            // closed off its owner's thread stays visible in the process, so it uses another host.
-            // The accepted one is released on the thread that took its mutex.
-            return Task.Run(() =>
-            {
-                var refused = new TaskCompletionSource<object>();
-                var vm = MainSingleViewModel.CreateInstance("linuxhost");
-                vm.OnConnectFail += (s, e) => refused.TrySetResult(e);
-                vm.Connect("linuxhost".ConvertToHids(), "root", "wrong", "");
-                Assert.True(refused.Task.Wait(TimeSpan.FromSeconds(20)));
-                Assert.False(Assert.IsType<ECR>(refused.Task.Result));
-
-                // OnConnectSuccess comes through the WPF dispatcher once the server is registered.
-                vm = MainSingleViewModel.CreateInstance("127.0.0.1");
-                vm.Connect("127.0.0.1".ConvertToHids(), "admin", "Admin@123", "");
-                Assert.True(SpinWait.SpinUntil(() => MainSingleViewModel.getAllServers().Any(A => A.ip == "127.0.0.1"), 20000));
-                // Registered under the machine id the agent gave, which the main window's menus use.
-                Assert.NotEqual("127.0.0.1", vm.MachineId);
-                Assert.Equal(1, Resource.GetMachineInfo(vm.MachineId).onlineStatus);
-                vm.Release();
             });
         }
 
