@@ -48,6 +48,9 @@ namespace PC.Common
     {
         Single=0,
         Cloud=1,
+        MainMode=2,
+        JRemote = Single, OfflinePasswordAgain = Single, Local = Single, Simple = Single, LOCAL = Single,
+        CENTER = Cloud,
         DOMAIN=10,    //域登录（PC客户端首次使用引导）
     }
 
@@ -151,7 +154,9 @@ namespace PC.Common
         account_customizedfunc=21,
 
         pc_realtimemonitoring=22,
-        uploadOperationLog = 23
+        uploadOperationLog = 23,
+        func_exist = 24,
+        AddWinClientExceptionLog = 25,
     }
 
     public enum ePayCode
@@ -241,6 +246,8 @@ namespace PC.Common
         POP_MICROPC_PROTECT = 400,   //白名单设置弹窗(POPUPDIALOG)
 
         None = 99999,
+
+        牧马人 = 203, MultiServerManager = 204,
     }
 
     public enum eWebserverType
@@ -522,9 +529,15 @@ namespace PC.Common
         /// Value 1 means this is not the last fortress admin; value 0 means it is the last one.
         /// </summary>
         FortressEnableNotice,           //堡垒机发生堡垒机策略发生变化,1不是最后一个堡垒机管理员,0是最后一个堡垒机管理员
-
+        MultiServerManager_Complete,
+        NoneRemind,
         POPUPDIALOG,                    //请求主窗口弹出功能设置对话框(Target为功能类型,Notification为机器ID)
         PROGRESSSTATUSCHANGED,          //进度状态变化(Sender为状态名)
+
+        NotifyCPU = MonitorCPUNotify, OnMemoryMonitored = MonitorMemortNotify, MonitorNetworkNotifyKey = MonitorNetworkNotify,
+        CheckServerVersionCompleted = ServerCheckVersionCompletedNotify, CHECK_SERVER_VERSION_COMPLETED = ServerCheckVersionCompletedNotify,
+        ServerSendUpdtCompleted = ServerSendUpdtCompletedNotify, UPDATE_SERVER_VERSION_COMPLETED = ServerSendUpdtCompletedNotify,
+        ServerOffLine = CloudServerOffLine, UPDATE_LOGIN_CENTER_STATUS = CloudServerOffLine, UPDATE_SERVER_STATUS = SignleOffLine,
     }
 
     public enum eColumnType
@@ -532,6 +545,7 @@ namespace PC.Common
         Add=0,
         Data=1,
         Nomal=2,
+        MainText = Data,
     }
 
     public enum eClientType
@@ -550,6 +564,7 @@ namespace PC.Common
         ePLANTFORM_HPUX = 4,
         ePLANTFORM_FREEBSD = 5,
         None = 6,
+        OS_WINDOWS = ePLANTFORM_WINDOWS, WIN = ePLANTFORM_WINDOWS,
     }
 
     public enum eCloudMonitorType
@@ -557,6 +572,12 @@ namespace PC.Common
         MonitorCPU = 0,
         MonitorMemory = 1,
         MonitorNetwork = 2,
+    }
+
+    public enum eOnLineStatus
+    {
+        Offline = 0,
+        Online = 1,
     }
 
     public enum AsyncStatus
