@@ -18,7 +18,11 @@ namespace DormeDor
         /// </summary>
         private void OnPopupDialog(NotificationMessage notify)
         {
-            if (!(notify.Target is eFuncType) || (eFuncType)notify.Target != eFuncType.POP_MICROPC_PROTECT)
+            // 014's white-list button names POP_MICROPC_PROTECT, the module pages of 009 their module.
+            eFuncType type = notify.Target is eFuncType ? (eFuncType)notify.Target : eFuncType.None;
+            type = type == eFuncType.POP_MICROPC_PROTECT ? eFuncType.Web_Security : type;
+            if (type != eFuncType.Web_Security && type != eFuncType.Web_Redirect && type != eFuncType.Web_WordFilter
+                && type != eFuncType.Web_Flow_CC && type != eFuncType.Web_Flow_Leech && type != eFuncType.Web_Flow_MultiDown)
             {
                 return;
             }
@@ -30,7 +34,7 @@ namespace DormeDor
                 Width = 500,
                 Height = 450,
                 WindowStartupLocation = WindowStartupLocation.CenterOwner,
-                Content = new JWebSettingUI { WebFuncType = eFuncType.Web_Security }
+                Content = new JWebSettingUI { WebFuncType = type }
             }.ShowDialog()));
         }
     }

@@ -95,6 +95,26 @@ namespace DormeDor
         {
             switch (type)
             {
+                case eFuncType.HomePage:
+                case eFuncType.Web_TorbeToServerPage:
+                    return new DormeDor.ServerPage.Page_S0_TorbeTo(machineId);
+                case eFuncType.ProcessEx:
+                    return new DormeDor.ProcessEx.Protect.MainSettingUI(machineId);
+                case eFuncType.Web_Security:
+                    return new DormeDor.Web.Security.MainUI(machineId);
+                case eFuncType.Web_Redirect:
+                case eFuncType.Web_Flow_CC:
+                case eFuncType.Web_WordFilter:
+                case eFuncType.Web_Flow_Leech:
+                case eFuncType.Web_Flow_MultiDown:
+                case eFuncType.ToolBox_User_CDN:
+                case eFuncType.Web_High:
+                    // The other 应用防护 features open as their tab of the toolbox.
+                    (DialogViewModel.CreateViewModel(machineId, typeof(DormeDor.ProcessEx.Protect.MainViewModel)) as DormeDor.ProcessEx.Protect.MainViewModel).RequestFuncType = type;
+                    return new DormeDor.ProcessEx.Protect.MainSettingUI(machineId);
+                case eFuncType.ToolBox_Desktop:
+                    WindowHelper.ShowWinMstsc(Resource.GetMachineInfo(machineId));
+                    return null;
                 default:
                     return null;
             }
