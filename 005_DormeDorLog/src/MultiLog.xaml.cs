@@ -34,7 +34,7 @@ namespace DormeDor.Log
 		{
 			this.InitializeComponent();
 
-            IMessengerEx.Register("SYVIZA-DORMEDOR-2015", this, eNotifyType.OnWindowSizeChange, OnWindowSizeChangeNotify);
+            IMessengerEx.Register("SYVIZA-DORMEDOR-2015", this, eNotifyType.WindowSizeChangeNotify, OnWindowSizeChangeNotify);
             multiLogVM = DialogViewModel.CreateViewModel(typeof(MultiLogViewModel)) as MultiLogViewModel;
             this.DataContext = multiLogVM;
 

@@ -20,7 +20,7 @@ namespace DormeDor.LoginProtect
         /// </summary>
         public static login_protect_item_vo ConvertEx(this UserRestrictInfo_V2 param)
         {
-            var item = new login_protect_item_vo { type = eColumnType.LOGIN_USER, uid = param.uid, uname = param.uname, is_restrict = param.is_restrict, treatment = param.treatment ? 1u : 0u, alarm_method = param.alarm_method, extend_auth = param.extend_auth };
+            var item = new login_protect_item_vo { type = eColumnType.Data, uid = param.uid, uname = param.uname, is_restrict = param.is_restrict, treatment = param.treatment ? 1u : 0u, alarm_method = param.alarm_method, extend_auth = param.extend_auth };
 
             if (param.uips == null || param.uips.Length == 0)
             {
@@ -94,7 +94,7 @@ namespace DormeDor.LoginProtect
         /// </summary>
         public static login_protect_item_vo ConvertEx(this UserRestrictInfo_V3 param)
         {
-            var item = new login_protect_item_vo { type = eColumnType.LOGIN_USER, uid = param.uid, uname = param.uname, is_restrict = param.is_restrict, treatment = param.treatment ? 1u : 0u, alarm_method = param.alarm_method, extend_auth = param.extend_auth };
+            var item = new login_protect_item_vo { type = eColumnType.Data, uid = param.uid, uname = param.uname, is_restrict = param.is_restrict, treatment = param.treatment ? 1u : 0u, alarm_method = param.alarm_method, extend_auth = param.extend_auth };
 
             if (param.uips == null || param.uips.Length == 0)
             {
@@ -363,7 +363,7 @@ namespace DormeDor.LoginProtect
             if (target == null)
                 target = new login_protect_item_vo();
 
-            target.type = eColumnType.LOGIN_USER;
+            target.type = eColumnType.Data;
             target.uid = source.uid;
             target.uname = source.uname;
             target.alarm_method = source.alarm_method;

@@ -40,7 +40,7 @@ namespace DormeDor.LoginProtect
             {
                 // Unix servers have no computer-name filter, so that row is hidden and the control
                 // shrunk to match.
-                if (m.ServerOS == PC.Common.OSType.Unix)
+                if (m.ServerOS == PC.Common.OSType.ePLANTFORM_LINUX)
                 {
                     this.gridPCName.Visibility = System.Windows.Visibility.Collapsed;
                     this.Height = 420;

@@ -151,7 +151,7 @@ namespace DormeDor.LoginProtect
             PC.Common.MachineInfo m = PC.Common.Resource.GetMachineInfo(this.MachineId);
             // Throws if the machine is not found; Windows and Unix servers use different RPC
             // calls, and other OS types leave the mask shown.
-            if (m.ServerOS == PC.Common.OSType.Windows)
+            if (m.ServerOS == PC.Common.OSType.ePLANTFORM_WINDOWS)
             {
                 JRpc.WinSysInfoUser.WinSysInfoUser mp_win = new JRpc.WinSysInfoUser.WinSysInfoUser();
                 mp_win.get_all_user_info += (JRpc.WinSysInfoUser.WinSysUserInfo[] win_uis_param, ECR ec, Object user_param) =>
@@ -198,7 +198,7 @@ namespace DormeDor.LoginProtect
 
                 mp_win.call_get_all_user_info_async(this.hids);
             }
-            else if (m.ServerOS == PC.Common.OSType.Unix)
+            else if (m.ServerOS == PC.Common.OSType.ePLANTFORM_LINUX)
             {
                 JRpc.UnixSysInfoUser.UnixSysInfoUser mp_unix = new JRpc.UnixSysInfoUser.UnixSysInfoUser();
                 mp_unix.get_users_info += (JRpc.UnixSysInfoUser.UnixSysUserData[] user, ECR ec, Object user_param) =>
@@ -374,8 +374,8 @@ namespace DormeDor.LoginProtect
 
             string paramString = param.ToString();
 
-            // Splits "begin - end"; the surrounding spaces stay on each half as written by
-            // IPAddressRange.
+            // Splits "begin - end" as written by IPAddressRange; the surrounding spaces are trimmed
+            // off each half.
             string[] items = paramString.Split(new string[] { "-" }, StringSplitOptions.RemoveEmptyEntries);
 
             // Anything not splitting into exactly two parts is ignored without opening the dialog.
@@ -385,8 +385,8 @@ namespace DormeDor.LoginProtect
             }
 
             JIPRangeViewModel vm = new JIPRangeViewModel();
-            vm.IPAddressBegin = items[0];
-            vm.IPAddressEnd = items[1];
+            vm.IPAddressBegin = items[0].Trim();
+            vm.IPAddressEnd = items[1].Trim();
 
             JIPRange v = new JIPRange();
             bool? isOk = DialogHelper.ShowSubDialog(v, "IP范围设置", vm, this.ViewBaseWin);
@@ -437,8 +437,8 @@ namespace DormeDor.LoginProtect
             }
 
             JTimeRangeViewModel vm = new JTimeRangeViewModel();
-            vm.TimeBegin = items[0];
-            vm.TimeEnd = items[1];
+            vm.TimeBegin = items[0].Trim();
+            vm.TimeEnd = items[1].Trim();
 
             JTimeRange v = new JTimeRange();
             bool? isOk = DialogHelper.ShowSubDialog(v, "时间范围设置", vm, this.ViewBaseWin);
@@ -485,7 +485,7 @@ namespace DormeDor.LoginProtect
                 return;
             }
 
-            string item = rule.PCNames.FirstOrDefault(A => A != paramS && A == vm.PCName);
+            string item = rule.PCNames.FirstOrDefault(A => A != paramS && A == vm.PCName.Trim());
             if (item != null)
             {
                 return;
@@ -494,7 +494,7 @@ namespace DormeDor.LoginProtect
             int index = rule.PCNames.IndexOf(paramS);
             if (index != -1)
             {
-                rule.PCNames[index] = vm.PCName;
+                rule.PCNames[index] = vm.PCName.Trim();
             }
 
             Helper.SetDesc(rule);
@@ -525,7 +525,7 @@ namespace DormeDor.LoginProtect
                 return;
             }
 
-            string item = rule.Domains.FirstOrDefault(A => A != paramS && A == vm.ADName);
+            string item = rule.Domains.FirstOrDefault(A => A != paramS && A == vm.ADName.Trim());
             if (item != null)
             {
                 return;
@@ -534,7 +534,7 @@ namespace DormeDor.LoginProtect
             int index = rule.Domains.IndexOf(paramS);
             if (index != -1)
             {
-                rule.Domains[index] = vm.ADName;
+                rule.Domains[index] = vm.ADName.Trim();
             }
 
             Helper.SetDesc(rule);
@@ -668,9 +668,8 @@ namespace DormeDor.LoginProtect
                 return;
             }
 
-            // Duplicate check runs on the untrimmed name while the stored value is trimmed, so "
-            // pc1" and "pc1" are compared as different.
-            string item = rule.PCNames.FirstOrDefault(A => A == vm.PCName);
+            // The duplicate check compares the trimmed name, as it is stored.
+            string item = rule.PCNames.FirstOrDefault(A => A == vm.PCName.Trim());
             if (item != null)
             {
                 return;
@@ -693,7 +692,7 @@ namespace DormeDor.LoginProtect
                 return;
             }
 
-            string item = rule.Domains.FirstOrDefault(A => A == vm.ADName);
+            string item = rule.Domains.FirstOrDefault(A => A == vm.ADName.Trim());
             if(item != null)
             {
                 return;

@@ -9,8 +9,6 @@ using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
 using PC.Common;
 using JRpc.LoginRestrict;
-using JRpc.ClienUserBLStatus;
-using JRpc.SystemUtils;
 using JRpc.ServerBaseInfo;
 using System.Collections.ObjectModel;
 using System.Windows.Controls;
@@ -34,13 +32,13 @@ namespace DormeDor.LoginProtect
         public MainViewModel(string machieId)
             : base(machieId)
         {
-            IMessengerEx.Register(machieId, this, eNotifyType.ProtectItemPowerChange, OnNotifySysPowerChange);
-            Func = FuncMeunViewModel.CreateInstance(machieId).GetMeunByType(eFuncType.FW_LOGIN_PROTECT);
+            IMessengerEx.Register(machieId, this, eNotifyType.NotifySysPowerChange, OnNotifySysPowerChange);
+            Func = FuncMeunViewModel.CreateInstance(machieId).GetMeunByType(eFuncType.System_Protect_Login);
             opt_service_vm = ServiceViewModel.CreateInstance(this.MachineId);
             Config = new LoginProtectVO();
             Config.items = new ObservableCollection<login_protect_item_vo>();
             Machine = PC.Common.Resource.GetMachineInfo(this.MachineId);
-            if (Machine != null && Machine.ServerOS == OSType.Linux)
+            if (Machine != null && Machine.ServerOS == OSType.ePLANTFORM_LINUX)
             {
                 this.Config.MessageDesc = "SSH使用Public Key方式登录系统时, 如果遇到无法登录的情况, 请关闭登录防护功能。";
             }
@@ -120,7 +118,7 @@ namespace DormeDor.LoginProtect
             LoginRestrict rpc_instance = new LoginRestrict();
             //加载远程端口。
             //判断系统，是windows，还是linux
-            if (Machine.ServerOS == OSType.Windows)
+            if (Machine.ServerOS == OSType.ePLANTFORM_WINDOWS)
             {
                 this.Config.ShowWindowsFunc = Visibility.Visible;
 
@@ -148,7 +146,7 @@ namespace DormeDor.LoginProtect
                 };
                 rpc_instance.call_get_remote_desktop_port_async(hids);
             }
-            if (Machine.ServerOS == OSType.Linux)
+            if (Machine.ServerOS == OSType.ePLANTFORM_LINUX)
             {
                 this.Config.ShowLinuxFunc = Visibility.Visible;
                 uint tmp_ssh_port = 0;
@@ -176,7 +174,7 @@ namespace DormeDor.LoginProtect
             }
 
             //加载规则列表
-            LoginMode mode = Resource.LoginMode;
+            eLoginMode mode = Resource.LoginMode;
             if (this.Config.items == null)
             {
                 this.Config.items = new ObservableCollection<login_protect_item_vo>();
@@ -223,7 +221,7 @@ namespace DormeDor.LoginProtect
                                 tmp_lst_login_rules.ForEach(A => Config.items.Add(A));
                                 // The ADD row always goes last. AddItem inserts new rules at Count
                                 // - 1 to keep it there, so nothing may be appended after it.
-                                Config.items.Add(new login_protect_item_vo() { type = eColumnType.ADD });
+                                Config.items.Add(new login_protect_item_vo() { type = eColumnType.Add });
                             }));
                     };
                     rpc_instance.call_get_all_restrict_infos_v2_async(hids);
@@ -237,7 +235,7 @@ namespace DormeDor.LoginProtect
                         tmp_lst_login_rules.ForEach(A => Config.items.Add(A));
                         // Same layout as the v2 path: loaded rules first, then one trailing ADD
                         // placeholder row.
-                        Config.items.Add(new login_protect_item_vo() { type = eColumnType.ADD });
+                        Config.items.Add(new login_protect_item_vo() { type = eColumnType.Add });
                     }));
                 }
             };
@@ -249,7 +247,7 @@ namespace DormeDor.LoginProtect
         private void AddItem(object param)
         {
             login_protect_item_vo tmp_add_rule = new login_protect_item_vo();
-            tmp_add_rule.type = eColumnType.DATA;
+            tmp_add_rule.type = eColumnType.Data;
             tmp_add_rule.IPAddress = new ObservableCollection<string>();
             tmp_add_rule.Times = new ObservableCollection<string>();
             tmp_add_rule.PCNames = new ObservableCollection<string>();
@@ -327,7 +325,7 @@ namespace DormeDor.LoginProtect
             }
             // Editing works on a JSON copy, so cancelling or a failed save leaves the shown row
             // unchanged. The copy is written back with Copy only after the server accepts it.
-            login_protect_item_vo tmp_edit_rule = tmp_item_vo.JsonCopy();
+            login_protect_item_vo tmp_edit_rule = tmp_item_vo.CloneEx();
             LoginRuleEditViewModel vm = new LoginRuleEditViewModel(this.MachineId);
             vm.isEditMode = true;
             // In edit mode the user list holds only the rule's own user and the selector is
@@ -377,11 +375,11 @@ namespace DormeDor.LoginProtect
                     if (ec)
                     {
                         tmp_item_vo.Copy(tmp_edit_rule);
-                        ClientLog.UploadLogToCloudCenter(this.MachineId, "LoginRestrict.call_set_user_restrict_v3_async", "修改登录防护规则", OperationLogType.OP_UPDATE, ec, JsonHelper.ToJsonString(tmp_edit_rule));
+                        ClientLog.UploadLogToCloudCenter(this.MachineId, "LoginRestrict.call_set_user_restrict_v2_async", "修改登录防护规则", OperationLogType.OP_UPDATE, ec, JsonHelper.ToJsonString(tmp_edit_rule));
                     }
                     else
                     {
-                        ClientLog.UploadLogToCloudCenter(this.MachineId, "LoginRestrict.call_set_user_restrict_v3_async", "修改登录防护规则", OperationLogType.OP_UPDATE, ec, ec.Desc());
+                        ClientLog.UploadLogToCloudCenter(this.MachineId, "LoginRestrict.call_set_user_restrict_v2_async", "修改登录防护规则", OperationLogType.OP_UPDATE, ec, ec.Desc());
                     }
                     this.ShowMask = false;
                 }));
@@ -413,7 +411,7 @@ namespace DormeDor.LoginProtect
                         this.Config.items.Remove(rule_item);
                     }
                     this.ShowMask = false;
-                    ClientLog.UploadLogToCloudCenter(this.MachineId, "LoginRestrict.call_set_user_restrict_v2_async", "删除登录防护规则：" + rule_item.uid, OperationLogType.OP_DELETE, ec, ec.Desc());
+                    ClientLog.UploadLogToCloudCenter(this.MachineId, "LoginRestrict.call_del_user_restrict_async", "删除登录防护规则：" + rule_item.uid, OperationLogType.OP_DELETE, ec, ec.Desc());
                 }));
             };
             rpc_instance.call_del_user_restrict_async(this.hids, rule_item.uid);
@@ -446,7 +444,7 @@ namespace DormeDor.LoginProtect
                                 rule_item.is_restrict = !rule_item.is_restrict;
                             }
                             this.ShowMask = false;
-                            ClientLog.UploadLogToCloudCenter(this.MachineId, "LoginRestrict.call_close_user_restrict_async", "开启登录防护规则：" + rule_item.uid, OperationLogType.SERVICE_START, ec, ec.Desc());
+                            ClientLog.UploadLogToCloudCenter(this.MachineId, "LoginRestrict.call_open_user_restrict_async", "开启登录防护规则：" + rule_item.uid, OperationLogType.SERVICE_START, ec, ec.Desc());
                         }));
                 };
                 rpc_instance.call_open_user_restrict_async(this.hids, rule_item.uid);
@@ -547,7 +545,7 @@ namespace DormeDor.LoginProtect
                             // This runs before the callback updates Default, so the logged old
                             // port is still the previous server value, taken from the Linux or
                             // Windows field according to the OS.
-                            ClientLog.UploadLogToCloudCenter(this.MachineId, "LoginRestrict.call_set_remote_desktop_port_async", string.Format("修改登录防护端口号为{0},旧端口:{1}", port, Machine.ServerOS == OSType.Linux ? Config.LinuxSSHDefaultPort : Config.WindowsRemoteDefaultPort), OperationLogType.OP_UPDATE, ec, ec.Desc());
+                            ClientLog.UploadLogToCloudCenter(this.MachineId, "LoginRestrict.call_set_remote_desktop_port_async", string.Format("修改登录防护端口号为{0},旧端口:{1}", port, Machine.ServerOS == OSType.ePLANTFORM_LINUX ? Config.LinuxSSHDefaultPort : Config.WindowsRemoteDefaultPort), OperationLogType.OP_UPDATE, ec, ec.Desc());
                             if (callBack != null)
                             {
                                 callBack(ec);
@@ -635,7 +633,7 @@ namespace DormeDor.LoginProtect
                             }
                             // Other views are told about the new switch state only after the
                             // service call succeeds.
-                            IMessengerEx.Send(new NotificationMessage(eFuncType.FW_LOGIN_PROCTECT_SWITCH, this.Power, this.MachineId), eNotifyType.SysPowerChange);
+                            IMessengerEx.Send(new NotificationMessage(eFuncType.System_Protect_Login, this.Power, this.MachineId), eNotifyType.NotifySysPowerChange);
                         }));
                     });
                 }));
@@ -662,11 +660,11 @@ namespace DormeDor.LoginProtect
                 }
             }
             // Sender is cast to eFuncType, so any non-fix message on this channel must carry an
-            // eFuncType sender. A bool Target is expected for FW_LOGIN_PROTECT.
+            // eFuncType sender. A bool Target is expected for System_Protect_Login.
             eFuncType tmp_message_enum = (eFuncType)notify.Sender;
             switch (tmp_message_enum)
             {
-                case eFuncType.FW_LOGIN_PROTECT:
+                case eFuncType.System_Protect_Login:
                     tmp_power = (bool)(notify.Target);
                     this.Power = tmp_power;
                     break;
@@ -676,7 +674,7 @@ namespace DormeDor.LoginProtect
         {
             // This matches the registration in the constructor, so a disposed view model stops
             // receiving power notifications.
-            IMessengerEx.Unregister(this.MachineId, this, eNotifyType.ProtectItemPowerChange);
+            IMessengerEx.Unregister(this.MachineId, this, eNotifyType.NotifySysPowerChange);
             base.Dispose();
         }
     }
