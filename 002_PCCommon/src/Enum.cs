@@ -263,6 +263,7 @@ namespace PC.Common
         Import = 9,//导入
         Export = 10,//导出
         Undefine= 9999, //未定义      
+        OP = Add, OP_UPDATE = Modify, OP_DELETE = Delete, SERVICE_START = Open, SERVICE_CLOSE = Close,
     }
 
     /// <summary>
@@ -437,6 +438,7 @@ namespace PC.Common
         eCloseIISNet = 15,    //IIS.net模块
 
         Normal = 9999,
+        Start = eInstallPlugin, Stop = eUnInstallPlugin,
     }
 
     public enum eIPListType
@@ -512,6 +514,7 @@ namespace PC.Common
         /// Value 1 means this is not the last fortress admin; value 0 means it is the last one.
         /// </summary>
         FortressEnableNotice,           //堡垒机发生堡垒机策略发生变化,1不是最后一个堡垒机管理员,0是最后一个堡垒机管理员
+        SSHPortChanged,
     }
 
     public enum eColumnType

@@ -65,7 +65,7 @@ namespace DormeDor.Log
                 MessageBox.Show("请输入或选择服务器名称.");
                 return;
             }
-            if (SelectServer.onlineStatus != (int)MachineInfo.OnlineStatus.Online)
+            if (SelectServer.onlineStatus != (int)eOnLineStatus.Online)
             {
                 MessageBox.Show("服务器无法连接.");
                 return;
