@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -112,8 +113,6 @@ namespace DormeDor.Log
                 { LogType.eLOG_TYPE_MONITOR, "监控日志" },
             };
             SelectLogType = LogType.eLog_TYPE_NONE;
-            BeginTime = DateTime.Today.AddDays(-7);
-            EndTime = DateTime.Today.AddDays(1).AddSeconds(-1);
             CurrentPgInfo = new LogPageInfo();
             LogSource = new ObservableCollection<QueryLogInfoEx>();
             QueryCommand = new RelayCommand(SearchLog);
@@ -214,7 +213,8 @@ namespace DormeDor.Log
         }
 
         /// <summary>
-        /// Filter of the query from the date range and the keyword; quotes in the keyword are doubled.
+        /// Filter of the query from the days of the date range and the keyword; quotes in the keyword
+        /// are doubled.
         /// </summary>
         public string Condition
         {
@@ -223,11 +223,11 @@ namespace DormeDor.Log
                 List<string> tmp_conditions = new List<string>();
                 if (BeginTime.HasValue)
                 {
-                    tmp_conditions.Add(string.Format("time >= '{0:yyyy-MM-dd HH:mm:ss}'", BeginTime.Value));
+                    tmp_conditions.Add(string.Format(CultureInfo.InvariantCulture, "time >= '{0:yyyy-MM-dd} 00:00:00'", BeginTime.Value));
                 }
                 if (EndTime.HasValue)
                 {
-                    tmp_conditions.Add(string.Format("time <= '{0:yyyy-MM-dd HH:mm:ss}'", EndTime.Value));
+                    tmp_conditions.Add(string.Format(CultureInfo.InvariantCulture, "time <= '{0:yyyy-MM-dd} 23:59:59'", EndTime.Value));
                 }
                 if (!string.IsNullOrWhiteSpace(KeyWord))
                 {

@@ -23,6 +23,8 @@ namespace JRpc
         public string installed { get; set; }
         /// <summary>False: the agent's protection drivers are not loaded (no zones, no IP blacklist driver).</summary>
         public bool drivers { get; set; } = true;
+        /// <summary>False: an agent older than the v3 login-restrict calls (with domains); they answer NO_IMPL.</summary>
+        public bool restrict_v3 { get; set; } = true;
         /// <summary>Optional starting state: key = store name, value = its JSON (see Host.Seed).</summary>
         public JObject seed { get; set; }
 

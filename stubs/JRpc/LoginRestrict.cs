@@ -64,6 +64,7 @@ namespace JRpc.LoginRestrict
         // v2 and v3 rules share one store of V3 records (V3 = V2 + domains), keyed by user id.
         private static List<UserRestrictInfo_V3> Rules(Host h) { return h.List<UserRestrictInfo_V3>("user_restrict"); }
         private static UserRestrictInfo_V3 Rule(Host h, string uid) { var r = Rules(h).FirstOrDefault(x => x.uid == uid); if (r == null) throw Rpc.Fail(ECR.NOT_FOUND); return r; }
+        private static Host V3(Host h) { if (!h.Info.restrict_v3) throw Rpc.NoImpl(); return h; }
         private static void Set(Host h, string uid, UserRestrictInfo_V3 info)
         {
             if (info == null || string.IsNullOrEmpty(uid)) throw Rpc.Fail(ECR.INVALID_PARAM);
@@ -81,7 +82,7 @@ namespace JRpc.LoginRestrict
         public void call_get_all_restrict_infos_v2_async(string[] hids, object user_param = null)
             { Rpc.Post(hids, h => Rules(h).Select(x => JObject.FromObject(x).ToObject<UserRestrictInfo_V2>()).ToArray(), r => get_all_restrict_infos_v2?.Invoke(r, ECR.OK, user_param), e => get_all_restrict_infos_v2_end?.Invoke(e, user_param)); }
         public void call_get_all_restrict_infos_v3_async(string[] hids, object user_param = null)
-            { Rpc.Post(hids, h => Rules(h).ToArray(), r => get_all_restrict_infos_v3?.Invoke(r, ECR.OK, user_param), e => get_all_restrict_infos_v3_end?.Invoke(e, user_param)); }
+            { Rpc.Post(hids, h => Rules(V3(h)).ToArray(), r => get_all_restrict_infos_v3?.Invoke(r, ECR.OK, user_param), e => get_all_restrict_infos_v3_end?.Invoke(e, user_param)); }
         public void call_get_remote_desktop_port_async(string[] hids, object user_param = null)
             { Rpc.Post(hids, h => h.Get("remote_desktop_port", () => h.Windows ? 3389u : 22u), r => get_remote_desktop_port?.Invoke(r, ECR.OK, user_param), e => get_remote_desktop_port_end?.Invoke(e, user_param)); }
         public void call_open_user_restrict_async(string[] hids, string uid, object user_param = null)
@@ -91,6 +92,6 @@ namespace JRpc.LoginRestrict
         public void call_set_user_restrict_v2_async(string[] hids, string uid, UserRestrictInfo_V2 info, object user_param = null)
             { Rpc.Post(hids, h => Set(h, uid, JObject.FromObject(info).ToObject<UserRestrictInfo_V3>()), e => set_user_restrict_v2_end?.Invoke(e, user_param)); }
         public void call_set_user_restrict_v3_async(string[] hids, string uid, UserRestrictInfo_V3 info, object user_param = null)
-            { Rpc.Post(hids, h => Set(h, uid, Rpc.Copy(info)), e => set_user_restrict_v3_end?.Invoke(e, user_param)); }
+            { Rpc.Post(hids, h => Set(V3(h), uid, Rpc.Copy(info)), e => set_user_restrict_v3_end?.Invoke(e, user_param)); }
     }
 }

@@ -54,12 +54,25 @@ namespace JRpc.QueryLog
             for (int i = 0; i < logs.Count; i++) if (logs[i].id == 0) logs[i].id = (uint)(i == 0 ? 1 : logs[i - 1].id + 1);
             return logs;
         }
-        /// <summary>Rows of a type within the condition's id bound ("id <= N"), newest first.</summary>
+        /// <summary>Rows of a type within the condition's id bound ("id <= N"), time bounds ("time >= 'yyyy-MM-dd HH:mm:ss'",
+        /// "time <= '…'") and text ("desc like '%text%'", quotes doubled), newest first.</summary>
         private static IEnumerable<LogRow> Select(Host h, uint type, string condition)
         {
             Match m = Regex.Match(condition ?? "", @"\bid\s*<=\s*(\d+)");
             uint max = m.Success ? uint.Parse(m.Groups[1].Value) : uint.MaxValue;
-            return Logs(h).Where(l => l.type == type && l.id <= max).OrderByDescending(l => l.id);
+            var rows = Logs(h).Where(l => l.type == type && l.id <= max);
+            foreach (Match t in Regex.Matches(condition ?? "", @"\btime\s*(>=|<=)\s*'([^']*)'"))
+            {
+                string op = t.Groups[1].Value, bound = t.Groups[2].Value;
+                rows = rows.Where(l => op == ">=" ? string.CompareOrdinal(l.time ?? "", bound) >= 0 : string.CompareOrdinal(l.time ?? "", bound) <= 0);
+            }
+            Match d = Regex.Match(condition ?? "", @"\bdesc\s+like\s+'%((?:[^']|'')*)%'");
+            if (d.Success)
+            {
+                string text = d.Groups[1].Value.Replace("''", "'");
+                rows = rows.Where(l => (l.desc ?? "").IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0);
+            }
+            return rows.OrderByDescending(l => l.id);
         }
         private static QueryLogInfo[] Query(Host h, uint type, string limit)
         {
