@@ -7,6 +7,9 @@ using System.Linq;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
+// The tests set up hosts and their stores directly.
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("DormeDor.Tests")]
+
 namespace JRpc
 {
     /// <summary>One host of agent_hosts.json.</summary>
