@@ -381,8 +381,7 @@ namespace DormeDor.Log
                 time = log.time,
                 desc = log.desc,
                 machineId = MachineId,
-                server = SelectServer == null ? null : SelectServer.name,
-                ParentWindow = ViewBaseWin
+                server = SelectServer == null ? null : SelectServer.name
             };
             DateTime dt;
             if (DateTime.TryParse(log.time, out dt))
