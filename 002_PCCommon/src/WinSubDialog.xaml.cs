@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -14,6 +15,11 @@ namespace PC.Common
         /// 是否已经初始化标题
         /// </summary>
         private bool isInit;
+
+        /// <summary>
+        /// Held here because CommandManager keeps its handlers only weakly.
+        /// </summary>
+        private EventHandler requerySave;
 
         /// <summary>
         /// 标题
@@ -114,6 +120,27 @@ namespace PC.Common
                 return;
 
             isInit = true;
+            DialogViewModel contentViewModel = (this.DataContext ?? (panelContent.Child as FrameworkElement)?.DataContext) as DialogViewModel;
+            if (contentViewModel != null)
+            {
+                // The view model closes the dialog through its DialogResult, and its Save command
+                // is requeried whenever WPF requeries commands.
+                PropertyChangedEventHandler onResult = (s, args) =>
+                {
+                    if (args.PropertyName == "DialogResult" && contentViewModel.DialogResult.HasValue && this.IsVisible)
+                    {
+                        this.DialogResult = contentViewModel.DialogResult;
+                    }
+                };
+                requerySave = (s, args) => contentViewModel.SaveCommand.RaiseCanExecuteChanged();
+                contentViewModel.PropertyChanged += onResult;
+                CommandManager.RequerySuggested += requerySave;
+                Closed += (s, args) =>
+                {
+                    contentViewModel.PropertyChanged -= onResult;
+                    CommandManager.RequerySuggested -= requerySave;
+                };
+            }
             if (string.IsNullOrEmpty(txtCaption.Text))
             {
                 // The OEM title fills an empty caption, so the check below always returns early.
