@@ -270,6 +270,7 @@ namespace PC.Common
         Import = 9,//导入
         Export = 10,//导出
         Undefine= 9999, //未定义      
+        OP = Add, OP_UPDATE = Modify, OP_DELETE = Delete, SERVICE_START = Open, SERVICE_CLOSE = Close,
     }
 
     /// <summary>
@@ -444,6 +445,7 @@ namespace PC.Common
         eCloseIISNet = 15,    //IIS.net模块
 
         Normal = 9999,
+        Start = eInstallPlugin, Stop = eUnInstallPlugin,
     }
 
     public enum eIPListType
@@ -521,6 +523,7 @@ namespace PC.Common
         FortressEnableNotice,           //堡垒机发生堡垒机策略发生变化,1不是最后一个堡垒机管理员,0是最后一个堡垒机管理员
         MultiServerManager_Complete,
         NoneRemind,
+        SSHPortChanged,
 
         NotifyCPU = MonitorCPUNotify, OnMemoryMonitored = MonitorMemortNotify, MonitorNetworkNotifyKey = MonitorNetworkNotify,
         CheckServerVersionCompleted = ServerCheckVersionCompletedNotify, CHECK_SERVER_VERSION_COMPLETED = ServerCheckVersionCompletedNotify,
