@@ -2,21 +2,13 @@ using GalaSoft.MvvmLight.Messaging;
 using JRpc.AsveSecModelControl;
 using Microsoft.Win32;
 using PC.Common;
-using PC.Common.YSClient;
+using static PC.Common.YSClient;
 using PC.Controls;
-using PC.Controls.CustomControl.ImportMessageBoxEx;
-using PC.Controls.CustomControl.TipMessageBoxEx;
-using PC.Fortress.Model;
-using PC.Monitor.SystemEx;
-using PC.PageFactory;
-using PC.Web.FileUpload;
-using PC.Web.Security;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using MessageBox = PC.Controls.CustomControl.TipMessageBoxEx.MessageBox;
 
 namespace DormeDor
 {
@@ -27,7 +19,7 @@ namespace DormeDor
     {
         /// <summary>
         /// Builds one context-menu item for the given operation and, for submenu operations,
-        /// recursively builds its children. Submenu parents get OptType Hide and lose the click
+        /// recursively builds its children. Submenu parents get OptType Nomal and lose the click
         /// handler, so only leaf items dispatch to MenuItemEx_Click. For a single checked online
         /// server, some submenus start with a disabled "loading" placeholder that an async reply
         /// later replaces.
@@ -42,23 +34,23 @@ namespace DormeDor
 
             switch (param_opt_type)
             {
-                case eMultiOperateType.AddGroup:
+                case eMultiOperateType.Group_Add:
                     tmp_menu_item.Header = "添加分组";
                     break;
-                case eMultiOperateType.Refresh:
+                case eMultiOperateType.Group_Refer:
                     tmp_menu_item.Header = "刷新";
                     break;
-                case eMultiOperateType.Rename:
+                case eMultiOperateType.Group_Rename:
                     tmp_menu_item.Header = "重命名";
                     break;
-                case eMultiOperateType.Delete:
+                case eMultiOperateType.Group_Delete:
                     tmp_menu_item.Header = "删除";
                     break;
-                case eMultiOperateType.MoveTo:
+                case eMultiOperateType.Group_Move:
                     tmp_menu_item.Header = "移动至";
                     // The parent "move to" item only opens the list of groups; each child carries
-                    // the real MoveTo type and the target group id in Key.
-                    tmp_menu_item.OptType = eMultiOperateType.Hide;
+                    // the real Group_Move type and the target group id in Key.
+                    tmp_menu_item.OptType = eMultiOperateType.Nomal;
                     tmp_menu_item.Click -= MenuItemEx_Click;
 
                     // Distinct groups of the checked servers, with group "-2" dropped so it never
@@ -92,7 +84,7 @@ namespace DormeDor
                         tmp_sub_menu_item = new MenuItemEx();
                         tmp_sub_menu_item.Key = tmp_item.id;
                         tmp_sub_menu_item.Header = tmp_item.name;
-                        tmp_sub_menu_item.OptType = eMultiOperateType.MoveTo;
+                        tmp_sub_menu_item.OptType = eMultiOperateType.Group_Move;
                         tmp_sub_menu_item.Click += new RoutedEventHandler(MenuItemEx_Click);
                         tmp_menu_item.Items.Add(tmp_sub_menu_item);
 
@@ -106,7 +98,7 @@ namespace DormeDor
                         tmp_sub_menu_item = new MenuItemEx();
                         tmp_sub_menu_item.Key = "-1";
                         tmp_sub_menu_item.Header = "默认分组";
-                        tmp_sub_menu_item.OptType = eMultiOperateType.MoveTo;
+                        tmp_sub_menu_item.OptType = eMultiOperateType.Group_Move;
                         tmp_sub_menu_item.Click += new RoutedEventHandler(MenuItemEx_Click);
                         // Inserted at index 0 so the default group always heads the target list,
                         // whatever order the groups came in.
@@ -114,70 +106,70 @@ namespace DormeDor
                     }
 
                     break;
-                case eMultiOperateType.AddServer:
+                case eMultiOperateType.Server_Add:
                     tmp_menu_item.Header = "添加服务器";
                     break;
-                case eMultiOperateType.Rename2:
+                case eMultiOperateType.Server_Rename:
                     tmp_menu_item.Header = "重命名";
                     break;
-                case eMultiOperateType.DeleteServer:
+                case eMultiOperateType.Server_Delete:
                     tmp_menu_item.Header = "删除服务器";
                     break;
-                case eMultiOperateType.Upgrade:
+                case eMultiOperateType.Server_Update:
                     tmp_menu_item.Header = "检查更新";
                     break;
-                case eMultiOperateType.RestartServer:
+                case eMultiOperateType.Server_Reset:
                     tmp_menu_item.Header = "重启服务器";
                     break;
-                case eMultiOperateType.ServerConfig:
+                case eMultiOperateType.Server_Manage:
                     tmp_menu_item.Header = "详细设置";
                     break;
-                case eMultiOperateType.RemoteDesktop:
+                case eMultiOperateType.Server_Remote:
                     tmp_menu_item.Header = "远程桌面";
                     break;
-                case eMultiOperateType.MessagePush:
+                case eMultiOperateType.Server_NotifyManage:
                     tmp_menu_item.Header = "消息推送设置";
                     break;
-                case eMultiOperateType.ServerCheck:
+                case eMultiOperateType.Server_Scan:
                     tmp_menu_item.Header = "开始巡检";
                     break;
-                case eMultiOperateType.UtilitySetting:
+                case eMultiOperateType.Server_CommonSet:
                     tmp_menu_item.Header = "常用设置";
-                    tmp_menu_item.OptType = eMultiOperateType.Hide;
+                    tmp_menu_item.OptType = eMultiOperateType.Nomal;
                     tmp_menu_item.Click -= MenuItemEx_Click;
 
-                    tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.BlackNameList));
-                    tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.MessagePush));
-                    tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.interzone_protect));
-                    tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.AddExceptionProcess));
-                    tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.AllowEditPAM));
-                    tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.ModifyServerPort));
-                    tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.ProtectByExternalDevice));
-                    tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.SelfProtect));
-                    tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.ModuleClose3));
-                    tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.ModePanel));
+                    tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.IPList_BlackWhite_Meuns));
+                    tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.Server_NotifyManage));
+                    tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.Server_Protect_OS));
+                    tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.Server_Protect_OS_Except));
+                    tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.Server_Pam_Config));
+                    tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.Server_Modify_Port));
+                    tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.Server_Port_Scan));
+                    tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.Server_Self_Protect));
+                    tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.Server_High_Protect_Off));
+                    tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.Server_Web_Monitor));
 
                     // The invalid-zone entry needs the High client type, every checked server
                     // online, and the module not in HiddenModule; one offline checked server
                     // removes it completely.
-                    if (ClientConfig.ClientType == eClientType.High)
+                    if (ClientConfig.ClientType == eClientType.G01)
                     {
-                        if (ItemSource.Where(A => A.IsChecked && A.onlineStatus != (Int32)eOnlineStatus.ShowOnline).Count() == 0 && !HiddenModule.Contains(eFuncType.InvalidZone.ToString()))
+                        if (ItemSource.Where(A => A.IsChecked && A.onlineStatus != (Int32)eOnLineStatus.Online).Count() == 0 && !HiddenModule.Contains(eFuncType.System_Fortress.ToString()))
                         {
-                            tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.InvalidZoneSetting));
+                            tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.Server_Fortress));
                         }
                     }
-                    tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.RuleImport));
+                    tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.Server_RuleImport));
 
                     break;
-                case eMultiOperateType.interzone_protect://操作系统加固
+                case eMultiOperateType.Server_Protect_OS://操作系统加固
                     tmp_menu_item.Header = "操作系统加固";
-                    tmp_menu_item.OptType = eMultiOperateType.Hide;
+                    tmp_menu_item.OptType = eMultiOperateType.Nomal;
                     tmp_menu_item.Click -= MenuItemEx_Click;
 
                     // In High mode, unless batch management is on, this submenu is disabled for
                     // more than one checked server. The children are still built below.
-                    if (ClientConfig.ClientType == eClientType.High && !_bach_manage)
+                    if (ClientConfig.ClientType == eClientType.G01 && !_bach_manage)
                     {
                         if ((ItemSource.Where(A => A.IsChecked)).Count() > 1)
                         {
@@ -187,10 +179,10 @@ namespace DormeDor
 
                     // The state query needs exactly one checked server and that server online;
                     // otherwise plain enable/disable items are shown with nothing disabled.
-                    if ((ItemSource.Where(A => A.IsChecked)).Count() == 1 && ItemSource.Any(A => A.IsChecked && A.onlineStatus == (Int32)eOnlineStatus.ShowOnline))
+                    if ((ItemSource.Where(A => A.IsChecked)).Count() == 1 && ItemSource.Any(A => A.IsChecked && A.onlineStatus == (Int32)eOnLineStatus.Online))
                     {
-                        tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.Refresh2));
-                        MachineInfo tmp_select_machine = ItemSource.Where(A => A.IsChecked && A.onlineStatus == (Int32)eOnlineStatus.ShowOnline).FirstOrDefault();
+                        tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.GetData));
+                        MachineInfo tmp_select_machine = ItemSource.Where(A => A.IsChecked && A.onlineStatus == (Int32)eOnLineStatus.Online).FirstOrDefault();
                         AsveSecModelControl tmp_proxy = new AsveSecModelControl();
                         // The proxy event may arrive off the UI thread, so the menu is changed
                         // only inside Dispatcher.BeginInvoke.
@@ -199,12 +191,12 @@ namespace DormeDor
                             this.Dispatcher.BeginInvoke(new Action(
                                 () =>
                                 {
-                                    // Index 0 holds the Refresh2 placeholder added above. It has
+                                    // Index 0 holds the GetData placeholder added above. It has
                                     // to be removed before the two real items are added, so that
                                     // they end up at indexes 0 and 1 for the checks below.
                                     tmp_menu_item.Items.RemoveAt(0);
-                                    tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.ModuleEnable));
-                                    tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.ModuleDisable));
+                                    tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.Server_Protect_OS_On));
+                                    tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.Server_Protect_OS_Off));
                                     // When the query fails, both items stay enabled. When it
                                     // succeeds, the option already in effect is disabled: enabled
                                     // disables "开启" (index 0), and disabled disables "关闭" (index
@@ -229,25 +221,25 @@ namespace DormeDor
                     }
                     else
                     {
-                        tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.ModuleEnable));
-                        tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.ModuleDisable));
+                        tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.Server_Protect_OS_On));
+                        tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.Server_Protect_OS_Off));
                     }
 
                     break;
-                case eMultiOperateType.ModuleEnable:
+                case eMultiOperateType.Server_Protect_OS_On:
                     tmp_menu_item.Header = "开启";
-                    tmp_menu_item.OptType = eMultiOperateType.ModuleEnable;
+                    tmp_menu_item.OptType = eMultiOperateType.Server_Protect_OS_On;
                     break;
-                case eMultiOperateType.ModuleDisable:
+                case eMultiOperateType.Server_Protect_OS_Off:
                     tmp_menu_item.Header = "关闭";
-                    tmp_menu_item.OptType = eMultiOperateType.ModuleDisable;
+                    tmp_menu_item.OptType = eMultiOperateType.Server_Protect_OS_Off;
                     break;
-                case eMultiOperateType.InvalidZoneSetting:
+                case eMultiOperateType.Server_Fortress:
                     tmp_menu_item.Header = "堡垒锁";
-                    tmp_menu_item.OptType = eMultiOperateType.Hide;
+                    tmp_menu_item.OptType = eMultiOperateType.Nomal;
                     tmp_menu_item.Click -= MenuItemEx_Click;
 
-                    if (ClientConfig.ClientType == eClientType.High && !_bach_manage)
+                    if (ClientConfig.ClientType == eClientType.G01 && !_bach_manage)
                     {
                         if ((ItemSource.Where(A => A.IsChecked)).Count() > 1)
                         {
@@ -260,16 +252,16 @@ namespace DormeDor
 
                     // Any checked server that is offline disables the whole submenu, and no
                     // children are added.
-                    if ((ItemSource.Where(A => A.IsChecked && A.onlineStatus != (Int32)eOnlineStatus.ShowOnline)).Count() > 0)
+                    if ((ItemSource.Where(A => A.IsChecked && A.onlineStatus != (Int32)eOnLineStatus.Online)).Count() > 0)
                     {
                         tmp_menu_item.IsEnabled = false;
                     }
                     else if ((ItemSource.Where(A => A.IsChecked)).Count() == 1)
                     {
-                        tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.Refresh2));
+                        tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.GetData));
                         // The check above leaves every checked server online, so this returns the
                         // single checked server.
-                        MachineInfo tmp_select_machine = ItemSource.Where(A => A.IsChecked && A.onlineStatus == (Int32)eOnlineStatus.ShowOnline).FirstOrDefault();
+                        MachineInfo tmp_select_machine = ItemSource.Where(A => A.IsChecked && A.onlineStatus == (Int32)eOnLineStatus.Online).FirstOrDefault();
                         // This is a default instance, so if no rule arrives, path stays null and
                         // the null check below disables the menu.
                         WebAntiFileUpInfo tmp_item = new WebAntiFileUpInfo();
@@ -290,8 +282,8 @@ namespace DormeDor
                                 () =>
                                 {
                                     tmp_menu_item.Items.RemoveAt(0);
-                                    tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.AntiTamperSettingOpen));
-                                    tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.AntiTamperSettingClose));
+                                    tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.Server_Fortress_On));
+                                    tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.Server_Fortress_Off));
                                     if ((Boolean)ec)
                                     {
                                         if (tmp_item.path == null)
@@ -337,25 +329,25 @@ namespace DormeDor
                     }
                     else
                     {
-                        tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.AntiTamperSettingOpen));
-                        tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.AntiTamperSettingClose));
+                        tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.Server_Fortress_On));
+                        tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.Server_Fortress_Off));
                     }
                     break;
-                case eMultiOperateType.AntiTamperSettingOpen:
+                case eMultiOperateType.Server_Fortress_On:
                     tmp_menu_item.Header = "锁定";
-                    tmp_menu_item.OptType = eMultiOperateType.AntiTamperSettingOpen;
+                    tmp_menu_item.OptType = eMultiOperateType.Server_Fortress_On;
                     break;
-                case eMultiOperateType.AntiTamperSettingClose:
+                case eMultiOperateType.Server_Fortress_Off:
                     tmp_menu_item.Header = "解锁";
-                    tmp_menu_item.OptType = eMultiOperateType.AntiTamperSettingClose;
+                    tmp_menu_item.OptType = eMultiOperateType.Server_Fortress_Off;
                     break;
-                case eMultiOperateType.RuleImport:
+                case eMultiOperateType.Server_RuleImport:
                     tmp_menu_item.Header = "规则导入";
-                    tmp_menu_item.OptType = eMultiOperateType.RuleImport;
+                    tmp_menu_item.OptType = eMultiOperateType.Server_RuleImport;
 
                     // The same High, non-batch, single-server rule as the hardening submenu,
                     // applied here to a leaf item.
-                    if (ClientConfig.ClientType == eClientType.High && !_bach_manage)
+                    if (ClientConfig.ClientType == eClientType.G01 && !_bach_manage)
                     {
                         if ((ItemSource.Where(A => A.IsChecked)).Count() > 1)
                         {
@@ -363,69 +355,69 @@ namespace DormeDor
                         }
                     }
                     break;
-                case eMultiOperateType.BlackNameList:
+                case eMultiOperateType.IPList_BlackWhite_Meuns:
                     tmp_menu_item.Header = "黑白名单设置";
-                    tmp_menu_item.OptType = eMultiOperateType.Hide;
+                    tmp_menu_item.OptType = eMultiOperateType.Nomal;
                     tmp_menu_item.Click -= MenuItemEx_Click;
 
-                    tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.BlackNameListEditBlack));
-                    tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.BlackNameListEditWhite));
-                    tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.BlackNameListImportBlack));
-                    tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.BlackNameListImportWhite));
+                    tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.IPList_Manage_BlackList));
+                    tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.IPList_Manage_WhiteList));
+                    tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.IPList_Import_BlackList));
+                    tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.IPList_Import_WhiteList));
                     break;
-                case eMultiOperateType.BlackNameListEditWhite:
+                case eMultiOperateType.IPList_Manage_WhiteList:
                     tmp_menu_item.Header = "编辑白名单";
                     break;
-                case eMultiOperateType.BlackNameListEditBlack:
+                case eMultiOperateType.IPList_Manage_BlackList:
                     tmp_menu_item.Header = "编辑黑名单";
                     break;
-                case eMultiOperateType.BlackNameListImportWhite:
+                case eMultiOperateType.IPList_Import_WhiteList:
                     tmp_menu_item.Header = "导入白名单";
                     break;
-                case eMultiOperateType.BlackNameListImportBlack:
+                case eMultiOperateType.IPList_Import_BlackList:
                     tmp_menu_item.Header = "导入黑名单";
                     break;
-                case eMultiOperateType.AddExceptionProcess:
+                case eMultiOperateType.Server_Protect_OS_Except:
                     tmp_menu_item.Header = "添加例外进程";
                     break;
-                case eMultiOperateType.AllowEditPAM:
+                case eMultiOperateType.Server_Pam_Config:
                     tmp_menu_item.Header = "允许修改PAM配置";
                     break;
-                case eMultiOperateType.ModifyServerPort:
+                case eMultiOperateType.Server_Modify_Port:
                     tmp_menu_item.Header = "修改服务器监听端口";
                     break;
-                case eMultiOperateType.ProtectByExternalDevice:
+                case eMultiOperateType.Server_Port_Scan:
                     tmp_menu_item.Header = "防端口扫描";
-                    tmp_menu_item.OptType = eMultiOperateType.Hide;
+                    tmp_menu_item.OptType = eMultiOperateType.Nomal;
                     tmp_menu_item.Click -= MenuItemEx_Click;
-                    tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.ModuleOpen));
-                    tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.ModuleClose));
-                    tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.ModuleSetting));
+                    tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.Server_Port_Scan_On));
+                    tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.Server_Port_Scan_Off));
+                    tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.Server_Port_Scan_Set));
                     break;
-                case eMultiOperateType.ModuleOpen:
+                case eMultiOperateType.Server_Port_Scan_On:
                     tmp_menu_item.Header = "开启";
-                    tmp_menu_item.OptType = eMultiOperateType.ModuleOpen;
+                    tmp_menu_item.OptType = eMultiOperateType.Server_Port_Scan_On;
                     break;
-                case eMultiOperateType.ModuleClose:
+                case eMultiOperateType.Server_Port_Scan_Off:
                     tmp_menu_item.Header = "关闭";
-                    tmp_menu_item.OptType = eMultiOperateType.ModuleClose;
+                    tmp_menu_item.OptType = eMultiOperateType.Server_Port_Scan_Off;
                     break;
-                case eMultiOperateType.ModuleSetting:
+                case eMultiOperateType.Server_Port_Scan_Set:
                     tmp_menu_item.Header = "设置";
                     break;
-                case eMultiOperateType.SelfProtect:
+                case eMultiOperateType.Server_Self_Protect:
                     tmp_menu_item.Header = "自身防护";
-                    // Only the click handler is removed here. OptType is left as SelfProtect and
-                    // is not set to Hide.
+                    // Only the click handler is removed here. OptType is left as Server_Self_Protect and
+                    // is not set to Nomal.
                     tmp_menu_item.Click -= MenuItemEx_Click;
 
                     // Unlike the hardening menu, this counts checked servers that are online.
                     // Several checked servers with exactly one online still trigger the query for
                     // that one.
-                    if ((ItemSource.Where(A => A.IsChecked && A.onlineStatus == (Int32)eOnlineStatus.ShowOnline)).Count() == 1)
+                    if ((ItemSource.Where(A => A.IsChecked && A.onlineStatus == (Int32)eOnLineStatus.Online)).Count() == 1)
                     {
-                        tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.Refresh2));
-                        MachineInfo tmp_select_machine = ItemSource.Where(A => A.IsChecked && A.onlineStatus == (Int32)eOnlineStatus.ShowOnline).FirstOrDefault();
+                        tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.GetData));
+                        MachineInfo tmp_select_machine = ItemSource.Where(A => A.IsChecked && A.onlineStatus == (Int32)eOnLineStatus.Online).FirstOrDefault();
                         AsveSecModelControl tmp_proxy = new AsveSecModelControl();
                         tmp_proxy.query_zone_enable += (Boolean is_enabled, ECR ec, Object user_param) =>
                         {
@@ -433,8 +425,8 @@ namespace DormeDor
                                 () =>
                                 {
                                     tmp_menu_item.Items.RemoveAt(0);
-                                    tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.ModuleOpen2));
-                                    tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.ModuleClose2));
+                                    tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.Server_Self_Protect_On));
+                                    tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.Server_Self_Protect_Off));
                                     if ((Boolean)ec)
                                     {
                                         if (is_enabled)
@@ -455,26 +447,26 @@ namespace DormeDor
                     }
                     else
                     {
-                        tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.ModuleOpen2));
-                        tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.ModuleClose2));
+                        tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.Server_Self_Protect_On));
+                        tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.Server_Self_Protect_Off));
                     }
                     break;
-                case eMultiOperateType.ModuleOpen2:
+                case eMultiOperateType.Server_Self_Protect_On:
                     tmp_menu_item.Header = "开启";
                     break;
-                case eMultiOperateType.ModuleClose2:
+                case eMultiOperateType.Server_Self_Protect_Off:
                     tmp_menu_item.Header = "关闭";
                     break;
-                case eMultiOperateType.ModuleClose3:
+                case eMultiOperateType.Server_High_Protect_Off:
                     tmp_menu_item.Header = "关闭高级防护";
                     break;
-                case eMultiOperateType.ModePanel://监控模式
+                case eMultiOperateType.Server_Web_Monitor://监控模式
                     tmp_menu_item.Header = "监控模式";
                     tmp_menu_item.Click -= MenuItemEx_Click;
-                    if ((ItemSource.Where(A => A.IsChecked && A.onlineStatus == (Int32)eOnlineStatus.ShowOnline)).Count() == 1)
+                    if ((ItemSource.Where(A => A.IsChecked && A.onlineStatus == (Int32)eOnLineStatus.Online)).Count() == 1)
                     {
-                        tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.Refresh2));
-                        MachineInfo tmp_select_machine = ItemSource.Where(A => A.IsChecked && A.onlineStatus == (Int32)eOnlineStatus.ShowOnline).FirstOrDefault();
+                        tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.GetData));
+                        MachineInfo tmp_select_machine = ItemSource.Where(A => A.IsChecked && A.onlineStatus == (Int32)eOnLineStatus.Online).FirstOrDefault();
 
                         // The monitor state is read from the server's XML configuration keyed by
                         // newMachineId, not through the zone-state RPC.
@@ -501,8 +493,8 @@ namespace DormeDor
                                     () =>
                                     {
                                         tmp_menu_item.Items.RemoveAt(0);
-                                        tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.ModuleOpen3));
-                                        tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.ModuleClose4));
+                                        tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.Server_Web_Monitor_On));
+                                        tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.Server_Web_Monitor_Off));
                                         if (monitor)
                                         {
                                             (tmp_menu_item.Items[0] as MenuItemEx).IsEnabled = false;
@@ -519,18 +511,18 @@ namespace DormeDor
                     }
                     else
                     {
-                        tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.ModuleOpen3));
-                        tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.ModuleClose4));
+                        tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.Server_Web_Monitor_On));
+                        tmp_menu_item.Items.Add(getRightMenus(eMultiOperateType.Server_Web_Monitor_Off));
                     }
                     break;
-                case eMultiOperateType.ModuleOpen3:
+                case eMultiOperateType.Server_Web_Monitor_On:
                     tmp_menu_item.Header = "开启";
                     break;
-                case eMultiOperateType.ModuleClose4:
+                case eMultiOperateType.Server_Web_Monitor_Off:
                     tmp_menu_item.Header = "关闭";
                     break;
-                case eMultiOperateType.Refresh2:
-                    // Refresh2 is a disabled, non-clickable placeholder shown while a state query
+                case eMultiOperateType.GetData:
+                    // GetData is a disabled, non-clickable placeholder shown while a state query
                     // is running. Async callbacks remove it by assuming it sits at index 0.
                     tmp_menu_item.IsEnabled = false;
                     tmp_menu_item.Header = "正在获取数据……";

@@ -1,8 +1,6 @@
-using JRpc.ProtectSpace;
 using JRpc.SystemCheck;
-using JRpc.SystemInfo;
-using JRpc.WebFilter;
 using JRpc.WebScan;
+using Microsoft.Win32;
 using PC.Common;
 using PC.Controls;
 using System;
@@ -14,7 +12,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Documents;
 using System.Windows.Input;
-using PC.Common.SystemEx;
 using MessageBox = PC.Common.MessageBox;
 
 namespace DormeDor
@@ -33,12 +30,12 @@ namespace DormeDor
             // a group id for MoveGroup, "-1" for the common batch restarts, or a service name for
             // RestartOtherWebService.
             MenuItemEx param_menu = sender as MenuItemEx;
-            if (param_menu == null || param_menu.OptType == eMultiOperateType.NONE)
+            if (param_menu == null || param_menu.OptType == eMultiOperateType.Nomal)
                 return;
 
-            // MoveGroup is handled before the restart checks because its Key holds the target
+            // Group_Move is handled before the restart checks because its Key holds the target
             // group id and must not be read as a restart key.
-            if (param_menu.OptType == eMultiOperateType.MoveGroup)
+            if (param_menu.OptType == eMultiOperateType.Group_Move)
             {
                 MoveGroup(param_menu.Key);
                 return;
@@ -46,10 +43,10 @@ namespace DormeDor
 
             // Every type that is not one of the four restart types goes through execMenuFunc. Only
             // restart items continue past this point.
-            if ((param_menu.OptType == eMultiOperateType.RestartAllWebService_Common_Backend
-                || param_menu.OptType == eMultiOperateType.RestartAllWebService_Common_Guard
-                || param_menu.OptType == eMultiOperateType.RestartAllWebService_Common_Data
-                || param_menu.OptType == eMultiOperateType.RestartOtherWebService
+            if ((param_menu.OptType == eMultiOperateType.Web_ResetIIS
+                || param_menu.OptType == eMultiOperateType.Web_ResetApache
+                || param_menu.OptType == eMultiOperateType.Web_ResetNginx
+                || param_menu.OptType == eMultiOperateType.Web_ResetOther
                 ) == false)
             {
                 execMenuFunc(param_menu.OptType);
@@ -59,26 +56,23 @@ namespace DormeDor
             // A Key of "-1" marks the batch form of a common restart and maps the menu type to a
             // service kind. A common restart item with any other Key falls through to the Tag
             // check below.
-            if (param_menu.Key == "-1" && param_menu.OptType == eMultiOperateType.RestartAllWebService_Common_Backend)
+            if (param_menu.Key == "-1" && param_menu.OptType == eMultiOperateType.Web_ResetIIS)
             {
-                //重启内核
-                ResetAllWebService_Common(eWebserverType.WEB_SERVICE_BACKEND);
+                ResetAllWebService_Common(eWebserverType.IIS);
                 return;
             }
-            if (param_menu.Key == "-1" && param_menu.OptType == eMultiOperateType.RestartAllWebService_Common_Guard)
+            if (param_menu.Key == "-1" && param_menu.OptType == eMultiOperateType.Web_ResetApache)
             {
-                //重启内核守护进程
-                ResetAllWebService_Common(eWebserverType.WEB_SERVICE_GUARDSERVER);
+                ResetAllWebService_Common(eWebserverType.Apache);
                 return;
             }
-            if (param_menu.Key == "-1" && param_menu.OptType == eMultiOperateType.RestartAllWebService_Common_Data)
+            if (param_menu.Key == "-1" && param_menu.OptType == eMultiOperateType.Web_ResetNginx)
             {
-                //重启数据上报
-                ResetAllWebService_Common(eWebserverType.WEB_SERVICE_DATASERVER);
+                ResetAllWebService_Common(eWebserverType.Nginx);
                 return;
             }
             // For this type, Key holds the service name itself, so it is not compared with "-1".
-            if (param_menu.OptType == eMultiOperateType.RestartOtherWebService)
+            if (param_menu.OptType == eMultiOperateType.Web_ResetOther)
             {
                 //重启其他服务
                 ResetAllWebService_Other(param_menu.Key);
@@ -274,105 +268,105 @@ namespace DormeDor
             {
                 //分组管理
                 #region 分组管理
-                case eMultiOperateType.AddGroup:
+                case eMultiOperateType.Group_Add:
                     AddGroup();
                     break;
-                case eMultiOperateType.RefreshGroup:
+                case eMultiOperateType.Group_Refer:
                     ReferGroup();
                     break;
-                case eMultiOperateType.RenameGroup:
+                case eMultiOperateType.Group_Rename:
                     RenameGroup();
                     break;
-                case eMultiOperateType.RemoveGroup:
+                case eMultiOperateType.Group_Delete:
                     DeleteGroup();
                     break;
                 #endregion
                 //服务器管理
                 #region 服务器管理
-                case eMultiOperateType.AddServer:
+                case eMultiOperateType.Server_Add:
                     AddServer();
                     break;
-                case eMultiOperateType.RenameServer:
+                case eMultiOperateType.Server_Rename:
                     RenameServer();
                     break;
-                case eMultiOperateType.RemoveServer:
+                case eMultiOperateType.Server_Delete:
                     DeleteServer();
                     break;
-                case eMultiOperateType.UpdateServer:
+                case eMultiOperateType.Server_Update:
                     UpdateServer();
                     break;
-                case eMultiOperateType.ResetServer:
+                case eMultiOperateType.Server_Reset:
                     ResetServer();
                     break;
-                case eMultiOperateType.ManageView:
+                case eMultiOperateType.Server_Manage:
                     EnterManageView();
                     break;
-                case eMultiOperateType.EnterRemoteView:
+                case eMultiOperateType.Server_Remote:
                     EnterRemoteView();
                     break;
-                case eMultiOperateType.ScanServer:
+                case eMultiOperateType.Server_Scan:
                     ScanServer();
                     break;
-                case eMultiOperateType.MSGNotify:
+                case eMultiOperateType.Server_NotifyManage:
                     MultiNotifyMessageSetting();//消息推送设置
                     break;
 
-                case eMultiOperateType.ServerOSProtectOpen:
+                case eMultiOperateType.Server_Protect_OS_On:
                     //开启系统保护
                     SetServerProtectOS(true);
                     break;
-                case eMultiOperateType.ServerOSProtectClose:
+                case eMultiOperateType.Server_Protect_OS_Off:
                     //关闭系统保护
                     SetServerProtectOS(false);
                     break;
-                case eMultiOperateType.FortressOpen:
+                case eMultiOperateType.Server_Fortress_On:
                     //开启堡垒机模式
                     SetFortress(true);
                     break;
-                case eMultiOperateType.FortressClose:
+                case eMultiOperateType.Server_Fortress_Off:
                     //关闭堡垒机模式
                     SetFortress(false);
                     break;
-                case eMultiOperateType.ProtectRuleImport:
+                case eMultiOperateType.Server_RuleImport:
                     ServerRuleImport();
                     break;
-                case eMultiOperateType.SetExceptProcess:
+                case eMultiOperateType.Server_Protect_OS_Except:
                     SetExceptProcess();//设置例外进程
                     break;
-                case eMultiOperateType.ServerPamsSetting:
+                case eMultiOperateType.Server_Pam_Config:
                     SetPamConfig();
                     break;
-                case eMultiOperateType.ServerListener:
+                case eMultiOperateType.Server_Modify_Port:
                     SetServerListenerPort();
                     break;
 
-                case eMultiOperateType.PortScanOpen:
+                case eMultiOperateType.Server_Port_Scan_On:
                     // The first argument is fixed at 1 for both open and close; only the flag
                     // differs.
                     SetPortScan(1, true);
                     break;
-                case eMultiOperateType.PortScanClose:
+                case eMultiOperateType.Server_Port_Scan_Off:
                     SetPortScan(1, false);
                     break;
-                case eMultiOperateType.ScanLimitSetting:
+                case eMultiOperateType.Server_Port_Scan_Set:
                     SetBanTime();//扫描器统一封禁时间
                     break;
 
-                case eMultiOperateType.SelfProtectOpen:
+                case eMultiOperateType.Server_Self_Protect_On:
                     SetSelfProtect(true);
                     break;
 
-                case eMultiOperateType.SelfProtectClose:
+                case eMultiOperateType.Server_Self_Protect_Off:
                     SetSelfProtect(false);
                     break;
-                case eMultiOperateType.CloseHighProtect:
+                case eMultiOperateType.Server_High_Protect_Off:
                     CloseHighProtect();
                     break;
-                case eMultiOperateType.WebMonitorOpen:
+                case eMultiOperateType.Server_Web_Monitor_On:
                     // The monitor switch is passed as the string "1" to open and "0" to close.
                     SetWebMonitor("1");
                     break;
-                case eMultiOperateType.WebMonitorClose:
+                case eMultiOperateType.Server_Web_Monitor_Off:
                     SetWebMonitor("0");
                     break;
                 #endregion
@@ -380,17 +374,17 @@ namespace DormeDor
 
                 //IP名单管理
                 #region IP名单管理
-                case eMultiOperateType.IPWhiteListSetting:
-                    MultiIPListSetting(eIPListType.WHITE);
+                case eMultiOperateType.IPList_Manage_WhiteList:
+                    MultiIPListSetting(eIPListType.WhiteList);
                     break;
-                case eMultiOperateType.IPBlackListSetting:
-                    MultiIPListSetting(eIPListType.BLACK);
+                case eMultiOperateType.IPList_Manage_BlackList:
+                    MultiIPListSetting(eIPListType.BlackList);
                     break;
-                case eMultiOperateType.IPWhiteListImport:
-                    MultiImportIPList(eIPListType.WHITE);
+                case eMultiOperateType.IPList_Import_WhiteList:
+                    MultiImportIPList(eIPListType.WhiteList);
                     break;
-                case eMultiOperateType.IPBlackListImport:
-                    MultiImportIPList(eIPListType.BLACK);
+                case eMultiOperateType.IPList_Import_BlackList:
+                    MultiImportIPList(eIPListType.BlackList);
                     break;
 
                     #endregion
@@ -683,7 +677,7 @@ namespace DormeDor
                 // arrives.
                 tmp_info.scanDesc = "巡检中…0%";
 
-                PC.Common.ClientLog.UploadLogToCloudCenter(tmp_info.newMachineId, "WebScan.call_start_scan2_async", "服务器巡检", PC.Common.OperationLogType.Content_Owl, true);
+                PC.Common.ClientLog.UploadLogToCloudCenter(tmp_info.newMachineId, "WebScan.call_start_scan2_async", "服务器巡检", PC.Common.OperationLogType.Scan, true, "");
             }
 
             ShowOperateMsg();
@@ -976,6 +970,198 @@ namespace DormeDor
 
 
         }
+
+        /// <summary>
+        /// 详细设置: the management window of each checked online server.
+        /// </summary>
+        private void EnterManageView()
+        {
+            ItemSource.Where(A => A.IsChecked && A.onlineStatus == 1).ToList().ForEach(A => ShowServer(A));
+        }
+
+        /// <summary>
+        /// Opens the server's management window and counts it among the common-use servers.
+        /// </summary>
+        private void ShowServer(MachineInfo param_server)
+        {
+            JCommonUseServer.SaveUseServer(param_server.newMachineId);
+            getCommonUseServer();
+            WindowHelper.ShowWinServer(param_server);
+        }
+
+        /// <summary>
+        /// 远程桌面
+        /// </summary>
+        private void EnterRemoteView()
+        {
+            ItemSource.Where(A => A.IsChecked).ToList().ForEach(A => WindowHelper.ShowWinMstsc(A));
+        }
+
+        /// <summary>
+        /// 操作系统加固 (zone 2) on the checked servers; call_set_zone_enabled_async logs each result.
+        /// </summary>
+        private void SetServerProtectOS(bool power)
+        {
+            if (!ItemSource.Any(A => A.IsChecked))
+                return;
+            tmp_cloud_main_vm.ShowMask = true;
+            call_set_zone_enabled_async(power);
+        }
+
+        /// <summary>
+        /// 自身防护 (zone 1) on the checked servers.
+        /// </summary>
+        private void SetSelfProtect(bool power)
+        {
+            List<MachineInfo> tmp_lst_servers = ItemSource.Where(A => A.IsChecked).ToList();
+            if (tmp_lst_servers.Count == 0)
+                return;
+            _selfProtectCount = 0;
+            _selfProtectTotalCount = tmp_lst_servers.Count;
+            tmp_cloud_main_vm.ShowMask = true;
+            foreach (var tmp_server in tmp_lst_servers)
+            {
+                SafeModelViewModel.call_set_zone_enabled(1u, power, tmp_server.newMachineId, (ECR ec, object user_param) =>
+                {
+                    Dispatcher.BeginInvoke(new Action(() =>
+                    {
+                        _selfProtectCount++;
+                        if (_selfProtectCount == _selfProtectTotalCount)
+                        {
+                            tmp_cloud_main_vm.ShowMask = false;
+                        }
+                        OperateLogVO tmp_log = new OperateLogVO();
+                        tmp_log.Log = string.Format("服务器[名称：{0} ]  {1}自身防护", tmp_server.name, power ? "开启" : "关闭") + (ec ? "成功" : "失败：" + ec.Desc());
+                        tmp_log.Success = ec;
+                        tmp_cloud_main_vm.AddOperateLog(tmp_log);
+                        ClientLog.UploadLogToCloudCenter(tmp_server.newMachineId, "AsveSecModelControl.call_set_zone_enabled_async 1", string.Format("{0}自身防护功能", power ? "打开" : "关闭"), power ? OperationLogType.Open : OperationLogType.Close, ec, ec.Desc());
+                        ShowOperateMsg();
+                    }));
+                });
+            }
+        }
+
+        /// <summary>
+        /// 监控模式: the "bool" attribute of /yunsuo_config/config/monitor ("1" on, "0" off), the node
+        /// getRightMenus reads the state from.
+        /// </summary>
+        private void SetWebMonitor(string param_power)
+        {
+            List<MachineInfo> tmp_lst_servers = ItemSource.Where(A => A.IsChecked).ToList();
+            if (tmp_lst_servers.Count == 0)
+                return;
+            _monitorCount = 0;
+            _monitorTotalCount = tmp_lst_servers.Count;
+            tmp_cloud_main_vm.ShowMask = true;
+            foreach (var tmp_server in tmp_lst_servers)
+            {
+                XmlDocumentViewModel.CreateInstance(tmp_server.newMachineId).set_webfilter_attr_async(eFuncType.牧马人, "/yunsuo_config/config/monitor", "bool", param_power, ec =>
+                {
+                    OperateLogVO tmp_log = new OperateLogVO();
+                    tmp_log.Log = string.Format("服务器[名称：{0} ]  {1}监控模式", tmp_server.name, param_power == "1" ? "开启" : "关闭") + (ec ? "成功" : "失败：" + ec.Desc());
+                    tmp_log.Success = ec;
+                    tmp_cloud_main_vm.AddOperateLog(tmp_log);
+                    zone_protect_setting_callback(ec);
+                });
+            }
+            ShowOperateMsg();
+        }
+
+        /// <summary>
+        /// IP白名单/黑名单设置: the addresses added and removed in JMultiIPListUI, on every checked
+        /// server.
+        /// </summary>
+        private void MultiIPListSetting(eIPListType param_type)
+        {
+            List<string> tmp_keys = getSelectMachineIds();
+            if (tmp_keys.Count == 0)
+                return;
+            string tmp_desc = param_type == eIPListType.WhiteList ? "IP白名单" : "IP黑名单";
+            string tmp_title = string.Format("{0}设置(已选中{1}台服务器)", tmp_desc, tmp_keys.Count);
+            JMultiIPListUI tmp_view = new JMultiIPListUI();
+            bool? tmp_result;
+            if (Resource.IsMainWindowOverFlow())
+            {
+                tmp_result = DialogHelper.ShowSubDialog(tmp_view, tmp_title);
+            }
+            else
+            {
+                tmp_result = DialogHelper.ShowDialog(tmp_view, tmp_title);
+            }
+            if (tmp_result != true || tmp_view.ItemSource.Count == 0)
+                return;
+
+            List<IpScopeEx> tmp_add = tmp_view.ItemSource.Where(A => A.OperateType == (int)eIpScopeEx2OperateType.Add).Cast<IpScopeEx>().ToList();
+            List<IpScopeEx> tmp_del = tmp_view.ItemSource.Where(A => A.OperateType != (int)eIpScopeEx2OperateType.Add).Cast<IpScopeEx>().ToList();
+            foreach (var tmp_key in tmp_keys)
+            {
+                var tmp_vm = IPBlackWhiteListViewModel.CreateInstance(tmp_key);
+                if (tmp_add.Count > 0)
+                {
+                    Action<HttpsResult> tmp_add_end = tmp_call_result => AddServerOperateLog(tmp_key, "添加" + tmp_desc, tmp_call_result);
+                    if (param_type == eIPListType.WhiteList)
+                        tmp_vm.call_add_ip_white_list_async(tmp_add, tmp_add_end);
+                    else
+                        tmp_vm.call_add_ip_black_list_async(tmp_add, tmp_add_end);
+                }
+                if (tmp_del.Count > 0)
+                {
+                    Action<HttpsResult> tmp_del_end = tmp_call_result => AddServerOperateLog(tmp_key, "删除" + tmp_desc, tmp_call_result);
+                    if (param_type == eIPListType.WhiteList)
+                        tmp_vm.call_delete_ip_white_list_async(tmp_del, tmp_del_end);
+                    else
+                        tmp_vm.call_delete_ip_black_list_async(tmp_del, tmp_del_end);
+                }
+            }
+            ShowOperateMsg();
+        }
+
+        /// <summary>
+        /// 导入IP白名单/黑名单: one file (a line per address or range) imported on every checked server.
+        /// </summary>
+        private void MultiImportIPList(eIPListType param_type)
+        {
+            List<string> tmp_keys = getSelectMachineIds();
+            if (tmp_keys.Count == 0)
+                return;
+            string tmp_desc = param_type == eIPListType.WhiteList ? "导入IP白名单" : "导入IP黑名单";
+            OpenFileDialog tmp_dialog = new OpenFileDialog { Title = tmp_desc, Filter = "文本文件(*.txt)|*.txt" };
+            if (tmp_dialog.ShowDialog() != true)
+                return;
+            foreach (var tmp_key in tmp_keys)
+            {
+                var tmp_vm = IPBlackWhiteListViewModel.CreateInstance(tmp_key);
+                Action<HttpsResult> tmp_end = tmp_call_result => AddServerOperateLog(tmp_key, tmp_desc, tmp_call_result);
+                if (param_type == eIPListType.WhiteList)
+                    tmp_vm.call_import_ip_white_list_async(tmp_dialog.FileName, tmp_end);
+                else
+                    tmp_vm.call_import_ip_black_list_async(tmp_dialog.FileName, tmp_end);
+            }
+            ShowOperateMsg();
+        }
+
+        private void AddServerOperateLog(string param_machine_id, string param_desc, HttpsResult param_result)
+        {
+            var tmp_info = Resource.GetMachineInfo(param_machine_id);
+            if (tmp_info == null)
+                return;
+            OperateLogVO tmp_log = new OperateLogVO();
+            tmp_log.Log = string.Format("服务器[名称：{0}  外网IP：{1}  内网IP：{2}]  {3}  ", tmp_info.name, tmp_info.mIp, tmp_info.ip, param_desc);
+            tmp_log.Log += param_result.errorcode == "0" ? "成功" : "失败：" + param_result.errormeg;
+            tmp_log.Success = param_result.errorcode == "0";
+            tmp_cloud_main_vm.AddOperateLog(tmp_log);
+        }
+
+        // What the following menu actions do is not known from this source: no RPC, view or
+        // setting in the code names it (README).
+        private void SetFortress(bool power) { }
+        private void ServerRuleImport() { }
+        private void SetExceptProcess() { }
+        private void SetPamConfig() { }
+        private void SetServerListenerPort() { }
+        private void SetPortScan(int type, bool power) { }
+        private void SetBanTime() { }
+        private void CloseHighProtect() { }
         #endregion
     }
 }

@@ -15,11 +15,7 @@ using System.Data;
 using GalaSoft.MvvmLight.Messaging;
 
 using PC.Common;
-using PC.Common.Switch;
-using PC.Common.ClientCmd;
-using PC.Common.Tool;
-using PC.Common.YSClient;
-using DormeDor.ViewModel;
+using static PC.Common.YSClient;
 
 namespace DormeDor
 {
@@ -112,27 +108,10 @@ namespace DormeDor
 				// otherwise an empty menu opens.
 				if (ItemSource.Where(A => A.IsChecked && A.onlineStatus == 1).Count() > 0)
 				{
-					Right_Context_Menus.Items.Add(getRightMenus(eMultiOperateType.ETYPE_SERVER_COMMAND));
-					Right_Context_Menus.Items.Add(getRightMenus(eMultiOperateType.ETYPE_SERVER_PROTECT_SET));
-					Right_Context_Menus.Items.Add(getRightMenus(eMultiOperateType.ETYPE_SERVER_CHECK_PLUGIN));
-					Right_Context_Menus.Items.Add(getRightMenus(eMultiOperateType.ETYPE_SERVER_TIANYAN_BACKUP));
-					Right_Context_Menus.Items.Add(getRightMenus(eMultiOperateType.ETYPE_SERVER_TIANYAN_RECOVER));
-					Right_Context_Menus.Items.Add(getRightMenus(eMultiOperateType.ETYPE_AUTH_SYSTEM_RESTORE));
-					Right_Context_Menus.Items.Add(getRightMenus(eMultiOperateType.ETYPE_DATA_AREA_CLEAR));
-					Right_Context_Menus.Items.Add(getRightMenus(eMultiOperateType.ETYPE_WORD_FILTER_UPDATE));
-					Right_Context_Menus.Items.Add(getRightMenus(eMultiOperateType.ETYPE_SERVER_MAC_WHITE_LIST));
-					Right_Context_Menus.Items.Add(getRightMenus(eMultiOperateType.ETYPE_UPGRADE));
-
-					// Online upgrade is offered only when every checked server is online, and only
-					// in the manager client type.
-					if (ItemSource.Where(A => A.IsChecked && A.onlineStatus != 1).Count() == 0)
-					{
-						if (ClientConfig.ClientType == eClientType.CLIENT_TYPE_MANAGER)
-						{
-							Right_Context_Menus.Items.Add(getRightMenus(eMultiOperateType.ETYPE_UPGRADE_ONLINE));
-						}
-					}
-					Right_Context_Menus.Items.Add(getRightMenus(eMultiOperateType.ETYPE_DELETE));
+					Right_Context_Menus.Items.Add(getRightMenus(eMultiOperateType.Server_CommonSet));
+					Right_Context_Menus.Items.Add(getRightMenus(eMultiOperateType.Server_Scan));
+					Right_Context_Menus.Items.Add(getRightMenus(eMultiOperateType.Server_Update));
+					Right_Context_Menus.Items.Add(getRightMenus(eMultiOperateType.Server_Delete));
 				}
 				Right_Context_Menus.IsOpen = true;
 			}
@@ -209,7 +188,7 @@ namespace DormeDor
 				}
 			});
 			SetDataGridServerCheckedItem();
-			execMenuFunc(eMultiOperateType.ETYPE_SERVER_INFO);
+			execMenuFunc(eMultiOperateType.Server_Manage);
 		}
 		//重命名
 		private void btnRename_Click(object sender, RoutedEventArgs e)
@@ -231,7 +210,7 @@ namespace DormeDor
 				}
 			});
 			SetDataGridServerCheckedItem();
-			execMenuFunc(eMultiOperateType.ETYPE_SERVER_RENAME);
+			execMenuFunc(eMultiOperateType.Server_Rename);
 		}
 
 		//设置
@@ -254,7 +233,7 @@ namespace DormeDor
 				}
 			});
 			SetDataGridServerCheckedItem();
-			execMenuFunc(eMultiOperateType.ETYPE_SERVER_INFO);
+			execMenuFunc(eMultiOperateType.Server_Manage);
 		}
 
 		//远控
@@ -277,7 +256,7 @@ namespace DormeDor
 				}
 			});
 			SetDataGridServerCheckedItem();
-			execMenuFunc(eMultiOperateType.ETYPE_SERVER_REMOTE);
+			execMenuFunc(eMultiOperateType.Server_Remote);
 		}
 
 		//勾选单个服务器

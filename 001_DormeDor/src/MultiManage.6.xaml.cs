@@ -1,7 +1,6 @@
 using GalaSoft.MvvmLight.Messaging;
 using Microsoft.Win32;
 using PC.Common;
-using rpc_provider_ex;
 using System;
 using System.Linq;
 using System.Threading;
@@ -45,7 +44,7 @@ namespace DormeDor
             // SyncAllSafeStatus.
             var ids = Enumerable.Select(Enumerable.Where(MachineInfoViewModel.ConvertToModel(ItemSource), A => A.IsChecked), A => A.newMachineId);
             MachineInfoViewModel.SyncAllSafeStatus();
-            foreach (uint machineevel in ids)
+            foreach (string machineevel in ids)
             {
                 // These counters are declared inside the loop, so each machine's two previews
                 // share their own pair of counters.
@@ -125,7 +124,7 @@ namespace DormeDor
                             tmp_cloud_main_vm.AddOperateLog(operateLog);
                             // Every result, success or failure, is uploaded. The log type follows
                             // power.
-                            ClientLog.UploadLogToCloudCenter(safeModel.newMachineId, "AsveSecModelControl.call_set_zone_enabled_async 2", string.Format("{0}操作系统加固功能", power ? "打开" : "关闭"), power ? OperationLogType.OpenOperatingSystemSafe : OperationLogType.CloseOperatingSystemSafe, ec, ec.Desc());
+                            ClientLog.UploadLogToCloudCenter(safeModel.newMachineId, "AsveSecModelControl.call_set_zone_enabled_async 2", string.Format("{0}操作系统加固功能", power ? "打开" : "关闭"), power ? OperationLogType.Open : OperationLogType.Close, ec, ec.Desc());
 
                             // This is queued behind the current action, so it runs after this log
                             // entry has been added.

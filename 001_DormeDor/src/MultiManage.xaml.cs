@@ -15,12 +15,11 @@ using System.Windows.Documents;
 using System.Windows.Markup;
 using System.Windows.Media.Animation;
 using Xceed.Wpf.Toolkit;
-using rpc_provider.RPCModel;
 using System.Net.NetworkInformation;
 
 namespace DormeDor
 {
-	public partial class MultiManage : UserControl, IComponentConnector, IStyleConnector
+	public partial class MultiManage : UserControl
 	{
 		private const string check_backup_string = "www.vendor.example @2010-2025";
 
@@ -83,6 +82,164 @@ namespace DormeDor
 		private bool _bach_manage;
 
 		private System.Timers.Timer tmp_timer;
+
+		private const string SCAN_PREVIEW_CALLBACK_GROUP_EX = "SCAN_PREVIEW_CALLBACK_GROUP_EX";
+
+		private readonly object _serverMonitorLock = new object();
+
+		private readonly object _ServerProtectOSLock = new object();
+
+		/// <summary>
+		/// Servers of the chosen group as the grid shows them (search and sort applied).
+		/// </summary>
+		public ObservableCollection<PC.Common.MachineInfo> ItemSource
+		{
+			get { return itemSource; }
+		}
+
+		/// <summary>
+		/// 常用服务器: the servers opened most often.
+		/// </summary>
+		public ObservableCollection<PC.Common.MachineInfo> UseItemSource
+		{
+			get { return useItemSource; }
+		}
+
+		private string SearchCondition { get; set; }
+
+		private bool IsServerSelectionChangedEnable { get; set; }
+
+		public MultiManage()
+		{
+			itemSource = new ObservableCollection<PC.Common.MachineInfo>();
+			useItemSource = new ObservableCollection<PC.Common.MachineInfo>();
+			SearchCondition = "";
+			IsServerSelectionChangedEnable = true;
+			tmp_cloud_main_vm = PC.Common.MainCloudViewModel.CreateInstance();
+			InitializeComponent();
+			this.DataContext = tmp_cloud_main_vm;
+			Storyboard.SetTarget((this.Resources["Storyboard_OpenSplit"] as Storyboard).Children[0], borderSplit);
+			Storyboard.SetTarget((this.Resources["Storyboard_CloseSplit"] as Storyboard).Children[0], borderSplit);
+			this.Loaded += new RoutedEventHandler(MultiManage_Loaded);
+		}
+
+		private void MultiManage_Loaded(object sender, RoutedEventArgs e)
+		{
+			if (isInit)
+			{
+				return;
+			}
+			isInit = true;
+			tmp_scrollViewer = VisualTreeTool.GetChildObjects<ScrollViewer>(dataGridServer, typeof(ScrollViewer)).FirstOrDefault();
+			PC.Common.IMessengerEx.Register("SYVIZA-DORMEDOR-2015", this, PC.Common.eNotifyType.WindowSizeChangeNotify, OnWindowSizeChangeNotify);
+			// The common-use list names servers of the loaded groups, so it is read again after each load.
+			PC.Common.IMessengerEx.Register("SYVIZA-DORMEDOR-2015", this, PC.Common.eNotifyType.CloudGroupChangeNotify, A => getCommonUseServer());
+			SetDataGridColumns();
+			resetBindItems();
+			getCommonUseServer();
+		}
+
+		private void lstServerGroup_SelectionChanged(object sender, SelectionChangedEventArgs e)
+		{
+			// The list is emptied while the groups load again; the new selection follows.
+			PC.Common.ServerGroup tmp_group = lstServerGroup.SelectedItem as PC.Common.ServerGroup;
+			if (tmp_group == null)
+			{
+				return;
+			}
+			tmp_cloud_main_vm.SelectGroup = tmp_group;
+			resetBindItems();
+			SetDataGridServerCheckedItem();
+		}
+
+		/// <summary>
+		/// A row chosen in the grid is a ticked server.
+		/// </summary>
+		private void dataGridServer_SelectionChanged(object sender, SelectionChangedEventArgs e)
+		{
+			if (!IsServerSelectionChangedEnable)
+			{
+				return;
+			}
+			foreach (PC.Common.MachineInfo A in ItemSource)
+			{
+				A.IsChecked = dataGridServer.SelectedItems.Contains(A);
+			}
+			SetChkAllServerValue();
+			SetOtherBtnEnable();
+		}
+
+		private void txtSearch_TextChanged(object sender, TextChangedEventArgs e)
+		{
+			// Names are compared in lower case (getItemsByCondition).
+			SearchCondition = txtSearch.Text.ToLower();
+			resetBindItems();
+			SetDataGridServerCheckedItem();
+		}
+
+		private void btnReferCloud_Click(object sender, RoutedEventArgs e)
+		{
+			execMenuFunc(PC.Common.eMultiOperateType.Group_Refer);
+		}
+
+		private void btnResetServer_Click(object sender, RoutedEventArgs e)
+		{
+			execMenuFunc(PC.Common.eMultiOperateType.Server_Reset);
+		}
+
+		private void chkSplit_Click(object sender, RoutedEventArgs e)
+		{
+			if (chkSplit.IsChecked == true)
+			{
+				ShowOperateMsg();
+			}
+			else
+			{
+				HideOperateMsg();
+			}
+		}
+
+		private void lstServerGroup_MouseRightButtonUp(object sender, System.Windows.Input.MouseButtonEventArgs e)
+		{
+			Right_Context_Menus = new PC.Common.ContextMenuEx();
+			Right_Context_Menus.Items.Add(getRightMenus(PC.Common.eMultiOperateType.Group_Add));
+			Right_Context_Menus.Items.Add(getRightMenus(PC.Common.eMultiOperateType.Group_Refer));
+			if (lstServerGroup.SelectedItem != null)
+			{
+				Right_Context_Menus.Items.Add(getRightMenus(PC.Common.eMultiOperateType.Group_Rename));
+				Right_Context_Menus.Items.Add(getRightMenus(PC.Common.eMultiOperateType.Group_Delete));
+			}
+			Right_Context_Menus.IsOpen = true;
+		}
+
+		private void dataGridServer_MouseRightButtonUp(object sender, System.Windows.Input.MouseButtonEventArgs e)
+		{
+			Right_Context_Menus = new PC.Common.ContextMenuEx();
+			Right_Context_Menus.Items.Add(getRightMenus(PC.Common.eMultiOperateType.Server_Add));
+			if (ItemSource.Any(A => A.IsChecked))
+			{
+				Right_Context_Menus.Items.Add(getRightMenus(PC.Common.eMultiOperateType.Group_Move));
+				Right_Context_Menus.Items.Add(getRightMenus(PC.Common.eMultiOperateType.Server_Rename));
+				Right_Context_Menus.Items.Add(getRightMenus(PC.Common.eMultiOperateType.Server_Delete));
+				Right_Context_Menus.Items.Add(getRightMenus(PC.Common.eMultiOperateType.Server_Update));
+				Right_Context_Menus.Items.Add(getRightMenus(PC.Common.eMultiOperateType.Server_Reset));
+				Right_Context_Menus.Items.Add(getRightMenus(PC.Common.eMultiOperateType.Server_Manage));
+				Right_Context_Menus.Items.Add(getRightMenus(PC.Common.eMultiOperateType.Server_Remote));
+				Right_Context_Menus.Items.Add(getRightMenus(PC.Common.eMultiOperateType.Server_Scan));
+				Right_Context_Menus.Items.Add(getRightMenus(PC.Common.eMultiOperateType.Server_CommonSet));
+			}
+			Right_Context_Menus.IsOpen = true;
+		}
+
+		private void btnUseServer_Click(object sender, RoutedEventArgs e)
+		{
+			PC.Common.MachineInfo tmp_server = (sender as FrameworkElement).Tag as PC.Common.MachineInfo;
+			if (tmp_server == null)
+			{
+				return;
+			}
+			ShowServer(tmp_server);
+		}
 
 		/// <summary>
 		/// Returns the ids of ticked servers in the list as currently filtered, so ticked servers
