@@ -9,7 +9,7 @@ namespace DormeDor.Tests
     /// The cloud console's protection switches (MultiManage) through SafeModelViewModel and the
     /// stand-in agent.
     /// </summary>
-    public class MultiManageTests
+    public class MultiManageTests : IDisposable
     {
         private const string MachineId = "m-multimanage";
 
@@ -17,10 +17,13 @@ namespace DormeDor.Tests
         {
             PCCommonSetup.Ensure();
             Resource.LoginMode = eLoginMode.Single;
-            if (MainSingleViewModel.getServerByKey(MachineId) == null)
-            {
-                MainSingleViewModel.getAllServers().Add(new MachineInfo { newMachineId = MachineId, name = "mm", ip = "127.0.0.1", Port = 5555 });
-            }
+            // The stand-in agent's own host, under its name, so other tests' state on 127.0.0.1 is apart.
+            MainSingleViewModel.getAllServers().Add(new MachineInfo { newMachineId = MachineId, name = "mm", ip = "localhost", Port = 5555 });
+        }
+
+        public void Dispose()
+        {
+            MainSingleViewModel.getAllServers().RemoveAll(A => A.newMachineId == MachineId);
         }
 
         [Fact]
