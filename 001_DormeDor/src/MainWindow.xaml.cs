@@ -95,6 +95,10 @@ namespace DormeDor
         {
             switch (type)
             {
+                case eFuncType.LogManage:
+                    return Resource.LoginMode == eLoginMode.Cloud ? (UIElement)new DormeDor.Log.MultiLog() : new DormeDor.Log.SingleLog(machineId);
+                case eFuncType.System_Protect_Login:
+                    return new DormeDor.LoginProtect.MainUI(machineId);
                 case eFuncType.HomePage:
                 case eFuncType.Web_TorbeToServerPage:
                     return new DormeDor.ServerPage.Page_S0_TorbeTo(machineId);

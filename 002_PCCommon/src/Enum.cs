@@ -280,6 +280,7 @@ namespace PC.Common
         Import = 9,//导入
         Export = 10,//导出
         Undefine= 9999, //未定义      
+        OP = Add, OP_UPDATE = Modify, OP_DELETE = Delete, SERVICE_START = Open, SERVICE_CLOSE = Close,
     }
 
     /// <summary>
@@ -454,6 +455,7 @@ namespace PC.Common
         eCloseIISNet = 15,    //IIS.net模块
 
         Normal = 9999,
+        Start = eInstallPlugin, Stop = eUnInstallPlugin,
     }
 
     public enum eIPListType
@@ -531,6 +533,7 @@ namespace PC.Common
         FortressEnableNotice,           //堡垒机发生堡垒机策略发生变化,1不是最后一个堡垒机管理员,0是最后一个堡垒机管理员
         MultiServerManager_Complete,
         NoneRemind,
+        SSHPortChanged,
         POPUPDIALOG,                    //请求主窗口弹出功能设置对话框(Target为功能类型,Notification为机器ID)
         PROGRESSSTATUSCHANGED,          //进度状态变化(Sender为状态名)
 

@@ -1,5 +1,4 @@
 using System.Windows.Controls;
-using System.Windows.Controls.Primitives;
 
 namespace DormeDor.Web.Security
 {
@@ -11,15 +10,6 @@ namespace DormeDor.Web.Security
         public RuleSettingUI()
         {
             InitializeComponent();
-            // The save button follows the typed rule and description.
-            this.AddHandler(TextBoxBase.TextChangedEvent, new TextChangedEventHandler((sender, e) =>
-            {
-                var tmp_vm = this.DataContext as RuleSettingViewModel;
-                if (tmp_vm != null)
-                {
-                    tmp_vm.SaveCommand.RaiseCanExecuteChanged();
-                }
-            }));
         }
     }
 }
