@@ -55,7 +55,9 @@ namespace DormeDor.Desktop
             this.Height = this.MinHeight;
 
             var __icon = @"pack://application:,,,/Images/other/img_remote.png";
-            this.Icon = new BitmapImage(new Uri(__icon, UriKind.RelativeOrAbsolute));
+            // Loaded like the title image (JImage): a missing image leaves the window without an
+            // icon instead of stopping it from opening.
+            this.Icon = ImageSourceHelper.GetImageSource(__icon);
             this.img.ImageUrl = __icon;
 
             this.title.Text = this.Title = YSClient.OEMConfig.Title + " - 远程连接管理";
