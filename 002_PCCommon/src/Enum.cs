@@ -156,6 +156,7 @@ namespace PC.Common
     public enum ePayCode
     {
         pc_resourcemonitoring=0,
+        ZhanDianLiuLiang=1,
     }
 
     //***   菜单功能类型   ***//
@@ -239,6 +240,8 @@ namespace PC.Common
         Apache = 2,
         Nginx = 3,
         Other = 4,
+        MsSql = 5,
+        MySql = 6,
     }
 
     //***   获取、添加、修改、删除操作的正文内容类型   ***//
@@ -526,6 +529,7 @@ namespace PC.Common
         Common = 0,
         G01 = 1,
         OEM = 2,
+        LocalLockStand = 3,
     }
 
     public enum OSType

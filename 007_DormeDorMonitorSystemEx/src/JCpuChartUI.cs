@@ -1,7 +1,5 @@
-using JRpc.CountOccurrences;
 using PC.Common;
 using PC.Controls;
-using PC.Tools;
 using System.Windows;
 using System.Windows.Controls;
 

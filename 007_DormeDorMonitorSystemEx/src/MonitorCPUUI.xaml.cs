@@ -65,6 +65,8 @@ namespace DormeDor.Monitor.SystemEx
             #region 监视柱状图
             JCPUChartUI cu = new JCPUChartUI(machineId, false)
             {
+                Width = 700,
+                Height = 300,
                 HorizontalAlignment = System.Windows.HorizontalAlignment.Center,
                 VerticalAlignment = System.Windows.VerticalAlignment.Center
             };
@@ -425,6 +427,7 @@ namespace DormeDor.Monitor.SystemEx
             if (this.FreeByteSize <= 0)
             {
                 this.panelUse.HorizontalAlignment = System.Windows.HorizontalAlignment.Stretch;
+                this.panelUse.Width = double.NaN;
                 this.panelUse.Background = new System.Windows.Media.SolidColorBrush(System.Windows.Media.Colors.Red);
                 this.txtMsg.Text = string.Format("0 Byte可用，共{0}", Resource.ConvertToMemory(this.TotalByteSize));
                 return;

@@ -1,7 +1,5 @@
-using JRpc.CountOccurrences;
 using PC.Common;
 using PC.Controls;
-using PC.Tools;
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -54,6 +52,7 @@ namespace DormeDor.Monitor.SystemEx
                 return;
             }
             isInit = true;
+            tmp_vm.LoadCommand.Execute(e);
 
             btnSetting.Click += (cs, ars) =>
                 {
@@ -80,6 +79,8 @@ namespace DormeDor.Monitor.SystemEx
             //允许修改的参数图表
             var panelMonitorContent = new JMemoryChartUI(machineId, false)
             {
+                Width = 700,
+                Height = 300,
                 HorizontalAlignment = System.Windows.HorizontalAlignment.Center,
                 VerticalAlignment = System.Windows.VerticalAlignment.Center
             };

@@ -1,8 +1,6 @@
-using JRpc.CountOccurrences;
 using Microsoft.Win32;
 using PC.Common;
 using PC.Controls;
-using PC.Tools;
 using System;
 using System.Threading;
 using System.Windows;
@@ -54,6 +52,7 @@ namespace DormeDor.Monitor.SystemEx
                 return;
             }
             isInit = true;
+            tmp_vm.LoadCommand.Execute(e);
 
             btnSetting.Click += (cs, ars) =>
             {
@@ -81,6 +80,8 @@ namespace DormeDor.Monitor.SystemEx
             // on it.
             var panelMonitorContent = new JNetworkChartUI(machineId, false)
             {
+                Width = 700,
+                Height = 300,
                 HorizontalAlignment = System.Windows.HorizontalAlignment.Center,
                 VerticalAlignment = System.Windows.VerticalAlignment.Center
             };

@@ -1,9 +1,5 @@
 using GalaSoft.MvvmLight.Command;
-using JRpc.CountOccurrences;
 using JRpc.SystemResourcesAnomalyDetection;
-using JRpc.UserQuotaConfig;
-using JRpc.WindowApplicationManager;
-using JStruct;
 using PC.Common;
 using System;
 using System.Linq;
@@ -70,7 +66,7 @@ namespace DormeDor.Monitor.SystemEx
             notify_vm = ServerNotifyViewModel.CreateInstance(machineId);
             // Refreshes notification options whenever the server reports a window state change;
             // the matching Unregister in Dispose must be kept or this instance stays referenced.
-            IMessengerEx.Register(machineId, this, eNotifyType.NOTIFY_TYPE_WND_STATE_CHANGED, OnServerMessageTypeChangedNotify);
+            IMessengerEx.Register(machineId, this, eNotifyType.ServerMessageTypeChangedNotify, OnServerMessageTypeChangedNotify);
 
             CancelCommand = new RelayCommand<object>(CancelEdit);
         }
@@ -300,7 +296,7 @@ namespace DormeDor.Monitor.SystemEx
         #region 释放
         public override void Dispose()
         {
-            IMessengerEx.Unregister(this.MachineId, this, eNotifyType.NOTIFY_TYPE_WND_STATE_CHANGED);
+            IMessengerEx.Unregister(this.MachineId, this, eNotifyType.ServerMessageTypeChangedNotify);
             base.Dispose();
         }
         #endregion

@@ -377,7 +377,7 @@ namespace DormeDor.Monitor.Web
             {
                 // Paired with the Register in Loaded, so a control that is unloaded and loaded
                 // again holds one registration.
-                IMessengerEx.Unregister(machineId, this, eNotifyType.FuncRightsChanged);
+                IMessengerEx.Unregister(machineId, this, eNotifyType.FuncRightsChangedNotify);
                 tmp_vm.IsActive = false;
             };
         }
@@ -388,10 +388,11 @@ namespace DormeDor.Monitor.Web
             // columns keep their initial templates.
             if (Resource.LoginMode == eLoginMode.Cloud)
             {
-                IMessengerEx.Register(machineId, this, eNotifyType.FuncRightsChanged, new Action<NotificationMessage>(OnFuncRightsChanged));
+                IMessengerEx.Register(machineId, this, eNotifyType.FuncRightsChangedNotify, new Action<NotificationMessage>(OnFuncRightsChanged));
             }
 
             tmp_vm.IsActive = true;
+            tmp_vm.LoadCommand.Execute(e);
 
             if (tmp_btn_dic == null)
             {
@@ -543,8 +544,8 @@ namespace DormeDor.Monitor.Web
                 tmp_btn_dic.Add(tmp_short_key, item);
             }
             // Only restyle once enough headers have registered: 4 for the free columns and 7 for
-            // the paid ones, matching tags 0–6 in the templates.
-            if (Resource.LoginMode == eLoginMode.WithoutCloud && tmp_btn_dic.Count >= 4)
+            // the paid ones, matching the seven sort tags in the templates.
+            if (Resource.LoginMode == eLoginMode.Single && tmp_btn_dic.Count >= 4)
             {
                 ResetDefaultUI();
             }
@@ -726,7 +727,7 @@ namespace DormeDor.Monitor.Web
         private void OnFuncRightsChanged(NotificationMessage notify)
         {
             PC.Common.RightsNotifyVO pay_vo = notify.Target as PC.Common.RightsNotifyVO;
-            if (pay_vo == null || pay_vo.PayCode != PC.Common.ePayCode.IIS)
+            if (pay_vo == null || pay_vo.PayCode != PC.Common.ePayCode.ZhanDianLiuLiang)
             {
                 return;
             }

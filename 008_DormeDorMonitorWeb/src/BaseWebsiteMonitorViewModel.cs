@@ -4,7 +4,7 @@ using GalaSoft.MvvmLight.Messaging;
 using JRpc.DataTransfer;
 using JRpc.WebServerMonitor;
 using PC.Common;
-using PC.Common.TorvaZo;
+using static PC.Common.YSClient;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -353,7 +353,7 @@ namespace DormeDor.Monitor.Web
             // This virtual call runs from the base constructor, before the body of a derived
             // constructor.
             this.SetSitesMode();
-            IMessengerEx.Register(machineId, this, eNotifyType.ModifyRights, this.OnFuncRightsChanged);
+            IMessengerEx.Register(machineId, this, eNotifyType.FuncRightsChangedNotify, this.OnFuncRightsChanged);
 
             this.cacheSource = new List<CommSiteMonitor>();
             this.cacheConnect = new CommSiteConnect();
@@ -393,7 +393,7 @@ namespace DormeDor.Monitor.Web
                 return;
             }
             this.isLoaded = true;
-            if (Resource.LoginMode == eLoginMode.Offline)
+            if (Resource.LoginMode == eLoginMode.Single)
             {
                 this.FlowMessage = "入网流量、出网流量仅支持云中心账号登录查看.";
             }
@@ -427,7 +427,7 @@ namespace DormeDor.Monitor.Web
 
                 // Offline logins skip the pay query. PayResult stays at "-1", which counts as
                 // unpaid everywhere below.
-                if (Resource.LoginMode == eLoginMode.Offline)
+                if (Resource.LoginMode == eLoginMode.Single)
                 {
                     this.PayResult.errorcode = "-1";
                     this.UseNewRpc();
@@ -1030,7 +1030,7 @@ namespace DormeDor.Monitor.Web
             {
                 PayCode = ePayCode.ZhanDianLiuLiang,
                 PayResult = this.PayResult
-            }, this.MachineId), eNotifyType.ModifyRights);
+            }, this.MachineId), eNotifyType.FuncRightsChangedNotify);
         }
 
         /// <summary>
@@ -1715,7 +1715,7 @@ namespace DormeDor.Monitor.Web
         /// </summary>
         public override void Dispose()
         {
-            IMessengerEx.Unregister(this.MachineId, this, eNotifyType.ModifyRights);
+            IMessengerEx.Unregister(this.MachineId, this, eNotifyType.FuncRightsChangedNotify);
 
             // Setting this makes any further timer tick return at once.
             this.IsSuppend = true;

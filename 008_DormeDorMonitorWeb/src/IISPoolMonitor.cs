@@ -1,4 +1,3 @@
-using JRpc.WebContentManage;
 using PC.Common;
 
 namespace DormeDor.Monitor.Web

@@ -89,26 +89,26 @@ namespace DormeDor.Monitor.Web
       {
         // A php-cgi FastCGI entry is dropped before counting, so it never gets a tab title or
         // keeps the other tab alive. Remove on a null item finds nothing to remove.
-        WebServiceVO tmp_phpCgi = tmp_filter_filter.WebServers.FirstOrDefault(A => (A.Type == eWebserverType.FCGI_Server && A.Name.Contains("php-cgi")));
+        WebServiceVO tmp_phpCgi = tmp_filter_filter.WebServers.FirstOrDefault(A => (A.Type == eWebserverType.Other && A.Name.Contains("php-cgi")));
         tmp_filter_filter.WebServers.Remove(tmp_phpCgi);
       }
 
       if (tmp_filter_filter != null)
       {
-        WebServiceVO tmp_web_filter = tmp_filter_filter.WebServers.FirstOrDefault(A => A.Type == eWebserverType.FCGI_Server);
+        WebServiceVO tmp_web_filter = tmp_filter_filter.WebServers.FirstOrDefault(A => A.Type == eWebserverType.Other);
         if (tmp_web_filter != null)
         {
-          Int32 tmp_webs_ct = tmp_filter_filter.WebServers.Where(A => (A.Type == eWebserverType.FCGI_Server)).ToList().Count;
+          Int32 tmp_webs_ct = tmp_filter_filter.WebServers.Where(A => (A.Type == eWebserverType.Other)).ToList().Count;
           // With several FastCGI servers the title shows their count, with one it shows that
           // server's name. For example, three servers give the count form with 3.
-          String tmp_other_serv_name = (tmp_webs_ct > 1) ? String.Format("其他{0}项", tmp_filter_filter.WebServers.Where(A => (A.Type == eWebserverType.FCGI_Server)).ToList().Count) : tmp_filter_filter.WebServers.Where(A => (A.Type == eWebserverType.FCGI_Server)).ToList()[0].Name;
+          String tmp_other_serv_name = (tmp_webs_ct > 1) ? String.Format("其他{0}项", tmp_filter_filter.WebServers.Where(A => (A.Type == eWebserverType.Other)).ToList().Count) : tmp_filter_filter.WebServers.Where(A => (A.Type == eWebserverType.Other)).ToList()[0].Name;
           this.tabItem_other.Header = new TextBlock() { Text = String.Format("性能监控({0})", tmp_other_serv_name), HorizontalAlignment = HorizontalAlignment.Center, VerticalAlignment = VerticalAlignment.Center, TextTrimming = TextTrimming.CharacterEllipsis, ToolTip = tmp_other_serv_name };
         }
       }
 
       if (tmp_filter_filter != null)
       {
-        WebServiceVO tmp_other = tmp_filter_filter.WebServers.FirstOrDefault(A => A.Type == eWebserverType.FCGI_Server);
+        WebServiceVO tmp_other = tmp_filter_filter.WebServers.FirstOrDefault(A => A.Type == eWebserverType.Other);
         // Tabs for server kinds not found are removed; IIS removes both its sites and pool tabs.
         if (tmp_other == null) this.tabControl.Items.Remove(tabItem_other);
       }

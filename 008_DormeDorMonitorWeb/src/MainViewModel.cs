@@ -11,7 +11,7 @@ namespace DormeDor.Monitor.Web
         public MainViewModel(string machineId)
             : base(machineId)
         {
-            Func = FuncMeunViewModel.CreateInstance(machineId).GetMeunByType(eFuncType.WebMonitor);
+            Func = FuncMeunViewModel.CreateInstance(machineId).GetMeunByType(eFuncType.Monitor_Web);
             tmp_webfilter_vm = WebFilterViewModel.CreateInstance(machineId);
         }
 

@@ -48,6 +48,7 @@ namespace DormeDor.Monitor.Web
          private void MonitorAppPoolUI_Loaded(object sender, RoutedEventArgs e)
          {
              tmp_vm.IsActive = true;
+             tmp_vm.LoadCommand.Execute(e);
              if (tmp_dic == null)
              {
                  tmp_dic = new Dictionary<eShortColumn, Grid>();
@@ -102,7 +103,7 @@ namespace DormeDor.Monitor.Web
 
             if (tmp_grid == null || tmp_grid.Tag == null) return;
 
-            // Tag is the text from the XAML, parsed as an int and cast. "0" is the Name column. A
+            // Tag is the text from the XAML, parsed as an int and cast. "10" is the Name column. A
             // non-numeric Tag throws here.
             eShortColumn evalue = (eShortColumn)Convert.ToInt32(tmp_grid.Tag.ToString());
 
@@ -111,7 +112,7 @@ namespace DormeDor.Monitor.Web
             tmp_dic.Add(evalue, tmp_grid);
 
 
-            // Three header templates carry Tags 0, 1 and 2. Once all three are registered, the
+            // Three header templates carry Tags 10, 20 and 21. Once all three are registered, the
             // highlight and arrow are applied to the current sort column.
             if (tmp_dic.Count >= 3)
             {
@@ -238,8 +239,8 @@ namespace DormeDor.Monitor.Web
                     {
                         arrow.Visibility = System.Windows.Visibility.Hidden;
                         // Hidden arrows are reset to each column's starting direction: ascending
-                        // for Tag "0", descending otherwise.
-                        arrow.IsChecked = item.Value.Tag == null ? true : item.Value.Tag.ToString() == "0" ? false : true;
+                        // for Tag "10", descending otherwise.
+                        arrow.IsChecked = item.Value.Tag == null ? true : item.Value.Tag.ToString() == "10" ? false : true;
                     }
                 }
             }

@@ -1,9 +1,7 @@
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
-using JRpc.Common;
 using JRpc.WebServerMonitor;
 using PC.Common;
-using PC.Common.UserMaintainance;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

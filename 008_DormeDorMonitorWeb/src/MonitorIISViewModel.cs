@@ -14,7 +14,7 @@ namespace DormeDor.Monitor.Web {
 
         protected override void SetSitesMode()
         {
-            this.sitesMode = eWebserverType.InternetInformationServer;
+            this.sitesMode = eWebserverType.IIS;
         }
     }
 }

@@ -44,7 +44,7 @@ namespace DormeDor.Monitor.Web
       Window win = Resource.GetWindow(this);
       // Traffic fields are shown only when connected and permitted; the window shrinks from 210 to
       // 150 to drop the two collapsed rows.
-      if (Resource.LoginMode == eLoginMode.Disconnect || !this.isRights)
+      if (Resource.LoginMode == eLoginMode.Single || !this.isRights)
       {
         win.MinHeight = 150;
         win.Height = 150;
