@@ -6,6 +6,8 @@ using System.Linq;
 
 namespace JRpc.SystemResourcesAnomalyDetection
 {
+    public delegate void get_cpu_conf_info_delegate(CpuAlarmConfig cpu_conf, ECR ec, object user_param);
+    public delegate void get_cpu_conf_info_end_delegate(ECR ec, object user_param);
     public delegate void get_cur_cpu_state_delegate(uint cpu_usage, ECR ec, object user_param);
     public delegate void get_cur_cpu_state_end_delegate(ECR ec, object user_param);
     public delegate void get_cur_disk_state_delegate(DiskViewDataInfo[] disk_info, ECR ec, object user_param);
@@ -16,11 +18,24 @@ namespace JRpc.SystemResourcesAnomalyDetection
     public delegate void get_cur_net_state_end_delegate(ECR ec, object user_param);
     public delegate void get_disk_conf_info_delegate(DiskAlarmConfig[] disk_conf, ECR ec, object user_param);
     public delegate void get_disk_conf_info_end_delegate(ECR ec, object user_param);
+    public delegate void get_mem_conf_info_delegate(MemAlarmConfig mem_conf, ECR ec, object user_param);
+    public delegate void get_mem_conf_info_end_delegate(ECR ec, object user_param);
     public delegate void get_net_conf_info_delegate(NetAlarmConfig net_conf, ECR ec, object user_param);
     public delegate void get_net_conf_info_end_delegate(ECR ec, object user_param);
+    public delegate void set_cpu_conf_info_end_delegate(ECR ec, object user_param);
     public delegate void set_disk_conf_info_end_delegate(ECR ec, object user_param);
+    public delegate void set_mem_conf_info_end_delegate(ECR ec, object user_param);
     public delegate void set_net_conf_info_end_delegate(ECR ec, object user_param);
 
+    public class CpuAlarmConfig
+    {
+        public bool power { get; set; }
+        public uint alarm_method { get; set; }
+        public uint alarm_interval { get; set; }
+        public uint sampling_interval { get; set; }
+        public uint duration { get; set; }
+        public uint max_used { get; set; }
+    }
     public class DiskAlarmConfig
     {
         public string device_id { get; set; }
@@ -37,6 +52,15 @@ namespace JRpc.SystemResourcesAnomalyDetection
         public string fs_type { get; set; }
         public long total_bytes_size { get; set; }
         public long free_bytes_size { get; set; }
+    }
+    public class MemAlarmConfig
+    {
+        public bool power { get; set; }
+        public uint alarm_method { get; set; }
+        public uint alarm_interval { get; set; }
+        public uint sampling_interval { get; set; }
+        public uint duration { get; set; }
+        public uint max_used { get; set; }
     }
     public class MemViewDataInfo
     {
@@ -61,6 +85,8 @@ namespace JRpc.SystemResourcesAnomalyDetection
 
     public class SystemResourcesAnomalyDetection
     {
+        public event get_cpu_conf_info_delegate get_cpu_conf_info;
+        public event get_cpu_conf_info_end_delegate get_cpu_conf_info_end;
         public event get_cur_cpu_state_delegate get_cur_cpu_state;
         public event get_cur_cpu_state_end_delegate get_cur_cpu_state_end;
         public event get_cur_disk_state_delegate get_cur_disk_state;
@@ -71,9 +97,13 @@ namespace JRpc.SystemResourcesAnomalyDetection
         public event get_cur_net_state_end_delegate get_cur_net_state_end;
         public event get_disk_conf_info_delegate get_disk_conf_info;
         public event get_disk_conf_info_end_delegate get_disk_conf_info_end;
+        public event get_mem_conf_info_delegate get_mem_conf_info;
+        public event get_mem_conf_info_end_delegate get_mem_conf_info_end;
         public event get_net_conf_info_delegate get_net_conf_info;
         public event get_net_conf_info_end_delegate get_net_conf_info_end;
+        public event set_cpu_conf_info_end_delegate set_cpu_conf_info_end;
         public event set_disk_conf_info_end_delegate set_disk_conf_info_end;
+        public event set_mem_conf_info_end_delegate set_mem_conf_info_end;
         public event set_net_conf_info_end_delegate set_net_conf_info_end;
 
         private static void SetDisk(Host h, DiskAlarmConfig conf)
@@ -84,6 +114,8 @@ namespace JRpc.SystemResourcesAnomalyDetection
             l.Add(Rpc.Copy(conf));
         }
 
+        public void call_get_cpu_conf_info_async(string[] hids, object user_param = null)
+            { Rpc.Post(hids, h => h.Get("cpu_conf", () => new CpuAlarmConfig()), r => get_cpu_conf_info?.Invoke(r, ECR.OK, user_param), e => get_cpu_conf_info_end?.Invoke(e, user_param)); }
         public void call_get_cur_cpu_state_async(string[] hids, object user_param = null)
             { Rpc.Post(hids, h => { h.RequireLoopback(); return Local.Cpu(); }, r => get_cur_cpu_state?.Invoke(r, ECR.OK, user_param), e => get_cur_cpu_state_end?.Invoke(e, user_param)); }
         public void call_get_cur_disk_state_async(string[] hids, object user_param = null)
@@ -94,12 +126,18 @@ namespace JRpc.SystemResourcesAnomalyDetection
             { Rpc.Post(hids, h => { h.RequireLoopback(); long u, d; Local.Network(out u, out d); return new NetViewDataInfo { up_flow = u, down_flow = d }; }, r => get_cur_net_state?.Invoke(r, ECR.OK, user_param), e => get_cur_net_state_end?.Invoke(e, user_param)); }
         public void call_get_disk_conf_info_async(string[] hids, object user_param = null)
             { Rpc.Post(hids, h => h.List<DiskAlarmConfig>("disk_conf").ToArray(), r => get_disk_conf_info?.Invoke(r, ECR.OK, user_param), e => get_disk_conf_info_end?.Invoke(e, user_param)); }
+        public void call_get_mem_conf_info_async(string[] hids, object user_param = null)
+            { Rpc.Post(hids, h => h.Get("mem_conf", () => new MemAlarmConfig()), r => get_mem_conf_info?.Invoke(r, ECR.OK, user_param), e => get_mem_conf_info_end?.Invoke(e, user_param)); }
         public void call_get_net_conf_info_async(string[] hids, object user_param = null)
             { Rpc.Post(hids, h => h.Get("net_conf", () => new NetAlarmConfig()), r => get_net_conf_info?.Invoke(r, ECR.OK, user_param), e => get_net_conf_info_end?.Invoke(e, user_param)); }
+        public void call_set_cpu_conf_info_async(string[] hids, CpuAlarmConfig conf, object user_param = null)
+            { Rpc.Post(hids, h => h.Set("cpu_conf", Rpc.Copy(conf)), e => set_cpu_conf_info_end?.Invoke(e, user_param)); }
         public void call_set_disk_conf_info_async(string[] hids, DiskAlarmConfig conf, object user_param = null)
             { Rpc.Post(hids, h => SetDisk(h, conf), e => set_disk_conf_info_end?.Invoke(e, user_param)); }
         public ECR call_set_disk_conf_info(string[] hids, DiskAlarmConfig conf, bool flag, object user_param = null)
             { return Rpc.Send(hids, h => SetDisk(h, conf), e => set_disk_conf_info_end?.Invoke(e, user_param)); }
+        public void call_set_mem_conf_info_async(string[] hids, MemAlarmConfig conf, object user_param = null)
+            { Rpc.Post(hids, h => h.Set("mem_conf", Rpc.Copy(conf)), e => set_mem_conf_info_end?.Invoke(e, user_param)); }
         public void call_set_net_conf_info_async(string[] hids, NetAlarmConfig conf, object user_param = null)
             { Rpc.Post(hids, h => h.Set("net_conf", Rpc.Copy(conf)), e => set_net_conf_info_end?.Invoke(e, user_param)); }
     }
