@@ -70,6 +70,13 @@ namespace PC.Common
             }
         }
 
+        public static void Register<T>(string machineId, object recipient, eNotifyType token, Action<T> action) where T : NotificationMessage
+        {
+            // Passed on as it is: the messenger holds handlers weakly, so a wrapping closure would be
+            // collected at the next GC.
+            Register(machineId, recipient, token, action as Action<NotificationMessage> ?? (A => action((T)A)));
+        }
+
         /// <summary>
         /// 注销消息
         /// </summary>
@@ -170,6 +177,11 @@ namespace PC.Common
                 string tmp_message = ex.Message;
                 ClientLog.ConsoleLog("IMessenger Send ：" + tmp_message);
             }
+        }
+
+        public static void Send<T>(T message, eNotifyType token) where T : NotificationMessage
+        {
+            Send((NotificationMessage)message, token);
         }
 
         private static MessengerVO getRegisterVO(string machineId, object recipient, eNotifyType token)
