@@ -86,21 +86,18 @@ namespace DormeDor.Tests
         }
 
         [Fact]
-        public void ConnectionAlarm_SwitchAndSave_CancelRestores()
+        public void ConnectionAlarm_CancelRestoresTheLoadedLimit_SaveIsStored()
         {
             var vm = new MonitorIISViewModel(MachineId);
-            vm.SaveOnCommand.Execute(null);
-            Assert.Equal(0u, vm.ConnectSource.Max_Connections);
-            vm.SaveOnCommand.Execute(null);
-            Assert.Equal(120u, vm.ConnectSource.Max_Connections);
+            vm.ConnectSource.Max_Connections = 5;
+            vm.ConnectSource.Alarm_Power = true;
+            vm.CancelConnectCommand.Execute(null);
+            Assert.Equal((120u, false), (vm.ConnectSource.Max_Connections, vm.ConnectSource.Alarm_Power));
 
             vm.ConnectSource.Alarm_Power = true;
+            vm.ConnectSource.Max_Connections = 300;
             vm.SaveConnectCommand.Execute(null);
-            Assert.Equal((120u, 1u), MonitorTestHost.Until(() => AlarmConnections(), c => c.Item1 == 120));
-
-            vm.ConnectSource.Max_Connections = 5;
-            vm.CancelConnectCommand.Execute(null);
-            Assert.Equal(120u, vm.ConnectSource.Max_Connections);
+            Assert.Equal((300u, 1u), MonitorTestHost.Until(() => AlarmConnections(), c => c.Item1 == 300));
         }
 
         [Fact]
