@@ -122,7 +122,7 @@ namespace DormeDor.Tests
     /// </summary>
     internal static class MonitorTestHost
     {
-        public static readonly string[] Hids = { "tcp:127.0.0.1:5555" };
+        public static readonly string[] Hids = { "tcp:localhost:5555" };
 
         public static void Ensure(string machineId)
         {
@@ -130,7 +130,7 @@ namespace DormeDor.Tests
             Resource.LoginMode = eLoginMode.Single;
             if (MainSingleViewModel.getServerByKey(machineId) == null)
             {
-                MainSingleViewModel.getAllServers().Add(new MachineInfo { newMachineId = machineId, name = machineId, ip = "127.0.0.1", Port = 5555 });
+                MainSingleViewModel.getAllServers().Add(new MachineInfo { newMachineId = machineId, name = machineId, ip = "localhost", Port = 5555 });
             }
         }
 
