@@ -7,6 +7,9 @@ using System.Linq;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
+// The tests set up hosts and their stores directly.
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("DormeDor.Tests")]
+
 namespace JRpc
 {
     /// <summary>One host of agent_hosts.json.</summary>
@@ -23,6 +26,8 @@ namespace JRpc
         public string installed { get; set; }
         /// <summary>False: the agent's protection drivers are not loaded (no zones, no IP blacklist driver).</summary>
         public bool drivers { get; set; } = true;
+        /// <summary>False: an agent older than the v3 login-restrict calls (with domains); they answer NO_IMPL.</summary>
+        public bool restrict_v3 { get; set; } = true;
         /// <summary>Optional starting state: key = store name, value = its JSON (see Host.Seed).</summary>
         public JObject seed { get; set; }
 
