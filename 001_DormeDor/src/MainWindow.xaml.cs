@@ -99,6 +99,10 @@ namespace DormeDor
                     return Resource.LoginMode == eLoginMode.Cloud ? (UIElement)new DormeDor.Log.MultiLog() : new DormeDor.Log.SingleLog(machineId);
                 case eFuncType.System_Protect_Login:
                     return new DormeDor.LoginProtect.MainUI(machineId);
+                case eFuncType.Monitor_System:
+                    return new DormeDor.Monitor.SystemEx.MainUI(machineId);
+                case eFuncType.Monitor_Web:
+                    return new DormeDor.Monitor.Web.MainUI(machineId);
                 default:
                     return null;
             }
