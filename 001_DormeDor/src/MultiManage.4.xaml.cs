@@ -994,13 +994,8 @@ namespace DormeDor
         /// </summary>
         private void EnterRemoteView()
         {
-            ItemSource.Where(A => A.IsChecked).ToList().ForEach(A => ShowWinMstsc(A));
+            ItemSource.Where(A => A.IsChecked).ToList().ForEach(A => WindowHelper.ShowWinMstsc(A));
         }
-
-        /// <summary>
-        /// The remote-desktop window of 004 (MultiManage.Mstsc.cs, built with WindowHelper.Mstsc.cs).
-        /// </summary>
-        partial void ShowWinMstsc(MachineInfo param_server);
 
         /// <summary>
         /// 操作系统加固 (zone 2) on the checked servers; call_set_zone_enabled_async logs each result.
