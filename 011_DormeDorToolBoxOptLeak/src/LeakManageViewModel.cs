@@ -135,7 +135,7 @@ namespace DormeDor.ToolBox.OptLeak
 			{
 				// An idle engine has no current scan data, so the user is asked to scan again
 				// instead.
-				if (tmp_state == eVulEngineState.Idle)
+				if (tmp_state == eVulEngineState.ENUM_NO_RUNNING)
 				{
 					base.ShowMask = false;
 					PC.Common.MessageBox.Show(base.ViewBaseWin, "服务器漏洞信息异常，请重新扫描后进行操作。");

@@ -13,10 +13,7 @@ using GalaSoft.MvvmLight.Command;
 using PC.Common;
 
 using JRpc;
-using JRpc.Report;
 using JRpc.Vulfix;
-using JRpc.ScanEngine;
-using JRpc.SecLogin;
 
 namespace DormeDor.ToolBox.OptLeak
 {
@@ -130,7 +127,7 @@ namespace DormeDor.ToolBox.OptLeak
 
             // 获取系统漏洞补丁描述
             var tmp_func_model = FuncMeunViewModel.CreateInstance(machineId);
-            var tmp_func_meun = tmp_func_model.GetMeunByType(eFuncType.主机补丁);
+            var tmp_func_meun = tmp_func_model.GetMeunByType(eFuncType.Opt_ServerLeak);
             Source.Message = tmp_func_meun.FuncDesc;
         }
 
@@ -446,7 +443,7 @@ namespace DormeDor.ToolBox.OptLeak
             }
 
             FixedSource.Message = string.Format("正在修复服务器系统漏洞，请稍候({0}/{1})..."
-                , FixedSource.FixedIndex.ToString()
+                , (FixedSource.FixedIndex + 1).ToString()
                 , FixedSource.FixedCount.ToString());
 
             FixedSource.Message2 = string.Format("正在修复：{0}", FixedSource.FixedItems[0].Name);

@@ -9,6 +9,7 @@ namespace DormeDor.ToolBox.OptLeak
         /// 无执行
         /// </summary>
         ENUM_NO_RUNNING = 0,
+        EVulEng_Stoped = ENUM_NO_RUNNING,
 
         /// <summary>
         /// 扫描完成

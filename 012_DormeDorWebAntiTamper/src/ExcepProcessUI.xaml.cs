@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using PC.Common;
-using Xceed.Wpf.Toolkit;
 namespace DormeDor.Web.AntiTamper
 {
     public partial class ExcepProcessUI : UserControl
@@ -50,6 +49,7 @@ namespace DormeDor.Web.AntiTamper
                 }
                 btnCancel_Click(null, new RoutedEventArgs());
             };
+            tmp_vm.LoadCommand.Execute(e);
         }
 
         #endregion 事件

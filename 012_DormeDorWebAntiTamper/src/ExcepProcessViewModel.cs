@@ -192,7 +192,7 @@ namespace DormeDor.Web.AntiTamper
                 {
                     // The log is uploaded before the result is checked, so failed requests are
                     // recorded too.
-                    ClientLog.UploadLogToCloudCenter(this.MachineId, "AsveSecModelControl.call_add_subjects_in_zone_async", string.Format("添加例外进程{0}-文件防篡改", tmp_rule_string), OperationLogType.添加_1, ec, ec.Desc());
+                    ClientLog.UploadLogToCloudCenter(this.MachineId, "AsveSecModelControl.call_add_subjects_in_zone_async", string.Format("添加例外进程{0}-文件防篡改", tmp_rule_string), OperationLogType.Add, ec, ec.Desc());
                     this.Dispatcher.BeginInvoke((Action)(() =>
                         {
                             this.ShowMask = false;
@@ -246,7 +246,7 @@ namespace DormeDor.Web.AntiTamper
             var ctrl = new AsveSecModelControl();
             ctrl.delete_subjects_in_zone_end += ( ec, user_param) =>
                 {
-                    ClientLog.UploadLogToCloudCenter(this.MachineId, "AsveSecModelControl.call_add_subjects_in_zone_async", string.Format("删除例外进程{0}-文件防篡改", string.Join(",", tmp_lst_del_items.Select(A=>A.Value))), OperationLogType.删除_3, ec, ec.Desc());
+                    ClientLog.UploadLogToCloudCenter(this.MachineId, "AsveSecModelControl.call_add_subjects_in_zone_async", string.Format("删除例外进程{0}-文件防篡改", string.Join(",", tmp_lst_del_items.Select(A=>A.Value))), OperationLogType.Delete, ec, ec.Desc());
                     this.Dispatcher.BeginInvoke((Action)(() =>
                         {
                             this.ShowMask = false;

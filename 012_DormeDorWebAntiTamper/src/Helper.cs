@@ -1,6 +1,6 @@
 namespace DormeDor.Web.AntiTamper
 {
-    static class Helper
+    public static class Helper
     {
         public static bool IsFolder(this string param)
         {

@@ -56,13 +56,13 @@ namespace DormeDor.Web.AntiTamper
         private void btnAddToList_Click(object sender, RoutedEventArgs e)
         {
             if (jTreeView1.SelectItem == null) return;
-            // Only file-type nodes and directories other than the root can be added.
-            if ((jTreeView1.SelectItem.JType != eTreeItemType.Files
-                && jTreeView1.SelectItem.JType != eTreeItemType.DirctionaryExcludeRoot)) return;
+            // Only folder and disk nodes can be added.
+            if ((jTreeView1.SelectItem.JType != eTreeItemType.Folder
+                && jTreeView1.SelectItem.JType != eTreeItemType.Disk)) return;
             string tmp_path = jTreeView1.SelectItem.Path;
-            // A Files node gets a wildcard appended, e.g. "C:\site\img" becomes "C:\site\img\*",
-            // before Linux conversion; directory nodes keep their path unchanged.
-            if (jTreeView1.SelectItem.JType == eTreeItemType.Files)
+            // A Folder node gets a wildcard appended, e.g. "C:\site\img" becomes "C:\site\img\*",
+            // before Linux conversion; disk nodes keep their path unchanged.
+            if (jTreeView1.SelectItem.JType == eTreeItemType.Folder)
             {
                 tmp_path += "\\*";
                 tmp_path = Resource.LinuxConvert(tmp_path, tmp_vm.MachineId, true);

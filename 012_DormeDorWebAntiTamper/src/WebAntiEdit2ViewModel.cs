@@ -95,18 +95,18 @@ namespace DormeDor.Web.AntiTamper
             ItemSource.Clear();
             Source.SubItems.ToList().ForEach(A =>
             {
-                this.ItemSource.Add(new ListBoxItemExVO() { type = eColumnType.Item1, item = A });
+                this.ItemSource.Add(new ListBoxItemExVO() { type = eColumnType.Data, item = A });
             });
         }
 
         /// <summary>
-        /// Replaces the stored entries in place with the current Item1 entries, in list order, then
+        /// Replaces the stored entries in place with the current Data entries, in list order, then
         /// closes the dialog as accepted.
         /// </summary>
         protected override void execute_Save(object param)
         {
             Source.SubItems.Clear();
-            ItemSource.Where(A => A.type == eColumnType.Item1).Select(A => A.item).ToList().ForEach(A =>
+            ItemSource.Where(A => A.type == eColumnType.Data).Select(A => A.item).ToList().ForEach(A =>
             {
                 Source.SubItems.Add(A);
             });

@@ -63,17 +63,17 @@ namespace DormeDor.Web.AntiTamper
                     return;
                 }
                 tmp_vm.SelectItem = jPathTree1.SelectItem;
-                if (jPathTree1.SelectItem.JType == PC.Controls.eTreeItemType.ComputerItem)
+                if (jPathTree1.SelectItem.JType == PC.Controls.eTreeItemType.PhyRoot)
                 {
                     tmp_vm.item2.WebAntiPath = string.Empty;
                     return;
                 }
-                if (jPathTree1.SelectItem.JType == PC.Controls.eTreeItemType.FolderItem)
+                if (jPathTree1.SelectItem.JType == PC.Controls.eTreeItemType.WebRoot)
                 {
                     tmp_vm.item2.WebAntiPath = string.Empty;
                     return;
                 }
-                if (jPathTree1.SelectItem.JType == PC.Controls.eTreeItemType.FileItem)
+                if (jPathTree1.SelectItem.JType == PC.Controls.eTreeItemType.File)
                 {
                     tmp_vm.item2.WebAntiPath = jPathTree1.SelectItem.Path;
                     return;
@@ -126,12 +126,12 @@ namespace DormeDor.Web.AntiTamper
             {
                 return;
             }
-            var linqItem = tmp_vm.ItemSource.FirstOrDefault(A => A.type == eColumnType.Item1 && A.item.ToLower() == txt.Text.ToLower());
+            var linqItem = tmp_vm.ItemSource.FirstOrDefault(A => A.type == eColumnType.Data && A.item.ToLower() == txt.Text.ToLower());
             if (linqItem != null)
             {
                 return;
             }
-            var tmpItem = new PC.Common.ListBoxItemExVO() { item = txt.Text, type = eColumnType.Item1 };
+            var tmpItem = new PC.Common.ListBoxItemExVO() { item = txt.Text, type = eColumnType.Data };
             tmp_vm.ItemSource.Add(tmpItem);
             if (tmp_scrollViewer != null)
             {

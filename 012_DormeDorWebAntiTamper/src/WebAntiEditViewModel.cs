@@ -2,8 +2,6 @@ using PC.Common;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using PC.Controls;
-using rpc_provider;
-using rpc_provider_ex;
 using System.Collections.ObjectModel;
 using System.Linq;
 
@@ -16,7 +14,7 @@ namespace DormeDor.Web.AntiTamper
     /// Edit dialog for one anti-tamper path: item is the result, item2 backs plain mode and item3
     /// backs advanced mode.
     /// </summary>
-    class WebAntiEditViewModel : DialogViewModel
+    public class WebAntiEditViewModel : DialogViewModel
     {
         private ObservableCollection<ListBoxItemExVO> itemSource;
         public ObservableCollection<ListBoxItemExVO> ItemSource
@@ -100,6 +98,14 @@ namespace DormeDor.Web.AntiTamper
             get;
             set;
         }
+        /// <summary>
+        /// Editing an existing rule: its path stays as it is and only the other settings change.
+        /// </summary>
+        public bool EditMode
+        {
+            get;
+            set;
+        }
         public WebAntiEditViewModel(string machineId)
             : base(machineId)
         {
@@ -141,14 +147,17 @@ namespace DormeDor.Web.AntiTamper
             {
                 // Advanced mode rebuilds SubItems from scratch, so sub-paths removed from the list
                 // do not survive a second save.
-                this.item.WebAntiPath = item3.WebAntiPath;
+                if (!EditMode)
+                {
+                    this.item.WebAntiPath = item3.WebAntiPath;
+                }
                 this.item.SubItems = new ObservableCollection<string>();
                 // Only Data rows are saved, so other row types in the list never reach SubItems.
                 ItemSource.Where(A=>A.type == eColumnType.Data).Select(A=>A.item).ToList().ForEach((string A)=>{
                     this.item.SubItems.Add(A);
                 });
             }
-            else
+            else if (!EditMode)
             {
                 this.item.WebAntiPath = item2.WebAntiPath;
             }
@@ -164,6 +173,10 @@ namespace DormeDor.Web.AntiTamper
         /// </summary>
         protected override bool canExecute_Save(object param)
         {
+            if (EditMode)
+            {
+                return item != null && !string.IsNullOrEmpty(item.WebAntiPath);
+            }
             if (isAdvancedSetting)
             {
                 if(item3 == null || string.IsNullOrEmpty(item3.WebAntiPath))

@@ -1,6 +1,8 @@
 using System.Collections.ObjectModel;
 using PC.Common;
 using System;
+using System.Collections.Generic;
+using System.Linq;
 namespace DormeDor.Web.AntiTamper
 {
     /// <summary>
@@ -165,5 +167,51 @@ namespace DormeDor.Web.AntiTamper
             }
         }
         #endregion 属性
+
+        #region 权限
+        /// <summary>
+        /// Keywords of the rights text (reserve3): the mode words "integer" and "warn", then read,
+        /// write, delete, rename, create, execute and link.
+        /// </summary>
+        private static readonly string[] RightKeys = { "integer", "warn", "read", "write", "del", "rename", "create", "exec", "link" };
+        private List<string> rights = new List<string>();
+
+        /// <summary>
+        /// The keywords held, in RightKeys order; public so a JSON copy keeps them.
+        /// </summary>
+        public List<string> Rights
+        {
+            get { return rights; }
+            set
+            {
+                rights = value ?? new List<string>();
+                this.OnPropertyChanged(string.Empty);
+            }
+        }
+
+        public string RightInfo { get { return GetRight(); } }
+        public bool RightRead { get { return rights.Contains("read"); } }
+        public bool RightWrite { get { return rights.Contains("write"); } }
+        public bool RightDel { get { return rights.Contains("del"); } }
+        public bool RightRename { get { return rights.Contains("rename"); } }
+        public bool RightCreate { get { return rights.Contains("create"); } }
+        public bool RightExec { get { return rights.Contains("exec"); } }
+        public bool RightLink { get { return rights.Contains("link"); } }
+
+        /// <summary>
+        /// Keeps the keywords found in the text; e.g. "integer,read,del" holds integer, read and
+        /// del. Unknown words are dropped.
+        /// </summary>
+        public void SetRight(string reserve3)
+        {
+            reserve3 = reserve3 ?? string.Empty;
+            Rights = RightKeys.Where(A => reserve3.Contains(A)).ToList();
+        }
+
+        public string GetRight()
+        {
+            return string.Join(",", rights);
+        }
+        #endregion 权限
     }
 }

@@ -5,7 +5,7 @@ using JRpc.AsveSecModelControl;
 using System.Windows;
 using PC.Common;
 using System.Collections.ObjectModel;
-using Xceed.Wpf.Toolkit;
+using DormeDor.Web.AntiTamper;
 using JRpc.DataTransfer;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
@@ -76,7 +76,7 @@ namespace DormeDor.Web.AntiTamperFileMonitor
             // Zone id used for every enable query, switch call and the exception-process dialog on
             // this screen.
             SystemProtectID = 4;
-            Func = FuncMeunViewModel.CreateInstance(machieId).GetMeunByType(eFuncType.eFunction_AntiTamperFileMonitor);
+            Func = FuncMeunViewModel.CreateInstance(machieId).GetMeunByType(eFuncType.Web_AntiTamperFileMonitor);
             website_vm = WebSiteViewModel.CreateInstance(machieId);
             SetExcepProcessCommand = new RelayCommand(exec_SetExcepProcess);
             EditItemCommand = new RelayCommand<object>(exec_EditItem);
@@ -110,13 +110,13 @@ namespace DormeDor.Web.AntiTamperFileMonitor
                 // ignored.
                 if (tmp_notify_param.Notification != MachineId)
                     return;
-                if ((eFuncType)tmp_notify_param.Sender == eFuncType.eFunction_AntiTamperFileMonitor)
+                if ((eFuncType)tmp_notify_param.Sender == eFuncType.Web_AntiTamperFileMonitor)
                 {
                     // Target arrives as an object here, so it is parsed through its string form.
                     // The advanced-protection branch below casts it directly to bool.
                     Power = bool.Parse(tmp_notify_param.Target.ToString());
                 }
-                else if ((eFuncType)tmp_notify_param.Sender == eFuncType.eFunction_AdvSecurity)
+                else if ((eFuncType)tmp_notify_param.Sender == eFuncType.Web_High)
                 {
                     _highProtectState = (bool)tmp_notify_param.Target;
                 }
@@ -286,7 +286,8 @@ namespace DormeDor.Web.AntiTamperFileMonitor
             var temp = new WebAntiTamperNewInfo()
             {
                 is_open = subItem.is_open,
-                
+                is_allow_create = subItem.AllowCreate,
+                is_allow_delete = subItem.AllowDel,
                 protect_path = subItem.WebAntiPath,
                 except_path = subItem.SubItems.ToArray(),
                 reserve3 = subItem.GetRight()
@@ -354,7 +355,7 @@ namespace DormeDor.Web.AntiTamperFileMonitor
             // read back after OK.
             subItem_copy.SubItems.ToList().ForEach(A => 
                 {
-                    tmp_add_vm.ItemSource.Add(new ListBoxItemExVO { item = A, type = eColumnType.eText });
+                    tmp_add_vm.ItemSource.Add(new ListBoxItemExVO { item = A, type = eColumnType.Data });
                 });
 
             var tmp_add_ui = new WebAntiEditUI();
@@ -502,7 +503,7 @@ namespace DormeDor.Web.AntiTamperFileMonitor
                         // protection before the switch call.
                         if (ItemsSource == null || ItemsSource.Count == 0)
                         {
-                            IMessengerEx.Send(new NotificationMessage(this, eFuncType.eFunction_SystemProtect, MachineId), eNotifyType.NotifyFuncOpenTipPower);
+                            IMessengerEx.Send(new NotificationMessage(this, eFuncType.SystemProtectEx, MachineId), eNotifyType.NotifyFuncOpenTipPower);
                         }
                         var obj = new AsveSecModelControl();
                         obj.set_zone_enabled_end += delegate(ECR ec, object user_param)
@@ -535,7 +536,7 @@ namespace DormeDor.Web.AntiTamperFileMonitor
                                 }
                                 // Broadcast the new state so other views of this machine follow
                                 // it.
-                                IMessengerEx.Send(new NotificationMessage(eFuncType.eFunction_AntiTamperFileMonitor, (object)Power, MachineId), eNotifyType.NotifyFuncPower);
+                                IMessengerEx.Send(new NotificationMessage(eFuncType.Web_AntiTamperFileMonitor, (object)Power, MachineId), eNotifyType.NotifyFuncPower);
                             }
                         };
                         obj.call_set_zone_enabled_async(hids, SystemProtectID, Power);
@@ -556,7 +557,7 @@ namespace DormeDor.Web.AntiTamperFileMonitor
                             }
                             else
                             {
-                                IMessengerEx.Send(new NotificationMessage(eFuncType.eFunction_AntiTamperFileMonitor, (object)Power, MachineId), eNotifyType.NotifyFuncPower);
+                                IMessengerEx.Send(new NotificationMessage(eFuncType.Web_AntiTamperFileMonitor, (object)Power, MachineId), eNotifyType.NotifyFuncPower);
                             }
                         };
 
@@ -591,7 +592,7 @@ namespace DormeDor.Web.AntiTamperFileMonitor
 
                                 }
                             }
-                            IMessengerEx.Send(new NotificationMessage(eFuncType.eFunction_AntiTamperFileMonitor, (object)Power, MachineId), eNotifyType.NotifyFuncPower);
+                            IMessengerEx.Send(new NotificationMessage(eFuncType.Web_AntiTamperFileMonitor, (object)Power, MachineId), eNotifyType.NotifyFuncPower);
                         }
                     };
 
@@ -609,7 +610,7 @@ namespace DormeDor.Web.AntiTamperFileMonitor
 
         private void GetHighProtectState()
         {
-            if (Resource.LoginMode == eLoginMode.CentreMode)
+            if (Resource.LoginMode == eLoginMode.Cloud)
             {
                 var p = new List<HttpsPostParam>();
                 p.Add(new HttpsPostParam() { Key = "newMachineId", Value = MachineId });
@@ -649,7 +650,7 @@ namespace DormeDor.Web.AntiTamperFileMonitor
 
         private void OnNotifySysPowerChange(eFuncType funcType)
         {
-            if (funcType != eFuncType.eFunction_SystemProtect)
+            if (funcType != eFuncType.SystemProtectEx)
                 return;
             if (Power == true)
                 return;
