@@ -57,8 +57,8 @@ namespace JRpc.AsveSecModelControl
         public event query_zone_enable_end_delegate query_zone_enable_end;
         public event set_zone_enabled_end_delegate set_zone_enabled_end;
 
-        // Zones 1 (self protection), 2 (OS hardening) and 4 (file monitor) exist where the agent's drivers are loaded.
-        private static Dictionary<string, bool> Zones(Host h) { return h.Get("zones", () => h.Info.drivers ? new Dictionary<string, bool> { { "1", false }, { "2", false }, { "4", false } } : new Dictionary<string, bool>()); }
+        // Zones 1 (self protection), 2 (OS hardening), 3 (file anti-tamper) and 4 (file monitor) exist where the agent's drivers are loaded.
+        private static Dictionary<string, bool> Zones(Host h) { return h.Get("zones", () => h.Info.drivers ? new Dictionary<string, bool> { { "1", false }, { "2", false }, { "3", false }, { "4", false } } : new Dictionary<string, bool>()); }
         private static string Zone(Host h, uint zone_id) { if (!Zones(h).ContainsKey(zone_id.ToString())) throw Rpc.Fail(ECR.NOT_FOUND); return zone_id.ToString(); }
         private static List<string> Subjects(Host h, uint zone_id) { return h.List<string>("zone_subjects_" + Zone(h, zone_id)); }
         private static List<WebAntiTamperNewInfo> Rules(Host h) { return h.List<WebAntiTamperNewInfo>("anti_tamper_rules"); }

@@ -6,6 +6,8 @@ using System.Linq;
 
 namespace JRpc.Vulfix
 {
+    public delegate void getCurrentState_delegate(uint state, ECR ec, object user_param);
+    public delegate void getCurrentState_end_delegate(ECR ec, object user_param);
     public delegate void getExpiredVuls_delegate(SysVul[] vuls, ECR ec, object user_param);
     public delegate void getExpiredVuls_end_delegate(ECR ec, object user_param);
     public delegate void getIgnoredVuls_delegate(SysVul[] vuls, ECR ec, object user_param);
@@ -53,6 +55,8 @@ namespace JRpc.Vulfix
 
     public class Vulfix
     {
+        public event getCurrentState_delegate getCurrentState;
+        public event getCurrentState_end_delegate getCurrentState_end;
         public event getExpiredVuls_delegate getExpiredVuls;
         public event getExpiredVuls_end_delegate getExpiredVuls_end;
         public event getIgnoredVuls_delegate getIgnoredVuls;
@@ -70,6 +74,8 @@ namespace JRpc.Vulfix
 
         // Patch lists per host (from the data file); ignoring moves patches between lists, and a repair, in memory only,
         // reports download and install progress and moves the patch to the installed list.
+        // Engine state per host: 0 no scan data yet, 1 scanned, 3 repaired, 5 ignored (the client's eVulEngineState).
+        private static void State(Host h, uint state) { h.Set("vul_engine_state", state); }
         private static void Move(List<SysVul> from, List<SysVul> to, uint[] ids)
         {
             foreach (var v in from.Where(v => (ids ?? new uint[0]).Contains(v.nID)).ToList()) { from.Remove(v); to.Add(v); }
@@ -87,9 +93,12 @@ namespace JRpc.Vulfix
                 sys.Remove(v);
                 h.List<InstalledVul>("vuls_installed").Add(new InstalledVul { nID = v.nID, strName = v.strName, strInstallDate = DateTime.Now.ToString("yyyy-MM-dd") });
             }
+            State(h, 3);
             return states.ToArray();
         }
 
+        public void call_getCurrentState_async(string[] hids, object user_param = null)
+            { Rpc.Post(hids, h => h.Get("vul_engine_state", () => 0u), r => getCurrentState?.Invoke(r, ECR.OK, user_param), e => getCurrentState_end?.Invoke(e, user_param)); }
         public void call_getExpiredVuls_async(string[] hids, object user_param = null)
             { Rpc.Post(hids, h => h.List<SysVul>("vuls_expired").ToArray(), r => getExpiredVuls?.Invoke(r, ECR.OK, user_param), e => getExpiredVuls_end?.Invoke(e, user_param)); }
         public void call_getIgnoredVuls_async(string[] hids, object user_param = null)
@@ -101,10 +110,10 @@ namespace JRpc.Vulfix
         public void call_getSysVuls_async(string[] hids, object user_param = null)
             { Rpc.Post(hids, h => h.List<SysVul>("vuls").ToArray(), r => getSysVuls?.Invoke(r, ECR.OK, user_param), e => getSysVuls_end?.Invoke(e, user_param)); }
         public void call_ignoreVuls_async(string[] hids, uint[] ids, bool ignore, object user_param = null)
-            { Rpc.Post(hids, h => Move(h.List<SysVul>(ignore ? "vuls" : "vuls_ignored"), h.List<SysVul>(ignore ? "vuls_ignored" : "vuls"), ids), e => ignoreVuls_end?.Invoke(e, user_param)); }
+            { Rpc.Post(hids, h => { Move(h.List<SysVul>(ignore ? "vuls" : "vuls_ignored"), h.List<SysVul>(ignore ? "vuls_ignored" : "vuls"), ids); State(h, 5); }, e => ignoreVuls_end?.Invoke(e, user_param)); }
         public void call_repairVuls_async(string[] hids, uint[] ids, uint[] ids2, object user_param = null)
             { Rpc.Post(hids, h => Repair(h, ids), r => Array.ForEach(r, st => repairVuls?.Invoke(st, ECR.OK, user_param)), e => repairVuls_end?.Invoke(e, user_param)); }
         public void call_scanVul_async(string[] hids, object user_param = null)
-            { Rpc.Post(hids, h => { }, e => scanVul_end?.Invoke(e, user_param)); }
+            { Rpc.Post(hids, h => State(h, 1), e => scanVul_end?.Invoke(e, user_param)); }
     }
 }
