@@ -150,7 +150,8 @@ namespace PC.Common
         account_customizedfunc=21,
 
         pc_realtimemonitoring=22,
-        uploadOperationLog = 23
+        uploadOperationLog = 23,
+        eAdvOrVip = 25, eGetMachineMonitorInfo = 26,
     }
 
     public enum ePayCode
@@ -263,6 +264,7 @@ namespace PC.Common
         Import = 9,//导入
         Export = 10,//导出
         Undefine= 9999, //未定义      
+        eAddRule = Add, eModifyRule = Modify, eRuleRemove = Delete, eSwitchStart = Open, eSwitchClose = Close,
     }
 
     /// <summary>
@@ -471,7 +473,9 @@ namespace PC.Common
         CloudDisconnect,        //与云控断开
 
         NotifySysPowerChange,              //系统加固状态发生变化
+        NotifyFuncPower = NotifySysPowerChange,
         NotifyAntiTamperRuleChange,                //网页防篡改规则发生变化
+        NotifyStateChange = NotifyAntiTamperRuleChange,
 
         ScanWebFixedItemsChange,              //自动扫描Web发生变化，修复项目发生变化
         ScanWebIgnoreItemsChange,         //自动扫描Web发生变化，忽略项目发生变化
@@ -512,6 +516,7 @@ namespace PC.Common
         /// Value 1 means this is not the last fortress admin; value 0 means it is the last one.
         /// </summary>
         FortressEnableNotice,           //堡垒机发生堡垒机策略发生变化,1不是最后一个堡垒机管理员,0是最后一个堡垒机管理员
+        NotifyFuncOpenTipPower,
     }
 
     public enum eColumnType
