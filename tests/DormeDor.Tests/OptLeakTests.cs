@@ -1,0 +1,272 @@
+using System.Reflection;
+using DormeDor.ToolBox.OptLeak;
+using JRpc;
+using JRpc.Vulfix;
+using PC.Common;
+using Xunit;
+
+namespace DormeDor.Tests
+{
+    /// <summary>
+    /// Patch scan and fix (011) through its view models and helpers against the stand-in agent.
+    /// MainViewModel's constructor and its Dispatcher steps need WPF, so it is made by Agent.NewVm
+    /// and its steps between them are run by name.
+    /// </summary>
+    public class OptLeakTests
+    {
+        public OptLeakTests()
+        {
+            PCCommonSetup.Ensure();
+            Resource.LoginMode = eLoginMode.Single;
+        }
+
+        [Fact]
+        public void Scan_SetsEngineState_AndGroupsPendingPatches()
+        {
+            var hids = new[] { "tcp:localhost:5555" };
+            Assert.Equal(eVulEngineState.EVulEng_Stoped, State(hids));
+
+            var f = new Vulfix();
+            Assert.True(Agent.Run(end => { f.scanVul_end += (ec, up) => end(ec); f.call_scanVul_async(hids); }));
+            Assert.Equal(eVulEngineState.ENUM_SCANNING_END, State(hids));
+
+            var rows = Pending(hids);
+            Assert.Equal(new uint[] { 5034768, 5036896 }, rows.Where(A => A.IsChecked).Select(A => A.nID).OrderBy(A => A));
+            Assert.Equal(new uint[] { 5034441, 5035845, 5037771 }, rows.Where(A => !A.IsChecked).Select(A => A.nID).OrderBy(A => A));
+        }
+
+        [Theory]
+        [InlineData(0u, false)]
+        [InlineData(2u, false)]
+        [InlineData(3u, true)]
+        [InlineData(5u, true)]
+        [InlineData(6u, false)]
+        public void ConvertEx_ChecksHighLevelsOnly(uint level, bool highRisk)
+        {
+            var vul = new SysVul { nID = 1, nLevel = level, strPubDate = "2024-02-13" };
+            var row = Helper.ConvertEx(vul);
+            Assert.Equal(highRisk, row.IsChecked);
+            Assert.Same(vul, row.Tag);
+            Assert.Equal(new DateTime(2024, 2, 13), row.LeakTimeEx);
+        }
+
+        [Fact]
+        public void TickAll_PushesTheHeaderDown_AndRowsGiveTriStateHeaders()
+        {
+            var vm = NewMainViewModel("m-tick");
+            foreach (uint id in new uint[] { 1, 2, 3 })
+            {
+                vm.Source.HighRiskLeak.SubItems.Add(new SysVulVO { nID = id, IsChecked = true });
+            }
+
+            vm.Source.HighRiskLeak.SubItems[0].IsChecked = false;
+            Invoke(vm, "setCheckItem", "2");
+            Assert.Null(vm.Source.HighRiskLeak.IsAllChecked);
+            Assert.Equal(2, vm.Source.HighRiskLeak.CheckedCount);
+
+            Invoke(vm, "setCheckItem", "0");
+            Assert.Equal(2, vm.Source.HighRiskLeak.CheckedCount);
+
+            vm.Source.HighRiskLeak.IsAllChecked = false;
+            Invoke(vm, "setCheckItem", "0");
+            Assert.Equal(0, vm.Source.HighRiskLeak.CheckedCount);
+            Assert.False(vm.Source.HighRiskLeak.IsAllChecked);
+        }
+
+        [Fact]
+        public void Fix_SendsCheckedPatchesOldestFirst_ThenMovesThemToInstalled()
+        {
+            var vm = ScannedViewModel(out string[] hids);
+            var ids = new uint[] { 5034441, 5035845 };
+            vm.Source.OptionalLeak.SubItems.Where(A => ids.Contains(A.nID)).ToList().ForEach(A => A.IsChecked = true);
+            Invoke(vm, "setCheckItem", "2");
+
+            Agent.UpToWpf(() => Invoke(vm, "FixedAllLeak", "1"));
+            Assert.Equal(ids, vm.FixedSource.FixedItems.Select(A => A.nID));
+            Assert.Same(vm.Source.OptionalLeak.SubItems.First(A => A.nID == ids[0]).Tag, vm.FixedSource.FixedItems[0].Tag);
+
+            // One call per patch, as repairVuls_async sends them; progress goes to the view model.
+            foreach (var item in vm.FixedSource.FixedItems)
+            {
+                var f = new Vulfix();
+                f.repairVuls += (state, ec, up) => Invoke(vm, "tmp_vulfix_repairVuls", state, ec, up);
+                Assert.True(Agent.Run(end => { f.repairVuls_end += (ec, up) => end(ec); f.call_repairVuls_async(hids, new[] { item.nID }, new[] { item.nID }, item.nID); }));
+            }
+            Assert.Equal(ids, vm.FixedSource.FixedIds);
+            Assert.Equal(4, vm.FixedSource.ProgressValue);
+            Assert.All(vm.FixedSource.OptionalLeak.SubItems, A => Assert.Equal("修复完成", A.StateDesc));
+
+            Agent.UpToWpf(() => Invoke(vm, "tmp_vulfix_repairVuls_completed"));
+            Assert.Equal(2, vm.FixedSource.FixedSuccessCount);
+            Assert.DoesNotContain(vm.Source.OptionalLeak.SubItems, A => ids.Contains(A.nID));
+            Assert.Equal(ids, vm.Source.InstalledLeak.SubItems.Select(A => A.nID).Where(ids.Contains).OrderBy(A => A));
+            Assert.DoesNotContain(Pending(hids), A => ids.Contains(A.nID));
+        }
+
+        [Fact]
+        public void IgnorePatch_ThenCancelIgnoreInTheManager_ReturnsItToThePendingList()
+        {
+            var vm = ScannedViewModel(out string[] hids);
+            var row = vm.Source.OptionalLeak.SubItems.Single(A => A.nID == 5037771);
+            var f = new Vulfix();
+            Assert.True(Agent.Run(end => { f.ignoreVuls_end += (ec, up) => end(ec); f.call_ignoreVuls_async(hids, new[] { row.nID }, true, row.nID); }));
+            Invoke(vm, "AddIgnItem", row);
+            var ignored = vm.Source.IgnoreLeak.SubItems.Single();
+            Assert.Same(row.Tag, ignored.Tag);
+            Assert.Equal("已忽略(1个)", vm.Source.IgnoreLeak.Display);
+            Assert.DoesNotContain(Pending(hids), A => A.nID == row.nID);
+
+            var manage = new LeakManageViewModel(vm.MachineId) { Source = vm.Source };
+            Assert.False(manage.CancelIgnoreCommand.CanExecute(null));
+            ignored.IsChecked = true;
+            manage.CheckItemCommand.Execute(ignored);
+            Assert.True(manage.Source.IgnoreLeak.IsAllChecked);
+            Assert.True(manage.CancelIgnoreCommand.CanExecute(null));
+
+            // What CancelIgnoreCommand sends once the engine state allows it (its callback shows
+            // message boxes, so it cannot run here).
+            Assert.Equal(eVulEngineState.ENUM_IGNORING_END, State(hids));
+            var g = new Vulfix();
+            Assert.True(Agent.Run(end => { g.ignoreVuls_end += (ec, up) => end(ec); g.call_ignoreVuls_async(hids, new[] { row.nID }, false, null); }));
+            Assert.Contains(Pending(hids), A => A.nID == row.nID);
+            Assert.DoesNotContain(Ignored(hids), A => A.nID == row.nID);
+        }
+
+        private static MainViewModel ScannedViewModel(out string[] hids)
+        {
+            string machineId = Agent.Login("127.0.0.1");
+            hids = Resource.getHids(machineId);
+            var f = new Vulfix();
+            Assert.True(Agent.Run(end => { f.scanVul_end += (ec, up) => end(ec); f.call_scanVul_async(Resource.getHids(machineId)); }));
+            var vm = NewMainViewModel(machineId);
+            foreach (var row in Pending(hids))
+            {
+                (row.IsChecked ? vm.Source.HighRiskLeak : vm.Source.OptionalLeak).SubItems.Add(row);
+            }
+            return vm;
+        }
+
+        /// <summary>
+        /// The groups as the constructor sets them up.
+        /// </summary>
+        private static MainViewModel NewMainViewModel(string machineId)
+        {
+            var vm = Agent.NewVm<MainViewModel>(machineId);
+            vm.Source = new SysLeakVO();
+            foreach (var name in new[] { "HighRiskLeak", "OptionalLeak", "ExpiredLeak", "IgnoreLeak", "InstalledLeak", "TimeoutLeak" })
+            {
+                typeof(SysLeakVO).GetProperty(name).SetValue(vm.Source, new LeakItemVO { SubItems = new() });
+            }
+            return vm;
+        }
+
+        private static eVulEngineState State(string[] hids)
+        {
+            var tcs = new TaskCompletionSource<eVulEngineState>();
+            Helper.getCurrentState(hids, A => tcs.TrySetResult(A));
+            Assert.True(tcs.Task.Wait(5000));
+            return tcs.Task.Result;
+        }
+
+        private static List<SysVulVO> Pending(string[] hids)
+        {
+            var rows = new List<SysVulVO>();
+            var f = new Vulfix();
+            f.getSysVuls += (vuls, ec, up) => rows.AddRange(vuls.Select(Helper.ConvertEx));
+            Assert.True(Agent.Run(end => { f.getSysVuls_end += (ec, up) => end(ec); f.call_getSysVuls_async(hids); }));
+            return rows;
+        }
+
+        private static List<SysVulVO> Ignored(string[] hids)
+        {
+            var rows = new List<SysVulVO>();
+            var f = new Vulfix();
+            f.getIgnoredVuls += (vuls, ec, up) => rows.AddRange(vuls.Select(Helper.ConvertEx));
+            Assert.True(Agent.Run(end => { f.getIgnoredVuls_end += (ec, up) => end(ec); f.call_getIgnoredVuls_async(hids); }));
+            return rows;
+        }
+
+        private static void Invoke(object vm, string method, params object[] args)
+        {
+            try
+            {
+                vm.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(vm, args);
+            }
+            catch (TargetInvocationException e)
+            {
+                System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+            }
+        }
+    }
+
+    /// <summary>
+    /// Single-mode login to a stand-in agent (as the login window does) and waits for calls.
+    /// </summary>
+    internal static class Agent
+    {
+        private static readonly Dictionary<string, string> machines = new Dictionary<string, string>();
+
+        /// <summary>
+        /// The machine id of a host from stubs/JRpc/agent_hosts.json, logged in once per process.
+        /// </summary>
+        public static string Login(string address)
+        {
+            lock (machines)
+            {
+                if (machines.TryGetValue(address, out string id)) return id;
+                var (user, pwd, again) = address == "127.0.0.1" ? ("admin", "Admin@123", "") : ("root", "Linux@123", "Again@123");
+                string[] hids = Resource.ConvertToHids(address);
+                MainSingleViewModel.CreateInstance(address).Connect(hids, user, pwd, again);
+                // The machine is listed once the agent has named it; the rest of the login waits
+                // for the WPF dispatcher.
+                var named = new JRpc.ServerBaseInfo.ServerBaseInfo();
+                named.get_machine_id += (machineId, ec, up) => id = machineId;
+                Assert.True(Run(end => { named.get_machine_id_end += (ec, up) => end(ec); named.call_get_machine_id_async(hids); }));
+                WaitFor(() => Resource.GetMachineInfo(id) != null);
+                return machines[address] = id;
+            }
+        }
+
+        /// <summary>
+        /// A view model whose constructor is not run (constructors that read the menu catalogue
+        /// need WPF: FuncMeunVO holds a Visibility), with its machine id set.
+        /// </summary>
+        public static T NewVm<T>(string machineId) where T : DialogViewModel
+        {
+            var vm = (T)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(T));
+            typeof(DialogViewModel).GetProperty("MachineId").SetValue(vm, machineId);
+            return vm;
+        }
+
+        /// <summary>
+        /// Runs a step of a view model up to the point where it needs WPF (its UIState setter or
+        /// Dispatcher, which cannot load here); what it did before that stays.
+        /// </summary>
+        public static void UpToWpf(Action step)
+        {
+            var e = Record.Exception(step);
+            Assert.True(e == null || e is MissingMethodException || e is FileNotFoundException, e?.ToString());
+        }
+
+        /// <summary>
+        /// Starts a call whose end event is handed to end; true when it succeeded.
+        /// </summary>
+        public static bool Run(Action<Action<ECR>> start)
+        {
+            var tcs = new TaskCompletionSource<ECR>();
+            start(A => tcs.TrySetResult(A));
+            Assert.True(tcs.Task.Wait(5000));
+            return tcs.Task.Result;
+        }
+
+        public static void WaitFor(Func<bool> condition)
+        {
+            var until = DateTime.Now.AddSeconds(5);
+            while (!condition())
+            {
+                Assert.True(DateTime.Now < until, "timed out");
+                Thread.Sleep(10);
+            }
+        }
+    }
+}
