@@ -13,12 +13,17 @@ namespace DormeDor.Tests
     /// against the stand-in agent. The list screens' constructors need WPF (see Agent.NewVm); steps
     /// whose callbacks need the Dispatcher are checked by what reached the agent.
     /// </summary>
-    public class AntiTamperTests
+    public class AntiTamperTests : IDisposable
     {
         public AntiTamperTests()
         {
             PCCommonSetup.Ensure();
             Resource.LoginMode = eLoginMode.Single;
+        }
+
+        public void Dispose()
+        {
+            Agent.Release();
         }
 
         [Fact]

@@ -12,12 +12,17 @@ namespace DormeDor.Tests
     /// MainViewModel's constructor and its Dispatcher steps need WPF, so it is made by Agent.NewVm
     /// and its steps between them are run by name.
     /// </summary>
-    public class OptLeakTests
+    public class OptLeakTests : IDisposable
     {
         public OptLeakTests()
         {
             PCCommonSetup.Ensure();
             Resource.LoginMode = eLoginMode.Single;
+        }
+
+        public void Dispose()
+        {
+            Agent.Release();
         }
 
         [Fact]
@@ -204,27 +209,32 @@ namespace DormeDor.Tests
     /// </summary>
     internal static class Agent
     {
-        private static readonly Dictionary<string, string> machines = new Dictionary<string, string>();
+        private static readonly List<MainSingleViewModel> logins = new List<MainSingleViewModel>();
 
         /// <summary>
-        /// The machine id of a host from stubs/JRpc/agent_hosts.json, logged in once per process.
+        /// Logs in to a host of stubs/JRpc/agent_hosts.json and gives its machine id once the server
+        /// is listed online (the rest of the login waits for the WPF dispatcher). Connect takes a
+        /// mutex per address owned by the calling thread, so it runs on a thread of its own.
         /// </summary>
-        public static string Login(string address)
+        public static string Login(string host)
         {
-            lock (machines)
-            {
-                if (machines.TryGetValue(address, out string id)) return id;
-                var (user, pwd, again) = address == "127.0.0.1" ? ("admin", "Admin@123", "") : ("root", "Linux@123", "Again@123");
-                string[] hids = Resource.ConvertToHids(address);
-                MainSingleViewModel.CreateInstance(address).Connect(hids, user, pwd, again);
-                // The machine is listed once the agent has named it; the rest of the login waits
-                // for the WPF dispatcher.
-                var named = new JRpc.ServerBaseInfo.ServerBaseInfo();
-                named.get_machine_id += (machineId, ec, up) => id = machineId;
-                Assert.True(Run(end => { named.get_machine_id_end += (ec, up) => end(ec); named.call_get_machine_id_async(hids); }));
-                WaitFor(() => Resource.GetMachineInfo(id) != null);
-                return machines[address] = id;
-            }
+            var (user, pwd, again) = host == "127.0.0.1" ? ("admin", "Admin@123", "") : ("root", "Linux@123", "Again@123");
+            var vm = MainSingleViewModel.CreateInstance(host);
+            var starter = new Thread(() => vm.Connect(new[] { "tcp:" + host + ":5555" }, user, pwd, again));
+            starter.Start();
+            starter.Join();
+            logins.Add(vm);
+            WaitFor(() => MainSingleViewModel.getAllServers().Any(A => A == vm.LoginMachine && A.onlineStatus == 1));
+            return vm.MachineId;
+        }
+
+        /// <summary>
+        /// Logs out of every host Login reached.
+        /// </summary>
+        public static void Release()
+        {
+            logins.ForEach(A => A.Release());
+            logins.Clear();
         }
 
         /// <summary>
