@@ -162,6 +162,7 @@ namespace PC.Common
     public enum ePayCode
     {
         pc_resourcemonitoring=0,
+        ZhanDianLiuLiang=1,
     }
 
     //***   菜单功能类型   ***//
@@ -247,6 +248,8 @@ namespace PC.Common
         Apache = 2,
         Nginx = 3,
         Other = 4,
+        MsSql = 5,
+        MySql = 6,
     }
 
     //***   获取、添加、修改、删除操作的正文内容类型   ***//
@@ -271,7 +274,11 @@ namespace PC.Common
         Import = 9,//导入
         Export = 10,//导出
         Undefine= 9999, //未定义      
+<<<<<<< HEAD
         eAddRule = Add, eModifyRule = Modify, eRuleRemove = Delete, eSwitchStart = Open, eSwitchClose = Close,
+=======
+        OP = Add, OP_UPDATE = Modify, OP_DELETE = Delete, SERVICE_START = Open, SERVICE_CLOSE = Close,
+>>>>>>> main
     }
 
     /// <summary>
@@ -446,6 +453,7 @@ namespace PC.Common
         eCloseIISNet = 15,    //IIS.net模块
 
         Normal = 9999,
+        Start = eInstallPlugin, Stop = eUnInstallPlugin,
     }
 
     public enum eIPListType
@@ -525,7 +533,11 @@ namespace PC.Common
         FortressEnableNotice,           //堡垒机发生堡垒机策略发生变化,1不是最后一个堡垒机管理员,0是最后一个堡垒机管理员
         MultiServerManager_Complete,
         NoneRemind,
+<<<<<<< HEAD
         NotifyFuncOpenTipPower,
+=======
+        SSHPortChanged,
+>>>>>>> main
 
         NotifyCPU = MonitorCPUNotify, OnMemoryMonitored = MonitorMemortNotify, MonitorNetworkNotifyKey = MonitorNetworkNotify,
         CheckServerVersionCompleted = ServerCheckVersionCompletedNotify, CHECK_SERVER_VERSION_COMPLETED = ServerCheckVersionCompletedNotify,
@@ -546,6 +558,7 @@ namespace PC.Common
         Common = 0,
         G01 = 1,
         OEM = 2,
+        LocalLockStand = 3,
     }
 
     public enum OSType
