@@ -274,11 +274,8 @@ namespace PC.Common
         Import = 9,//导入
         Export = 10,//导出
         Undefine= 9999, //未定义      
-<<<<<<< HEAD
-        eAddRule = Add, eModifyRule = Modify, eRuleRemove = Delete, eSwitchStart = Open, eSwitchClose = Close,
-=======
         OP = Add, OP_UPDATE = Modify, OP_DELETE = Delete, SERVICE_START = Open, SERVICE_CLOSE = Close,
->>>>>>> main
+        eAddRule = Add, eModifyRule = Modify, eRuleRemove = Delete, eSwitchStart = Open, eSwitchClose = Close,
     }
 
     /// <summary>
@@ -533,11 +530,8 @@ namespace PC.Common
         FortressEnableNotice,           //堡垒机发生堡垒机策略发生变化,1不是最后一个堡垒机管理员,0是最后一个堡垒机管理员
         MultiServerManager_Complete,
         NoneRemind,
-<<<<<<< HEAD
-        NotifyFuncOpenTipPower,
-=======
         SSHPortChanged,
->>>>>>> main
+        NotifyFuncOpenTipPower,
 
         NotifyCPU = MonitorCPUNotify, OnMemoryMonitored = MonitorMemortNotify, MonitorNetworkNotifyKey = MonitorNetworkNotify,
         CheckServerVersionCompleted = ServerCheckVersionCompletedNotify, CHECK_SERVER_VERSION_COMPLETED = ServerCheckVersionCompletedNotify,
