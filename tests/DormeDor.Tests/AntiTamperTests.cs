@@ -10,7 +10,7 @@ namespace DormeDor.Tests
 {
     /// <summary>
     /// File anti-tamper (012) and file monitoring and protection (013) through their view models
-    /// against the stand-in agent. The list screens' constructors need WPF (see Agent.NewVm); steps
+    /// against the stand-in agent. The list screens' constructors need WPF (see AgentCalls.NewVm); steps
     /// whose callbacks need the Dispatcher are checked by what reached the agent.
     /// </summary>
     public class AntiTamperTests : IDisposable
@@ -23,7 +23,7 @@ namespace DormeDor.Tests
 
         public void Dispose()
         {
-            Agent.Release();
+            AgentCalls.Release();
         }
 
         [Fact]
@@ -51,11 +51,11 @@ namespace DormeDor.Tests
         [Fact]
         public void Rule_Added_IsListedWithItsFlagsAndRights_ThenDeleted()
         {
-            string machineId = Agent.Login("linuxhost");
+            string machineId = AgentCalls.Login("linuxhost");
             string[] hids = Resource.getHids(machineId);
             var rule = new WebAntiTamperNewInfo { protect_path = "/data/upload/*", is_open = false, is_allow_create = true, except_path = new[] { "/data/upload/tmp/*" }, reserve3 = "warn,read,write" };
             var ctrl = new AsveSecModelControl();
-            Assert.True(Agent.Run(end => { ctrl.add_anti_tamper_new_rule_end += (ec, up) => end(ec); ctrl.call_add_anti_tamper_new_rule_async(hids, rule); }));
+            Assert.True(AgentCalls.Run(end => { ctrl.add_anti_tamper_new_rule_end += (ec, up) => end(ec); ctrl.call_add_anti_tamper_new_rule_async(hids, rule); }));
 
             var row = Listed(machineId).ItemsSource.Single(A => A.WebAntiPath == rule.protect_path);
             Assert.Equal(("自定义路径", "[受监控路径]", true, false, true), (row.SiteHost, row.Desc, row.AllowCreate, row.AllowDel, row.IsFolder));
@@ -63,7 +63,7 @@ namespace DormeDor.Tests
             Assert.Equal(rule.except_path, row.SubItems);
 
             var del = new AsveSecModelControl();
-            Assert.True(Agent.Run(end => { del.del_anti_tamper_rule_end += (ec, up) => end(ec); del.call_del_anti_tamper_rule_async(hids, row.WebAntiPath); }));
+            Assert.True(AgentCalls.Run(end => { del.del_anti_tamper_rule_end += (ec, up) => end(ec); del.call_del_anti_tamper_rule_async(hids, row.WebAntiPath); }));
             Assert.DoesNotContain(Listed(machineId).ItemsSource, A => A.WebAntiPath == rule.protect_path);
         }
 
@@ -72,16 +72,16 @@ namespace DormeDor.Tests
         [InlineData(typeof(FileMonitorViewModel), 4u)]
         public void ZoneSwitch_TurnsTheScreensZoneOnAndOff(Type type, uint zone)
         {
-            string machineId = Agent.Login("linuxhost");
+            string machineId = AgentCalls.Login("linuxhost");
             var vm = ZoneViewModel(type, machineId, zone);
 
             vm.Power = true;
             Invoke(vm, "execute_Save", "99");
-            Agent.WaitFor(() => ZoneEnabled(Resource.getHids(machineId), zone));
+            AgentCalls.WaitFor(() => ZoneEnabled(Resource.getHids(machineId), zone));
 
             vm.Power = false;
             Invoke(vm, "execute_Save", "99");
-            Agent.WaitFor(() => !ZoneEnabled(Resource.getHids(machineId), zone));
+            AgentCalls.WaitFor(() => !ZoneEnabled(Resource.getHids(machineId), zone));
         }
 
         [Fact]
@@ -90,18 +90,18 @@ namespace DormeDor.Tests
             var vm = ZoneViewModel(typeof(AntiTamperViewModel), "m-not-connected", 3);
             vm.Power = true;
             Invoke(vm, "execute_Save", "99");
-            Agent.WaitFor(() => !vm.ShowMask);
+            AgentCalls.WaitFor(() => !vm.ShowMask);
             Assert.False(vm.Power);
         }
 
         [Fact]
         public void ExemptProcesses_AddAndDeleteTicked_KeptPerZone()
         {
-            string machineId = Agent.Login("linuxhost");
+            string machineId = AgentCalls.Login("linuxhost");
             string[] hids = Resource.getHids(machineId);
             var vm = new ExcepProcessViewModel(machineId, 4);
             vm.AddCommand.Execute("nginx");
-            Agent.WaitFor(() => Subjects(hids, 4).Contains("nginx"));
+            AgentCalls.WaitFor(() => Subjects(hids, 4).Contains("nginx"));
             Assert.DoesNotContain("nginx", Subjects(hids, 3));
 
             // The list as loaded; a name already listed (any case) is not sent again.
@@ -115,7 +115,7 @@ namespace DormeDor.Tests
             vm.CheckBoxClickCommand.Execute("1");
             Assert.Null(vm.IsCheckedAll);
             vm.DeleteCommand.Execute("-1");
-            Agent.WaitFor(() => !Subjects(hids, 4).Contains("nginx"));
+            AgentCalls.WaitFor(() => !Subjects(hids, 4).Contains("nginx"));
         }
 
         [Fact]
@@ -151,9 +151,9 @@ namespace DormeDor.Tests
             var rules = new List<WebAntiTamperNewInfo>();
             var ctrl = new AsveSecModelControl();
             ctrl.get_anti_tamper_new_rules += (r, ec, up) => rules.AddRange(r);
-            Assert.True(Agent.Run(end => { ctrl.get_anti_tamper_new_rules_end += (ec, up) => end(ec); ctrl.call_get_anti_tamper_new_rules_async(Resource.getHids(machineId)); }));
+            Assert.True(AgentCalls.Run(end => { ctrl.get_anti_tamper_new_rules_end += (ec, up) => end(ec); ctrl.call_get_anti_tamper_new_rules_async(Resource.getHids(machineId)); }));
 
-            var vm = Agent.NewVm<FileMonitorViewModel>(machineId);
+            var vm = AgentCalls.NewVm<FileMonitorViewModel>(machineId);
             typeof(FileMonitorViewModel).GetField("website_vm", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(vm, WebSiteViewModel.CreateInstance(machineId));
             Invoke(vm, "exec_Loaded", rules);
             return vm;
@@ -161,7 +161,7 @@ namespace DormeDor.Tests
 
         private static DialogViewModel ZoneViewModel(Type type, string machineId, uint zone)
         {
-            var vm = (DialogViewModel)typeof(Agent).GetMethod("NewVm").MakeGenericMethod(type).Invoke(null, new object[] { machineId });
+            var vm = (DialogViewModel)typeof(AgentCalls).GetMethod("NewVm").MakeGenericMethod(type).Invoke(null, new object[] { machineId });
             typeof(DialogViewModel).GetProperty("SystemProtectID", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(vm, zone);
             return vm;
         }
@@ -171,7 +171,7 @@ namespace DormeDor.Tests
             bool enabled = false;
             var ctrl = new AsveSecModelControl();
             ctrl.query_zone_enable += (e, ec, up) => enabled = e;
-            Assert.True(Agent.Run(end => { ctrl.query_zone_enable_end += (ec, up) => end(ec); ctrl.call_query_zone_enable_async(hids, zone); }));
+            Assert.True(AgentCalls.Run(end => { ctrl.query_zone_enable_end += (ec, up) => end(ec); ctrl.call_query_zone_enable_async(hids, zone); }));
             return enabled;
         }
 
@@ -180,7 +180,7 @@ namespace DormeDor.Tests
             var subjects = new List<string>();
             var ctrl = new AsveSecModelControl();
             ctrl.query_subjects_in_zone += (s, ec, up) => subjects.AddRange(s);
-            Assert.True(Agent.Run(end => { ctrl.query_subjects_in_zone_end += (ec, up) => end(ec); ctrl.call_query_subjects_in_zone_async(hids, zone); }));
+            Assert.True(AgentCalls.Run(end => { ctrl.query_subjects_in_zone_end += (ec, up) => end(ec); ctrl.call_query_subjects_in_zone_async(hids, zone); }));
             return subjects;
         }
 

@@ -9,7 +9,7 @@ namespace DormeDor.Tests
 {
     /// <summary>
     /// Patch scan and fix (011) through its view models and helpers against the stand-in agent.
-    /// MainViewModel's constructor and its Dispatcher steps need WPF, so it is made by Agent.NewVm
+    /// MainViewModel's constructor and its Dispatcher steps need WPF, so it is made by AgentCalls.NewVm
     /// and its steps between them are run by name.
     /// </summary>
     public class OptLeakTests : IDisposable
@@ -22,7 +22,7 @@ namespace DormeDor.Tests
 
         public void Dispose()
         {
-            Agent.Release();
+            AgentCalls.Release();
         }
 
         [Fact]
@@ -32,7 +32,7 @@ namespace DormeDor.Tests
             Assert.Equal(eVulEngineState.EVulEng_Stoped, State(hids));
 
             var f = new Vulfix();
-            Assert.True(Agent.Run(end => { f.scanVul_end += (ec, up) => end(ec); f.call_scanVul_async(hids); }));
+            Assert.True(AgentCalls.Run(end => { f.scanVul_end += (ec, up) => end(ec); f.call_scanVul_async(hids); }));
             Assert.Equal(eVulEngineState.ENUM_SCANNING_END, State(hids));
 
             var rows = Pending(hids);
@@ -86,7 +86,7 @@ namespace DormeDor.Tests
             vm.Source.OptionalLeak.SubItems.Where(A => ids.Contains(A.nID)).ToList().ForEach(A => A.IsChecked = true);
             Invoke(vm, "setCheckItem", "2");
 
-            Agent.UpToWpf(() => Invoke(vm, "FixedAllLeak", "1"));
+            AgentCalls.UpToWpf(() => Invoke(vm, "FixedAllLeak", "1"));
             Assert.Equal(ids, vm.FixedSource.FixedItems.Select(A => A.nID));
             Assert.Same(vm.Source.OptionalLeak.SubItems.First(A => A.nID == ids[0]).Tag, vm.FixedSource.FixedItems[0].Tag);
 
@@ -95,13 +95,13 @@ namespace DormeDor.Tests
             {
                 var f = new Vulfix();
                 f.repairVuls += (state, ec, up) => Invoke(vm, "tmp_vulfix_repairVuls", state, ec, up);
-                Assert.True(Agent.Run(end => { f.repairVuls_end += (ec, up) => end(ec); f.call_repairVuls_async(hids, new[] { item.nID }, new[] { item.nID }, item.nID); }));
+                Assert.True(AgentCalls.Run(end => { f.repairVuls_end += (ec, up) => end(ec); f.call_repairVuls_async(hids, new[] { item.nID }, new[] { item.nID }, item.nID); }));
             }
             Assert.Equal(ids, vm.FixedSource.FixedIds);
             Assert.Equal(4, vm.FixedSource.ProgressValue);
             Assert.All(vm.FixedSource.OptionalLeak.SubItems, A => Assert.Equal("修复完成", A.StateDesc));
 
-            Agent.UpToWpf(() => Invoke(vm, "tmp_vulfix_repairVuls_completed"));
+            AgentCalls.UpToWpf(() => Invoke(vm, "tmp_vulfix_repairVuls_completed"));
             Assert.Equal(2, vm.FixedSource.FixedSuccessCount);
             Assert.DoesNotContain(vm.Source.OptionalLeak.SubItems, A => ids.Contains(A.nID));
             Assert.Equal(ids, vm.Source.InstalledLeak.SubItems.Select(A => A.nID).Where(ids.Contains).OrderBy(A => A));
@@ -114,7 +114,7 @@ namespace DormeDor.Tests
             var vm = ScannedViewModel(out string[] hids);
             var row = vm.Source.OptionalLeak.SubItems.Single(A => A.nID == 5037771);
             var f = new Vulfix();
-            Assert.True(Agent.Run(end => { f.ignoreVuls_end += (ec, up) => end(ec); f.call_ignoreVuls_async(hids, new[] { row.nID }, true, row.nID); }));
+            Assert.True(AgentCalls.Run(end => { f.ignoreVuls_end += (ec, up) => end(ec); f.call_ignoreVuls_async(hids, new[] { row.nID }, true, row.nID); }));
             Invoke(vm, "AddIgnItem", row);
             var ignored = vm.Source.IgnoreLeak.SubItems.Single();
             Assert.Same(row.Tag, ignored.Tag);
@@ -132,17 +132,17 @@ namespace DormeDor.Tests
             // message boxes, so it cannot run here).
             Assert.Equal(eVulEngineState.ENUM_IGNORING_END, State(hids));
             var g = new Vulfix();
-            Assert.True(Agent.Run(end => { g.ignoreVuls_end += (ec, up) => end(ec); g.call_ignoreVuls_async(hids, new[] { row.nID }, false, null); }));
+            Assert.True(AgentCalls.Run(end => { g.ignoreVuls_end += (ec, up) => end(ec); g.call_ignoreVuls_async(hids, new[] { row.nID }, false, null); }));
             Assert.Contains(Pending(hids), A => A.nID == row.nID);
             Assert.DoesNotContain(Ignored(hids), A => A.nID == row.nID);
         }
 
         private static MainViewModel ScannedViewModel(out string[] hids)
         {
-            string machineId = Agent.Login("127.0.0.1");
+            string machineId = AgentCalls.Login("127.0.0.1");
             hids = Resource.getHids(machineId);
             var f = new Vulfix();
-            Assert.True(Agent.Run(end => { f.scanVul_end += (ec, up) => end(ec); f.call_scanVul_async(Resource.getHids(machineId)); }));
+            Assert.True(AgentCalls.Run(end => { f.scanVul_end += (ec, up) => end(ec); f.call_scanVul_async(Resource.getHids(machineId)); }));
             var vm = NewMainViewModel(machineId);
             foreach (var row in Pending(hids))
             {
@@ -156,7 +156,7 @@ namespace DormeDor.Tests
         /// </summary>
         private static MainViewModel NewMainViewModel(string machineId)
         {
-            var vm = Agent.NewVm<MainViewModel>(machineId);
+            var vm = AgentCalls.NewVm<MainViewModel>(machineId);
             vm.Source = new SysLeakVO();
             foreach (var name in new[] { "HighRiskLeak", "OptionalLeak", "ExpiredLeak", "IgnoreLeak", "InstalledLeak", "TimeoutLeak" })
             {
@@ -178,7 +178,7 @@ namespace DormeDor.Tests
             var rows = new List<SysVulVO>();
             var f = new Vulfix();
             f.getSysVuls += (vuls, ec, up) => rows.AddRange(vuls.Select(Helper.ConvertEx));
-            Assert.True(Agent.Run(end => { f.getSysVuls_end += (ec, up) => end(ec); f.call_getSysVuls_async(hids); }));
+            Assert.True(AgentCalls.Run(end => { f.getSysVuls_end += (ec, up) => end(ec); f.call_getSysVuls_async(hids); }));
             return rows;
         }
 
@@ -187,7 +187,7 @@ namespace DormeDor.Tests
             var rows = new List<SysVulVO>();
             var f = new Vulfix();
             f.getIgnoredVuls += (vuls, ec, up) => rows.AddRange(vuls.Select(Helper.ConvertEx));
-            Assert.True(Agent.Run(end => { f.getIgnoredVuls_end += (ec, up) => end(ec); f.call_getIgnoredVuls_async(hids); }));
+            Assert.True(AgentCalls.Run(end => { f.getIgnoredVuls_end += (ec, up) => end(ec); f.call_getIgnoredVuls_async(hids); }));
             return rows;
         }
 
@@ -207,7 +207,7 @@ namespace DormeDor.Tests
     /// <summary>
     /// Single-mode login to a stand-in agent (as the login window does) and waits for calls.
     /// </summary>
-    internal static class Agent
+    internal static class AgentCalls
     {
         private static readonly List<MainSingleViewModel> logins = new List<MainSingleViewModel>();
 
