@@ -51,6 +51,7 @@ namespace PC.Common
         MainMode=2,
         JRemote = Single, OfflinePasswordAgain = Single, Local = Single, Simple = Single, LOCAL = Single,
         CENTER = Cloud,
+        DOMAIN=10,    //域登录（PC客户端首次使用引导）
     }
 
     public enum eLoginVerifyMode
@@ -236,6 +237,15 @@ namespace PC.Common
         Web_Custom_Page = 200,       //首页定制
         First_User=201,                 //首页推荐
         Web_TorbeToServerPage =202,   //独立界面URL地址
+
+        Brushing = 300,      //巡检结果项的类型(扫描按钮的显示)
+        BootScan = 301,
+        FileScan = 302,
+        KillAD = 303,
+        Repair = 304,
+        RestoreOut = 305,
+        RestoreIn = 306,
+        POP_MICROPC_PROTECT = 400,   //白名单设置弹窗(POPUPDIALOG)
 
         None = 99999,
 
@@ -531,6 +541,8 @@ namespace PC.Common
         MultiServerManager_Complete,
         NoneRemind,
         SSHPortChanged,
+        POPUPDIALOG,                    //请求主窗口弹出功能设置对话框(Target为功能类型,Notification为机器ID)
+        PROGRESSSTATUSCHANGED,          //进度状态变化(Sender为状态名)
         NotifyFuncOpenTipPower,
 
         NotifyCPU = MonitorCPUNotify, OnMemoryMonitored = MonitorMemortNotify, MonitorNetworkNotifyKey = MonitorNetworkNotify,

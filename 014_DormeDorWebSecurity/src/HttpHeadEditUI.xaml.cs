@@ -1,9 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
-using DataModel;
 using PC.Common;
 using System.Timers;
-using PC.Common.DataImpExp;
 using PC.Controls;
 using GalaSoft.MvvmLight.Command;
 
