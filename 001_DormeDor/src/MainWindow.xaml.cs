@@ -123,6 +123,12 @@ namespace DormeDor
                 case eFuncType.ToolBox_Desktop:
                     WindowHelper.ShowWinMstsc(Resource.GetMachineInfo(machineId));
                     return null;
+                case eFuncType.Opt_ServerLeak:
+                    return new DormeDor.ToolBox.OptLeak.MainUI(machineId);
+                case eFuncType.Web_AntiTamper:
+                    return new DormeDor.Web.AntiTamper.MainUI(machineId);
+                case eFuncType.Web_AntiTamperFileMonitor:
+                    return new DormeDor.Web.AntiTamperFileMonitor.MainUI(machineId);
                 default:
                     return null;
             }

@@ -157,6 +157,7 @@ namespace PC.Common
         uploadOperationLog = 23,
         func_exist = 24,
         AddWinClientExceptionLog = 25,
+        eAdvOrVip = 26, eGetMachineMonitorInfo = 27,
     }
 
     public enum ePayCode
@@ -284,6 +285,7 @@ namespace PC.Common
         Export = 10,//导出
         Undefine= 9999, //未定义      
         OP = Add, OP_UPDATE = Modify, OP_DELETE = Delete, SERVICE_START = Open, SERVICE_CLOSE = Close,
+        eAddRule = Add, eModifyRule = Modify, eRuleRemove = Delete, eSwitchStart = Open, eSwitchClose = Close,
     }
 
     /// <summary>
@@ -493,7 +495,9 @@ namespace PC.Common
         CloudDisconnect,        //与云控断开
 
         NotifySysPowerChange,              //系统加固状态发生变化
+        NotifyFuncPower = NotifySysPowerChange,
         NotifyAntiTamperRuleChange,                //网页防篡改规则发生变化
+        NotifyStateChange = NotifyAntiTamperRuleChange,
 
         ScanWebFixedItemsChange,              //自动扫描Web发生变化，修复项目发生变化
         ScanWebIgnoreItemsChange,         //自动扫描Web发生变化，忽略项目发生变化
@@ -539,6 +543,7 @@ namespace PC.Common
         SSHPortChanged,
         POPUPDIALOG,                    //请求主窗口弹出功能设置对话框(Target为功能类型,Notification为机器ID)
         PROGRESSSTATUSCHANGED,          //进度状态变化(Sender为状态名)
+        NotifyFuncOpenTipPower,
 
         NotifyCPU = MonitorCPUNotify, OnMemoryMonitored = MonitorMemortNotify, MonitorNetworkNotifyKey = MonitorNetworkNotify,
         CheckServerVersionCompleted = ServerCheckVersionCompletedNotify, CHECK_SERVER_VERSION_COMPLETED = ServerCheckVersionCompletedNotify,
