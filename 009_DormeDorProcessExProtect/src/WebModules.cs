@@ -1,19 +1,22 @@
-// Web-filter modules whose code is not in this source. 001's JWebSettingUI edits their white list
-// and block message through their MainViewModel, and MainSettingUI opens their MainUI as a tab.
+// Web-filter modules whose code is not in this source. 001's JWebSettingUI edits the white list
+// and block message of each through its MainViewModel (stored in the module's own configuration,
+// see WebSettingViewModel), and MainSettingUI opens its MainUI as a tab. JWebSettingUI refuses
+// Web_Redirect, so Redirect's page has nothing to offer and stays empty.
 using DormeDor.ProcessEx.Protect;
 using DormeDor.Web.Security;
 using PC.Common;
+using System.Windows.Controls;
 
 namespace DormeDor.Web.Redirect
 {
     public class MainViewModel : WebSettingViewModel
     {
-        public MainViewModel(string machineId) : base(machineId, eFuncType.Web_Redirect, "white_list") { }
+        public MainViewModel(string machineId) : base(machineId, eFuncType.Web_Redirect) { }
     }
 
-    public class MainUI : WebSettingHostUI
+    public class MainUI : UserControl
     {
-        public MainUI(string machineId) : base(machineId, eFuncType.Web_Redirect) { }
+        public MainUI(string machineId) { }
     }
 }
 
@@ -21,7 +24,7 @@ namespace DormeDor.Flow.Collapsar
 {
     public class MainViewModel : WebSettingViewModel
     {
-        public MainViewModel(string machineId) : base(machineId, eFuncType.Web_Flow_CC, "white_list") { }
+        public MainViewModel(string machineId) : base(machineId, eFuncType.Web_Flow_CC) { }
     }
 
     public class MainUI : WebSettingHostUI
@@ -34,7 +37,7 @@ namespace DormeDor.ToolBox.WordFilter
 {
     public class MainViewModel : WebSettingViewModel
     {
-        public MainViewModel(string machineId) : base(machineId, eFuncType.Web_WordFilter, "white_list") { }
+        public MainViewModel(string machineId) : base(machineId, eFuncType.Web_WordFilter) { }
     }
 
     public class MainUI : WebSettingHostUI
@@ -47,7 +50,7 @@ namespace DormeDor.ToolBox.Leech
 {
     public class MainViewModel : WebSettingViewModel
     {
-        public MainViewModel(string machineId) : base(machineId, eFuncType.Web_Flow_Leech, "white_list") { }
+        public MainViewModel(string machineId) : base(machineId, eFuncType.Web_Flow_Leech) { }
     }
 
     public class MainUI : WebSettingHostUI
@@ -60,7 +63,7 @@ namespace DormeDor.ToolBox.MultiDown
 {
     public class MainViewModel : WebSettingViewModel
     {
-        public MainViewModel(string machineId) : base(machineId, eFuncType.Web_Flow_MultiDown, "white_list") { }
+        public MainViewModel(string machineId) : base(machineId, eFuncType.Web_Flow_MultiDown) { }
     }
 
     public class MainUI : WebSettingHostUI

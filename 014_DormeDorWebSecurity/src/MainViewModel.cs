@@ -114,7 +114,7 @@ namespace DormeDor.Web.Security
         public RelayCommand<object> ConfigCommand { get; private set; }
 
         public MainViewModel(string machineId)
-            : base(machineId, eFuncType.Web_Security, "rule_web_secure_white_list")
+            : base(machineId, eFuncType.Web_Security, nameof(rule_web_secure_white_list_vo.rule_web_secure_white_list))
         {
             RuleTypes = new List<SecurityRuleType> { SecurityRuleType.rule_all };
             RuleTypes.AddRange(RuleNodes);

@@ -45,19 +45,12 @@ namespace DormeDor.Web.Security
             }
             catch (Exception ex)
             {
-                showError(ex.Message);
+                // The message is posted to the Dispatcher so it appears on the UI thread.
+                this.Dispatcher.BeginInvoke((Action)(() =>
+                {
+                    PC.Common.MessageBox.Show(ViewBaseWin, "规则内容输入不合法，" + ex.Message);
+                }));
             }
-        }
-
-        /// <summary>
-        /// The message is posted to the Dispatcher so it appears on the UI thread.
-        /// </summary>
-        private void showError(string message)
-        {
-            this.Dispatcher.BeginInvoke((Action)(() =>
-            {
-                PC.Common.MessageBox.Show(ViewBaseWin, "规则内容输入不合法，" + message);
-            }));
         }
 
         /// <summary>

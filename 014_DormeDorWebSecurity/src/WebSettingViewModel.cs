@@ -12,15 +12,17 @@ namespace DormeDor.Web.Security
 {
     /// <summary>
     /// White list and block message of one web-filter module, as 001's JWebSettingUI edits them
-    /// (WhiteList, HoldMsg, SaveConfigEx, ResetConfigEx, ResetDefaultCommand). They are read from
-    /// the module's configuration XML: every white-listed site is an item of the white-list node
-    /// with local_sites (the site) and child_pages/item (its pages; none = the whole site), and
-    /// the message is the root's tip_info. In the list a site entry has Key = Value = site and an
-    /// empty Tag, a page entry Key = site + page, Value = site and Tag = page.
+    /// (SaveConfigEx, ResetConfigEx, ResetDefaultCommand; the view binds Config). They are kept in
+    /// the module's configuration XML (XmlDocumentHelper.getXmlPath, root getXPath) under the
+    /// names of 002's WebConfigVO: every white-listed site is an item of the white-list node with
+    /// local_sites (the site) and child_pages/item (its pages; none = the whole site), as
+    /// XmlJson_WebConfigVO holds it, and the message is the root's tip_info. In the list a site
+    /// entry has Key = Value = site and an empty Tag, a page entry Key = site + page, Value = site
+    /// and Tag = page.
     /// </summary>
     public class WebSettingViewModel : DialogViewModel
     {
-        private const string HoldMsgNode = "tip_info";
+        private const string HoldMsgNode = nameof(WebConfigVO.tip_info);
 
         protected readonly eFuncType FuncType;
         private readonly string WhiteListNode;
@@ -32,46 +34,19 @@ namespace DormeDor.Web.Security
         private List<CheckKeyValue> tmp_saved_white_list = new List<CheckKeyValue>();
         private string tmp_saved_hold_msg = string.Empty;
 
-        private ObservableCollection<CheckKeyValue> whiteList;
-        public ObservableCollection<CheckKeyValue> WhiteList
-        {
-            get { return whiteList; }
-            set
-            {
-                if (whiteList != value)
-                {
-                    whiteList = value;
-                    RaisePropertyChanged("WhiteList");
-                }
-            }
-        }
-
-        private string holdMsg;
         /// <summary>
-        /// 拦截后的提示信息
+        /// The list and message on show (white_list, tip_info).
         /// </summary>
-        public string HoldMsg
-        {
-            get { return holdMsg; }
-            set
-            {
-                if (holdMsg != value)
-                {
-                    holdMsg = value;
-                    RaisePropertyChanged("HoldMsg");
-                }
-            }
-        }
+        public WebConfigVO Config { get; private set; }
 
         public RelayCommand<object> ResetDefaultCommand { get; private set; }
 
-        public WebSettingViewModel(string machineId, eFuncType funcType, string whiteListNode)
+        public WebSettingViewModel(string machineId, eFuncType funcType, string whiteListNode = nameof(WebConfigVO.white_list))
             : base(machineId)
         {
             FuncType = funcType;
             WhiteListNode = whiteListNode;
-            WhiteList = new ObservableCollection<CheckKeyValue>();
-            HoldMsg = string.Empty;
+            Config = new WebConfigVO { white_list = new ObservableCollection<CheckKeyValue>(), tip_info = string.Empty };
             tmp_xml_vm = XmlDocumentViewModel.CreateInstance(machineId);
             ResetDefaultCommand = new RelayCommand<object>(execute_ResetDefault);
         }
@@ -133,9 +108,9 @@ namespace DormeDor.Web.Security
         /// </summary>
         public void ResetConfigEx()
         {
-            WhiteList.Clear();
-            tmp_saved_white_list.ForEach(A => WhiteList.Add(new CheckKeyValue { Key = A.Key, Value = A.Value, Tag = A.Tag }));
-            HoldMsg = tmp_saved_hold_msg;
+            Config.white_list.Clear();
+            tmp_saved_white_list.ForEach(A => Config.white_list.Add(new CheckKeyValue { Key = A.Key, Value = A.Value, Tag = A.Tag }));
+            Config.tip_info = tmp_saved_hold_msg;
         }
 
         /// <summary>
@@ -152,8 +127,8 @@ namespace DormeDor.Web.Security
         /// </summary>
         public void SaveConfigEx()
         {
-            List<CheckKeyValue> tmp_white_list = WhiteList.Select(A => new CheckKeyValue { Key = A.Key, Value = A.Value, Tag = A.Tag }).ToList();
-            string tmp_hold_msg = HoldMsg ?? string.Empty;
+            List<CheckKeyValue> tmp_white_list = Config.white_list.Select(A => new CheckKeyValue { Key = A.Key, Value = A.Value, Tag = A.Tag }).ToList();
+            string tmp_hold_msg = Config.tip_info ?? string.Empty;
             ShowMask = true;
             if (tmp_hold_msg == tmp_saved_hold_msg)
             {
@@ -220,8 +195,8 @@ namespace DormeDor.Web.Security
             {
                 return;
             }
-            WhiteList.Clear();
-            HoldMsg = string.Empty;
+            Config.white_list.Clear();
+            Config.tip_info = string.Empty;
             SaveConfigEx();
         }
     }

@@ -1,12 +1,11 @@
 // Stand-in for AxMSTSCLib, the WinForms wrapper (AxImp output) of the Windows remote-desktop
-// ActiveX (mstscax.dll). It draws no remote screen: Connect() records the attempt and only checks
-// that the server answers on its RDP port, then raises OnConnected, or OnDisconnected with reason
-// 516 (connection failed); Disconnect() records it and raises OnDisconnected with reason 1
-// (local disconnect). Events are raised on the thread that called Connect/Disconnect.
+// ActiveX (mstscax.dll). It draws no remote screen and opens no network connection: Connect()
+// records the attempt and raises OnConnected; Disconnect() records it and raises OnDisconnected
+// with reason 1 (local disconnect). Events are posted to the caller's synchronization context,
+// as the ActiveX raises them later on the UI thread.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.Net.Sockets;
 using System.Threading;
 using System.Windows.Forms;
 using MSTSCLib;
@@ -62,33 +61,11 @@ namespace AxMSTSCLib
 
         public void Connect()
         {
-            string server = Server;
-            int port = settings.RDPPort;
-            lock (History) History.Add(string.Format("connect {0}:{1} {2}", server, port, UserName));
-            SynchronizationContext context = SynchronizationContext.Current;
-            ThreadPool.QueueUserWorkItem(state =>
+            lock (History) History.Add(string.Format("connect {0}:{1} {2}", Server, settings.RDPPort, UserName));
+            raise(SynchronizationContext.Current, () =>
             {
-                bool reachable = false;
-                try
-                {
-                    using (TcpClient client = new TcpClient())
-                    {
-                        reachable = client.ConnectAsync(server, port).Wait(5000) && client.Connected;
-                    }
-                }
-                catch { }
-                raise(context, () =>
-                {
-                    if (reachable)
-                    {
-                        Connected = 1;
-                        if (OnConnected != null) OnConnected(this, EventArgs.Empty);
-                    }
-                    else if (OnDisconnected != null)
-                    {
-                        OnDisconnected(this, new IMsTscAxEvents_OnDisconnectedEvent(516));
-                    }
-                });
+                Connected = 1;
+                if (OnConnected != null) OnConnected(this, EventArgs.Empty);
             });
         }
 

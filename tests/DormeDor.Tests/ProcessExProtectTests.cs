@@ -20,13 +20,13 @@ namespace DormeDor.Tests
         {
             return AgentServer.Run(machineId =>
             {
-                var vm = (DormeDor.Web.Redirect.MainViewModel)DialogViewModel.CreateViewModel(machineId, typeof(DormeDor.Web.Redirect.MainViewModel));
-                string site = "r" + System.Guid.NewGuid().ToString("N").Substring(0, 8) + ".test";
-                vm.WhiteList.Add(new CheckKeyValue { Key = site + "/admin/", Value = site, Tag = "/admin/" });
+                var vm = (DormeDor.ToolBox.Leech.MainViewModel)DialogViewModel.CreateViewModel(machineId, typeof(DormeDor.ToolBox.Leech.MainViewModel));
+                string site = "l" + System.Guid.NewGuid().ToString("N").Substring(0, 8) + ".test";
+                vm.Config.white_list.Add(new CheckKeyValue { Key = site + "/admin/", Value = site, Tag = "/admin/" });
                 vm.SaveConfigEx();
 
-                var doc = AgentServer.Config(machineId, eFuncType.Web_Redirect, A => A.InnerXml.Contains(site));
-                Assert.Equal("webfilter_redirect", doc.DocumentElement.Name);
+                var doc = AgentServer.Config(machineId, eFuncType.Web_Flow_Leech, A => A.InnerXml.Contains(site));
+                Assert.Equal("webfilter_leech", doc.DocumentElement.Name);
                 Assert.Equal("/admin/", doc.SelectSingleNode("//white_list/item[local_sites='" + site + "']/child_pages/item").InnerText);
                 Assert.DoesNotContain(site, XmlDocumentViewModel.CreateInstance(machineId).GetXmlDocument(eFuncType.Web_Security.getXmlPath(), true).InnerXml);
             });

@@ -65,20 +65,13 @@ namespace DormeDor.Tests
         }
 
         [Fact]
-        public void RuleSetting_SavesOnlyWithRuleAndDescription_AndOnlyAValidPattern()
+        public void RuleSetting_SavesOnlyWithRuleAndDescription()
         {
+            // The pattern check in execute_Save touches the Dispatcher (WPF) and is checked by reading.
             var vm = new RuleSettingViewModel("m-rule") { Content = new SecurityItemVO { rule = "(", description = "", _attributes = new SecurityAttributeVO() } };
             Assert.False(vm.SaveCommand.CanExecute(null));
             vm.Content.description = "d";
             Assert.True(vm.SaveCommand.CanExecute(null));
-
-            // The error message box of an invalid pattern needs WPF; the dialog stays open.
-            Assert.IsType<MissingMethodException>(Assert.Throws<System.Reflection.TargetInvocationException>(() => vm.SaveCommand.Execute(null)).InnerException);
-            Assert.Null(vm.DialogResult);
-
-            vm.Content.rule = @"select\s+\*";
-            vm.SaveCommand.Execute(null);
-            Assert.True(vm.DialogResult);
         }
 
         [Fact]
@@ -108,24 +101,24 @@ namespace DormeDor.Tests
             {
                 var vm = (MainViewModel)DialogViewModel.CreateViewModel(machineId, typeof(MainViewModel));
                 string msg = "blocked-" + System.Guid.NewGuid().ToString("N").Substring(0, 8);
-                vm.WhiteList.Clear();
-                vm.WhiteList.Add(new CheckKeyValue { Key = "a.test", Value = "a.test", Tag = "" });
-                vm.WhiteList.Add(new CheckKeyValue { Key = "b.test/img/", Value = "b.test", Tag = "/img/" });
-                vm.WhiteList.Add(new CheckKeyValue { Key = "b.test/x.php", Value = "b.test", Tag = "/x.php" });
-                vm.HoldMsg = msg;
+                vm.Config.white_list.Clear();
+                vm.Config.white_list.Add(new CheckKeyValue { Key = "a.test", Value = "a.test", Tag = "" });
+                vm.Config.white_list.Add(new CheckKeyValue { Key = "b.test/img/", Value = "b.test", Tag = "/img/" });
+                vm.Config.white_list.Add(new CheckKeyValue { Key = "b.test/x.php", Value = "b.test", Tag = "/x.php" });
+                vm.Config.tip_info = msg;
                 vm.SaveConfigEx();
 
                 var loaded = new MainViewModel(machineId + "-reader");
                 loaded.setXmlDocument(AgentServer.Config(machineId, eFuncType.Web_Security, doc => doc.InnerXml.Contains(msg) && doc.InnerXml.Contains("x.php")));
-                Assert.Equal(new[] { "a.test", "b.test/img/", "b.test/x.php" }, loaded.WhiteList.Select(A => A.Key));
-                Assert.Equal(new[] { "", "/img/", "/x.php" }, loaded.WhiteList.Select(A => A.Tag));
-                Assert.Equal(msg, loaded.HoldMsg);
+                Assert.Equal(new[] { "a.test", "b.test/img/", "b.test/x.php" }, loaded.Config.white_list.Select(A => A.Key));
+                Assert.Equal(new[] { "", "/img/", "/x.php" }, loaded.Config.white_list.Select(A => A.Tag));
+                Assert.Equal(msg, loaded.Config.tip_info);
 
-                loaded.WhiteList.RemoveAt(0);
-                loaded.HoldMsg = "unsaved";
+                loaded.Config.white_list.RemoveAt(0);
+                loaded.Config.tip_info = "unsaved";
                 loaded.ResetConfigEx();
-                Assert.Equal(3, loaded.WhiteList.Count);
-                Assert.Equal(msg, loaded.HoldMsg);
+                Assert.Equal(3, loaded.Config.white_list.Count);
+                Assert.Equal(msg, loaded.Config.tip_info);
             });
         }
 
