@@ -24,7 +24,7 @@ namespace DormeDor.Web.Security
     {
         private const string HoldMsgNode = nameof(WebConfigVO.tip_info);
 
-        protected readonly eFuncType FuncType;
+        private readonly eFuncType FuncType;
         private readonly string WhiteListNode;
         protected XmlDocumentViewModel tmp_xml_vm;
 
