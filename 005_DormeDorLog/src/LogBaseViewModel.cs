@@ -213,8 +213,9 @@ namespace DormeDor.Log
         }
 
         /// <summary>
-        /// Filter of the query from the days of the date range and the keyword; quotes in the keyword
-        /// are doubled.
+        /// Filter of the query from the days of the date range and the keyword. The agent counts and
+        /// pages the matching rows itself and its calls take the filter only as text, so the keyword
+        /// goes in as a quoted literal: quotes doubled, the other parts are numbers and fixed dates.
         /// </summary>
         public string Condition
         {
@@ -380,7 +381,7 @@ namespace DormeDor.Log
                 type = log.type,
                 time = log.time,
                 desc = log.desc,
-                machineId = MachineId,
+                machineId = SelectServer == null ? MachineId : SelectServer.newMachineId,
                 server = SelectServer == null ? null : SelectServer.name
             };
             DateTime dt;

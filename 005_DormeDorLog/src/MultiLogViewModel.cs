@@ -242,7 +242,7 @@ namespace DormeDor.Log
 
         protected override void ExportLog()
         {
-            if (this.SelectServer.name == "所有服务器")
+            if (this.SelectServer != null && this.SelectServer.name == "所有服务器")
             {
                 System.Windows.Forms.FolderBrowserDialog dialog = new System.Windows.Forms.FolderBrowserDialog();
                 dialog.SelectedPath = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);

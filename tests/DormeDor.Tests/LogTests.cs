@@ -50,6 +50,11 @@ namespace DormeDor.Tests
             Assert.Equal(11u, Wait<uint>(done => vm.call_query_preview_log_async((ec, id, count) => done(count))));
             var logs = Page(vm, 1);
             Assert.Equal(("op 249", "op 240", "op 24"), (logs[0].desc, logs[9].desc, logs[10].desc));
+
+            Agent.Find(new[] { "tcp:log-filter:5555" }).List<LogRow>("logs").Add(new LogRow { type = 10, time = "2024-05-01 12:00:00", desc = "user 'o''k' and 1=1" });
+            vm.KeyWord = "'o''k' and";
+            Assert.Equal(1u, Wait<uint>(done => vm.call_query_preview_log_async((ec, id, count) => done(count))));
+            Assert.Equal("user 'o''k' and 1=1", Page(vm, 1).Single().desc);
         }
 
         [Fact]
@@ -101,12 +106,6 @@ namespace DormeDor.Tests
             logs.Add(new LogRow { type = 20, name = "login", time = "2024-04-30 00:00:00", desc = "login" });
             for (int i = 1; i <= count; i++) logs.Add(new LogRow { type = 10, name = "operate", time = new DateTime(2024, 5, 1).AddMinutes(i).ToString("yyyy-MM-dd HH:mm:ss"), desc = "op " + i });
             return hids;
-        }
-
-        private static MachineInfo Server(string address, int count)
-        {
-            Host(address, count);
-            return new MachineInfo { name = address, newMachineId = "m-" + address, ip = address, Port = 5555, onlineStatus = 1 };
         }
 
         /// <summary>The machine id of a host, listed as the single-mode login lists a server it reached.</summary>

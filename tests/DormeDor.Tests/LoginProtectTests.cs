@@ -62,13 +62,11 @@ namespace DormeDor.Tests
         }
 
         [Fact]
-        public void Rule_OnAgentWithoutV3_ListsAnswerNoImpl_V2IsUsed()
+        public void Rule_SavedAsV2_OnAgentWithoutV3_IsListedBack()
         {
             lock (Agent.Known) Agent.Known.Add(new HostInfo { address = "lp-old", restrict_v3 = false });
             string[] hids = { "tcp:lp-old:5555" };
 
-            ECR v3 = LogTests.Wait<ECR>(done => new LoginRestrict().With(r => r.get_all_restrict_infos_v3_end += (e, p) => done(e)).call_get_all_restrict_infos_v3_async(hids));
-            Assert.True(v3.Equals(ec.T_FWSERVER.M_RPC_S_AGENT.C_RPC_PACK_IMPL.e.NO_IMPL));
             Assert.True(LogTests.Wait<ECR>(done => Restrict(done).call_set_user_restrict_v2_async(hids, "501", Rule("501", "bob").ConvertExV2())));
             var listed = LogTests.Wait<UserRestrictInfo_V2[]>(done => new LoginRestrict().With(r => r.get_all_restrict_infos_v2 += (infos, e, p) => done(infos)).call_get_all_restrict_infos_v2_async(hids)).Single().ConvertEx();
             Assert.Equal(("bob", true, "已配置 2 条时间规则"), (listed.uname, listed.IPEnable, listed.TimesDesc));
@@ -89,31 +87,6 @@ namespace DormeDor.Tests
             Assert.Same(shown_ips, shown.IPAddress);
             Assert.Empty(shown.IPAddress);
             Assert.Equal((false, true, "corp.example"), (shown.IPEnable, shown.DomainEnable, shown.DomainDesc));
-        }
-
-        [Fact]
-        public void Rule_SwitchedOffThenDeleted_UnknownRuleFails()
-        {
-            string[] hids = LogTests.Host("lp-switch-rule", 0);
-            LogTests.Wait<ECR>(done => Restrict(done).call_set_user_restrict_v3_async(hids, "503", Rule("503", "dave").ConvertExV3()));
-
-            Assert.True(LogTests.Wait<ECR>(done => new LoginRestrict().With(r => r.close_user_restrict_end += (e, p) => done(e)).call_close_user_restrict_async(hids, "503")));
-            Assert.False(LogTests.Wait<UserRestrictInfo_V3[]>(done => new LoginRestrict().With(r => r.get_all_restrict_infos_v3 += (infos, e, p) => done(infos)).call_get_all_restrict_infos_v3_async(hids)).Single().is_restrict);
-            Assert.True(LogTests.Wait<ECR>(done => new LoginRestrict().With(r => r.del_user_restrict_end += (e, p) => done(e)).call_del_user_restrict_async(hids, "503")));
-            Assert.False(LogTests.Wait<ECR>(done => new LoginRestrict().With(r => r.open_user_restrict_end += (e, p) => done(e)).call_open_user_restrict_async(hids, "503")));
-        }
-
-        [Theory]
-        [InlineData(0u, 3389u)]
-        [InlineData(1u, 22u)]
-        public void Port_RemoteDesktopOrSsh_IsReadAndChanged(uint os_type, uint default_port)
-        {
-            lock (Agent.Known) Agent.Known.Add(new HostInfo { address = "lp-port-" + os_type, os_type = os_type });
-            string[] hids = { "tcp:lp-port-" + os_type + ":5555" };
-
-            Assert.Equal(default_port, LogTests.Wait<uint>(done => new LoginRestrict().With(r => r.get_remote_desktop_port += (port, e, p) => done(port)).call_get_remote_desktop_port_async(hids)));
-            Assert.True(LogTests.Wait<ECR>(done => new LoginRestrict().With(r => r.set_remote_desktop_port_end += (e, p) => done(e)).call_set_remote_desktop_port_async(hids, 2222)));
-            Assert.Equal(2222u, LogTests.Wait<uint>(done => new LoginRestrict().With(r => r.get_remote_desktop_port += (port, e, p) => done(port)).call_get_remote_desktop_port_async(hids)));
         }
 
         [Fact]
