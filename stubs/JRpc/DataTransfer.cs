@@ -59,7 +59,8 @@ namespace JRpc.DataTransfer
         public event set_webfilter_contents_end_delegate set_webfilter_contents_end;
         public event set_webfilter_power_end_delegate set_webfilter_power_end;
 
-        // Billing stand-in: a function is unpaid until set_user_pay_function opens it.
+        // Billing stand-in: a function stays unpaid. Opening it (set_user_pay_function, open 1) needs a payment the
+        // stand-in cannot take, so it answers unpaid unless the function is already paid; closing it always succeeds.
         private static string PayJson(bool paid)
         {
             return JsonConvert.SerializeObject(paid ? new { errorcode = "0", errormeg = "", extramsg = "" } : new { errorcode = "28", errormeg = "function not opened", extramsg = "" });
@@ -82,7 +83,7 @@ namespace JRpc.DataTransfer
         public void call_set_message_push_config_async(string[] hids, long msg_code, object user_param = null)
             { Rpc.Post(hids, h => h.Set("message_push_config", msg_code), e => set_message_push_config_end?.Invoke(e, user_param)); }
         public void call_set_user_pay_function_async(string[] hids, string arg0, string access_token, string pay_code, int open, object user_param = null)
-            { Rpc.Post(hids, h => { h.Set("pay_" + pay_code, open != 0); return PayJson(true); }, r => set_user_pay_function?.Invoke(r, ECR.OK, user_param), e => set_user_pay_function_end?.Invoke(e, user_param)); }
+            { Rpc.Post(hids, h => { if (open == 0) h.Set("pay_" + pay_code, false); return PayJson(open == 0 || h.Get("pay_" + pay_code, () => false)); }, r => set_user_pay_function?.Invoke(r, ECR.OK, user_param), e => set_user_pay_function_end?.Invoke(e, user_param)); }
         public void call_set_webfilter_attr_async(string[] hids, string xpath, string attribute_name, string attribute_value, object user_param = null)
             { Rpc.Post(hids, h => WebConfigs.Edit(h, xpath, (doc, node) => ((XmlElement)node).SetAttribute(attribute_name, WebConfigs.Plain(attribute_value))), e => set_webfilter_attr_end?.Invoke(e, user_param)); }
         public void call_set_webfilter_config_async(string[] hids, string xpath, uint op_code, string json, object user_param = null)

@@ -18,12 +18,14 @@ namespace JRpc.Public
 namespace JRpc.QueryLog
 {
     public delegate void get_intercept_attack_times_delegate(long total, long today, ECR ec, object user_param);
+    public delegate void get_intercept_attack_times_end_delegate(ECR ec, object user_param);
     public delegate void query_log_delegate(QueryLogInfo[] logs, ECR ec, object user_param);
     public delegate void query_log_end_delegate(ECR ec, object user_param);
     public delegate void query_preview_log_delegate(uint max_id, uint max_count, ECR ec, object user_param);
     public delegate void query_preview_log_end_delegate(ECR ec, object user_param);
     public delegate void show_warning_window_delegate(JRpc.Public.WarningWindow[] info, ECR ec, object user_param);
     public delegate void show_warning_window_end_delegate(ECR ec, object user_param);
+    public delegate void undo_warning_window_end_delegate(ECR ec, object user_param);
 
     public class QueryLogInfo
     {
@@ -35,12 +37,14 @@ namespace JRpc.QueryLog
     public class QueryLog
     {
         public event get_intercept_attack_times_delegate get_intercept_attack_times;
+        public event get_intercept_attack_times_end_delegate get_intercept_attack_times_end;
         public event query_log_delegate query_log;
         public event query_log_end_delegate query_log_end;
         public event query_preview_log_delegate query_preview_log;
         public event query_preview_log_end_delegate query_preview_log_end;
         public event show_warning_window_delegate show_warning_window;
         public event show_warning_window_end_delegate show_warning_window_end;
+        public event undo_warning_window_end_delegate undo_warning_window_end;
 
         /// <summary>A stored log row; name is the type text shown to the user (default: the type number).</summary>
         internal sealed class LogRow { public uint id, type; public string name, time, desc; }
@@ -89,7 +93,7 @@ namespace JRpc.QueryLog
         }
 
         public void call_get_intercept_attack_times_async(string[] hids, object user_param = null)
-            { Rpc.Post(hids, Attacks, r => get_intercept_attack_times?.Invoke(r.Item1, r.Item2, ECR.OK, user_param), null); }
+            { Rpc.Post(hids, Attacks, r => get_intercept_attack_times?.Invoke(r.Item1, r.Item2, ECR.OK, user_param), e => get_intercept_attack_times_end?.Invoke(e, user_param)); }
         public void call_query_log_async(string[] hids, uint type, string limit, object user_param = null)
             { Rpc.Post(hids, h => Query(h, type, limit), r => query_log?.Invoke(r, ECR.OK, user_param), e => query_log_end?.Invoke(e, user_param)); }
         public void call_query_preview_log_async(string[] hids, uint type, string condition, object user_param = null)
@@ -97,6 +101,6 @@ namespace JRpc.QueryLog
         public void call_show_warning_window_async(string[] hids, object user_param = null)
             { Rpc.Post(hids, h => h.List<JRpc.Public.WarningWindow>("warnings").ToArray(), r => show_warning_window?.Invoke(r, ECR.OK, user_param), e => show_warning_window_end?.Invoke(e, user_param)); }
         public void call_undo_warning_window_async(string[] hids, bool flag, object user_param = null)
-            { Rpc.Post(hids, h => { if (flag) h.List<JRpc.Public.WarningWindow>("warnings").Clear(); }, null); }
+            { Rpc.Post(hids, h => { if (flag) h.List<JRpc.Public.WarningWindow>("warnings").Clear(); }, e => undo_warning_window_end?.Invoke(e, user_param)); }
     }
 }

@@ -11,6 +11,7 @@ namespace JRpc.ServerBaseInfo
     public delegate void get_os_type_delegate(uint os_type, ECR ec, object user_param);
     public delegate void get_os_type_end_delegate(ECR ec, object user_param);
     public delegate void get_protect_day_delegate(uint day, ECR ec, object user_param);
+    public delegate void get_protect_day_end_delegate(ECR ec, object user_param);
     public delegate void restart_computer_end_delegate(ECR ec, object user_param);
 
     public class ServerBaseInfo
@@ -20,6 +21,7 @@ namespace JRpc.ServerBaseInfo
         public event get_os_type_delegate get_os_type;
         public event get_os_type_end_delegate get_os_type_end;
         public event get_protect_day_delegate get_protect_day;
+        public event get_protect_day_end_delegate get_protect_day_end;
         public event restart_computer_end_delegate restart_computer_end;
 
         public void call_get_machine_id_async(string[] hids, object user_param = null)
@@ -27,7 +29,7 @@ namespace JRpc.ServerBaseInfo
         public void call_get_os_type_async(string[] hids, object user_param = null)
             { Rpc.Post(hids, h => h.Info.os_type, r => get_os_type?.Invoke(r, ECR.OK, user_param), e => get_os_type_end?.Invoke(e, user_param)); }
         public void call_get_protect_day_async(string[] hids, object user_param = null)
-            { Rpc.Post(hids, h => h.Info.ProtectDays, r => get_protect_day?.Invoke(r, ECR.OK, user_param), null); }
+            { Rpc.Post(hids, h => h.Info.ProtectDays, r => get_protect_day?.Invoke(r, ECR.OK, user_param), e => get_protect_day_end?.Invoke(e, user_param)); }
         public void call_restart_computer_async(string[] hids, bool force, object user_param = null)
             { Rpc.Post(hids, h => throw Rpc.NoImpl(), e => restart_computer_end?.Invoke(e, user_param)); }
         public ECR call_restart_computer(string[] hids, bool force, bool flag)

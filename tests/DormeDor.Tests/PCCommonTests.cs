@@ -285,6 +285,9 @@ namespace DormeDor.Tests
                     "<yunsuo><Process><Data><var name=\"cloud_center\" value=\"cloudcenter.local\"/></Data></Process></yunsuo>");
                 Resource.LoginMode = eLoginMode.Single;
                 Assert.True(YSClient.CheckConfig());
+                // The cloud operation log asks an outside URL for this machine's address
+                // (Resource.GetMachineIP); it is given here so that no test reaches a network host.
+                typeof(Resource).GetField("_machineIP", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, "127.0.0.1");
                 done = true;
             }
         }

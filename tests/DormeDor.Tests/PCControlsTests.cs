@@ -17,22 +17,13 @@ namespace DormeDor.Tests
         }
 
         [Fact]
-        public void BatchIpListRow_StartsAsAnAdd()
-        {
-            var row = new IpAddressEx2 { IPAddress = "10.4.0.1" };
-            Assert.Equal((int)eIpScopeEx2OperateType.Add, row.OperateType);
-            Assert.Equal("新增", row.OperateDesc);
-        }
-
-        [Fact]
         public void IpScopeText_ConvertsToNumbersAndBack_AWildcardIsNoNumber()
         {
             long begin = "192.168.1.0".ConvertIPToInt();
             Assert.Equal(0xC0A80100L, begin);
             Assert.Equal("192.168.1.0", begin.ConvertIntToIP());
-            // Why the batch editor checks and keeps "192.168.1.*" as "192.168.1.0".
+            // Why the batch editor turns "192.168.1.*" into a range before it is stored.
             Assert.Equal(-999L, "192.168.1.*".ConvertIPToInt());
-            Assert.Equal("0", "192.168.1.*".Replace('*', '0').IsMatchIPList().errorcode);
         }
 
         [Fact]

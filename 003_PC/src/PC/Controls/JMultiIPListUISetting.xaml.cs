@@ -96,6 +96,7 @@ namespace PC.Controls
 
             string str = this.Content.IPAddress;
             str = str.Replace(" ", "");
+            string tmp_wildcard = str;
             str = str.Replace('*', '0');
             var ret = Resource.IsMatchIPList(str);
             // An errorcode of "0" means the address was accepted. Any other code shows errormeg
@@ -110,6 +111,12 @@ namespace PC.Controls
             if (!string.IsNullOrEmpty(ret.errormeg))
             {
                 str = ret.errormeg;
+            }
+            // A "*" stands for 0-255, so "192.168.1.*" is kept as the range 192.168.1.0-192.168.1.255.
+            if (tmp_wildcard.IndexOf('*') != -1)
+            {
+                string[] tmp_ips = tmp_wildcard.Split('-');
+                str = tmp_ips[0].Replace("*", "0") + "-" + tmp_ips[tmp_ips.Length - 1].Replace("*", "255");
             }
             this.Content.IPAddress = str;
 
