@@ -31,10 +31,15 @@ namespace Xceed.Wpf.Toolkit
             mark.SetValue(ContentPresenter.ContentProperty, new TemplateBindingExtension(WatermarkProperty));
             mark.SetValue(UIElement.IsHitTestVisibleProperty, false);
             mark.SetValue(UIElement.OpacityProperty, 0.5);
+            mark.SetValue(UIElement.VisibilityProperty, Visibility.Collapsed);
             grid.AppendChild(host);
             grid.AppendChild(mark);
             border.AppendChild(grid);
             var template = new ControlTemplate(typeof(WatermarkTextBox)) { VisualTree = border };
+            // The watermark shows only while the box is empty.
+            var empty = new Trigger { Property = TextProperty, Value = "" };
+            empty.Setters.Add(new Setter(UIElement.VisibilityProperty, Visibility.Visible, "PART_Watermark"));
+            template.Triggers.Add(empty);
             TemplateProperty.OverrideMetadata(typeof(WatermarkTextBox), new FrameworkPropertyMetadata(template));
         }
     }
