@@ -29,7 +29,7 @@ namespace JRpc.FileTransferSeal
         public void call_download_file_async(string[] hids, string local_path, string remote_path)
             { Rpc.Post(hids, h => Download(h, local_path, remote_path), e => event_download_file_end_delegate?.Invoke(e)); }
         public ECR call_upload_file(string[] hids, string local_path, string remote_path, bool flag, object user_param = null)
-            { return Rpc.Send(hids, h => Upload(h, local_path, remote_path), null); }
+            { return Rpc.Send(hids, h => Upload(h, local_path, remote_path), e => event_upload_file_end_delegate?.Invoke(e)); }
         public ECR call_download_conf_file(string[] hids, string local_path, string remote_path, bool flag, object user_param = null)
             { return Rpc.Send(hids, h => Download(h, local_path, remote_path), null); }
     }
