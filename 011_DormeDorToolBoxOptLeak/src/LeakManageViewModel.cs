@@ -54,7 +54,12 @@ namespace DormeDor.ToolBox.OptLeak
 
 		public LeakManageViewModel(string machineId) : base(machineId)
 		{
-			this.CheckItemCommand = new RelayCommand<object>(new Action<object>(this.setCheckItem));
+			// The command does not requery by itself, so a tick asks the cancel-ignore button again.
+			this.CheckItemCommand = new RelayCommand<object>(delegate(object param)
+			{
+				this.setCheckItem(param);
+				this.CancelIgnoreCommand.RaiseCanExecuteChanged();
+			});
 			Action<object> execute = new Action<object>(this.exec_CancelIgnore);
 			// Cancel-ignore is enabled only while at least one ignored item is checked.
 			Func<object, bool> canExecute = canExecuteParam => this.Source.IgnoreLeak.SubItems.Where(A => A.IsChecked).Count<SysVulVO>() != 0;

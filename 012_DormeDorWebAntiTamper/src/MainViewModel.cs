@@ -155,26 +155,7 @@ namespace DormeDor.Web.AntiTamper
             subItem.WebAntiPath = Resource.LinuxConvert(subItem.WebAntiPath, MachineId, true);
             subItem.SubItems = new ObservableCollection<string>(tmp_add_vm.item.SubItems ?? new ObservableCollection<string>());
             subItem.SiteHost = getSiteName(subItem.WebAntiPath);
-            var temp = ConvertEx(subItem);
-
-            ShowMask = true;
-            var obj = new AsveSecModelControl();
-            obj.add_anti_tamper_new_rule_end += delegate(ECR ec, object user_param)
-            {
-                ClientLog.UploadLogToCloudCenter(MachineId, "AsveSecModelControl.call_add_anti_tamper_new_rule_async", "新增规则-文件防篡改", OperationLogType.Add, ec, ec.Desc());
-                Dispatcher.BeginInvoke(new Action(() =>
-                {
-                    ShowMask = false;
-                    if (!ec)
-                    {
-                        MessageBox.Show(ViewBaseWin, ec.Desc());
-                        return;
-                    }
-                    ItemsSource.Add(subItem);
-                    IMessengerEx.Send(new NotificationMessage(this, MachineId), eNotifyType.NotifyAntiTamperRuleChange);
-                }));
-            };
-            obj.call_add_anti_tamper_new_rule_async(hids, temp);
+            SaveRule(subItem, "新增规则-文件防篡改", OperationLogType.Add, () => ItemsSource.Add(subItem));
         }
 
         /// <summary>
@@ -198,13 +179,24 @@ namespace DormeDor.Web.AntiTamper
             if (!tmp_result)
                 return;
             subItem_copy.SubItems = new ObservableCollection<string>(tmp_add_vm.ItemSource.Select(A => A.item));
-            var webAnti = ConvertEx(subItem_copy);
+            SaveRule(subItem_copy, "编辑规则-文件防篡改", OperationLogType.Modify, () =>
+            {
+                sub_item.SetRight(subItem_copy.GetRight());
+                sub_item.SubItems = subItem_copy.SubItems;
+            });
+        }
 
+        /// <summary>
+        /// Sends a rule (new or edited, the agent keeps one per path); onSaved runs once the machine
+        /// accepts it.
+        /// </summary>
+        private void SaveRule(WebAntiTamperInfoVO param, string logText, OperationLogType logType, Action onSaved)
+        {
             ShowMask = true;
             var obj = new AsveSecModelControl();
             obj.add_anti_tamper_new_rule_end += delegate(ECR ec, object user_param)
             {
-                ClientLog.UploadLogToCloudCenter(MachineId, "AsveSecModelControl.call_add_anti_tamper_new_rule_async", "编辑规则-文件防篡改", OperationLogType.Modify, ec, ec.Desc());
+                ClientLog.UploadLogToCloudCenter(MachineId, "AsveSecModelControl.call_add_anti_tamper_new_rule_async", logText, logType, ec, ec.Desc());
                 Dispatcher.BeginInvoke(new Action(() =>
                 {
                     ShowMask = false;
@@ -213,12 +205,11 @@ namespace DormeDor.Web.AntiTamper
                         MessageBox.Show(ViewBaseWin, ec.Desc());
                         return;
                     }
-                    sub_item.SetRight(subItem_copy.GetRight());
-                    sub_item.SubItems = subItem_copy.SubItems;
+                    onSaved();
                     IMessengerEx.Send(new NotificationMessage(this, MachineId), eNotifyType.NotifyAntiTamperRuleChange);
                 }));
             };
-            obj.call_add_anti_tamper_new_rule_async(hids, webAnti);
+            obj.call_add_anti_tamper_new_rule_async(hids, ConvertEx(param));
         }
 
         private void exec_DeleteAll(object param)

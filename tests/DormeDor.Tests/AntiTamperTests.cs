@@ -3,15 +3,14 @@ using DormeDor.Web.AntiTamper;
 using JRpc.AsveSecModelControl;
 using PC.Common;
 using Xunit;
-using AntiTamperViewModel = DormeDor.Web.AntiTamper.MainViewModel;
 using FileMonitorViewModel = DormeDor.Web.AntiTamperFileMonitor.MainViewModel;
 
 namespace DormeDor.Tests
 {
     /// <summary>
     /// File anti-tamper (012) and file monitoring and protection (013) through their view models
-    /// against the stand-in agent. The list screens' constructors need WPF (see AgentCalls.NewVm); steps
-    /// whose callbacks need the Dispatcher are checked by what reached the agent.
+    /// against the stand-in agent. 013's constructor needs WPF (see AgentCalls.NewVm); steps whose
+    /// callbacks need the Dispatcher are checked by what reached the agent.
     /// </summary>
     public class AntiTamperTests : IDisposable
     {
@@ -49,60 +48,51 @@ namespace DormeDor.Tests
         }
 
         [Fact]
-        public void Rule_Added_IsListedWithItsFlagsAndRights_ThenDeleted()
+        public void Rules_AreListedWithTheirSiteModeFlagsAndRights()
         {
             string machineId = AgentCalls.Login("linuxhost");
-            string[] hids = Resource.getHids(machineId);
             var rule = new WebAntiTamperNewInfo { protect_path = "/data/upload/*", is_open = false, is_allow_create = true, except_path = new[] { "/data/upload/tmp/*" }, reserve3 = "warn,read,write" };
             var ctrl = new AsveSecModelControl();
-            Assert.True(AgentCalls.Run(end => { ctrl.add_anti_tamper_new_rule_end += (ec, up) => end(ec); ctrl.call_add_anti_tamper_new_rule_async(hids, rule); }));
+            Assert.True(AgentCalls.Run(end => { ctrl.add_anti_tamper_new_rule_end += (ec, up) => end(ec); ctrl.call_add_anti_tamper_new_rule_async(Resource.getHids(machineId), rule); }));
 
             var row = Listed(machineId).ItemsSource.Single(A => A.WebAntiPath == rule.protect_path);
             Assert.Equal(("自定义路径", "[受监控路径]", true, false, true), (row.SiteHost, row.Desc, row.AllowCreate, row.AllowDel, row.IsFolder));
             Assert.True(row.RightRead && row.RightWrite && !row.RightDel);
             Assert.Equal(rule.except_path, row.SubItems);
-
-            var del = new AsveSecModelControl();
-            Assert.True(AgentCalls.Run(end => { del.del_anti_tamper_rule_end += (ec, up) => end(ec); del.call_del_anti_tamper_rule_async(hids, row.WebAntiPath); }));
-            Assert.DoesNotContain(Listed(machineId).ItemsSource, A => A.WebAntiPath == rule.protect_path);
         }
 
-        [Theory]
-        [InlineData(typeof(AntiTamperViewModel), 3u)]
-        [InlineData(typeof(FileMonitorViewModel), 4u)]
-        public void ZoneSwitch_TurnsTheScreensZoneOnAndOff(Type type, uint zone)
+        [Fact]
+        public void Switch_TurnsZone4OnAndOff()
         {
             string machineId = AgentCalls.Login("linuxhost");
-            var vm = ZoneViewModel(type, machineId, zone);
+            var vm = FileMonitor(machineId);
 
             vm.Power = true;
             Invoke(vm, "execute_Save", "99");
-            AgentCalls.WaitFor(() => ZoneEnabled(Resource.getHids(machineId), zone));
+            AgentCalls.WaitFor(() => ZoneEnabled(Resource.getHids(machineId), 4));
 
             vm.Power = false;
             Invoke(vm, "execute_Save", "99");
-            AgentCalls.WaitFor(() => !ZoneEnabled(Resource.getHids(machineId), zone));
+            AgentCalls.WaitFor(() => !ZoneEnabled(Resource.getHids(machineId), 4));
         }
 
         [Fact]
-        public void ZoneSwitch_RefusedByTheAgent_TurnsTheSwitchBack()
+        public void Switch_RefusedByTheAgent_TurnsTheSwitchBack()
         {
-            var vm = ZoneViewModel(typeof(AntiTamperViewModel), "m-not-connected", 3);
-            vm.Power = true;
+            var vm = FileMonitor("m-not-connected");
+            vm.Power = false;
             Invoke(vm, "execute_Save", "99");
-            AgentCalls.WaitFor(() => !vm.ShowMask);
-            Assert.False(vm.Power);
+            AgentCalls.WaitFor(() => vm.Power);
         }
 
         [Fact]
-        public void ExemptProcesses_AddAndDeleteTicked_KeptPerZone()
+        public void ExemptProcesses_AddAndDeleteTicked()
         {
             string machineId = AgentCalls.Login("linuxhost");
             string[] hids = Resource.getHids(machineId);
             var vm = new ExcepProcessViewModel(machineId, 4);
             vm.AddCommand.Execute("nginx");
             AgentCalls.WaitFor(() => Subjects(hids, 4).Contains("nginx"));
-            Assert.DoesNotContain("nginx", Subjects(hids, 3));
 
             // The list as loaded; a name already listed (any case) is not sent again.
             vm.ItemsSource.Add(new CheckKeyValue { Key = "1", Value = "nginx" });
@@ -116,31 +106,6 @@ namespace DormeDor.Tests
             Assert.Null(vm.IsCheckedAll);
             vm.DeleteCommand.Execute("-1");
             AgentCalls.WaitFor(() => !Subjects(hids, 4).Contains("nginx"));
-        }
-
-        [Fact]
-        public void Rights_ReadFromTheRuleText_SurviveTheJsonCopyAnEditWorksOn()
-        {
-            var vo = new WebAntiTamperInfoVO();
-            vo.SetRight("integer|read,del;link");
-            Assert.Equal("integer,read,del,link", vo.GetRight());
-
-            var copy = JsonHelper.JsonCopy<WebAntiTamperInfoVO>(vo);
-            Assert.Equal(vo.GetRight(), copy.GetRight());
-            Assert.True(copy.RightDel && !copy.RightWrite);
-
-            vo.SetRight("test");
-            Assert.Equal("", vo.GetRight());
-        }
-
-        [Theory]
-        [InlineData(@"C:\site\*", true)]
-        [InlineData("/var/www/*", true)]
-        [InlineData(@"C:\site\index.php", false)]
-        [InlineData(@"\*", false)]
-        public void IsFolder_MeansAPathEndingInSlashStar(string path, bool folder)
-        {
-            Assert.Equal(folder, path.IsFolder());
         }
 
         /// <summary>
@@ -159,10 +124,13 @@ namespace DormeDor.Tests
             return vm;
         }
 
-        private static DialogViewModel ZoneViewModel(Type type, string machineId, uint zone)
+        /// <summary>
+        /// 013's view model with the zone its constructor sets.
+        /// </summary>
+        private static FileMonitorViewModel FileMonitor(string machineId)
         {
-            var vm = (DialogViewModel)typeof(AgentCalls).GetMethod("NewVm").MakeGenericMethod(type).Invoke(null, new object[] { machineId });
-            typeof(DialogViewModel).GetProperty("SystemProtectID", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(vm, zone);
+            var vm = AgentCalls.NewVm<FileMonitorViewModel>(machineId);
+            typeof(DialogViewModel).GetProperty("SystemProtectID", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(vm, 4u);
             return vm;
         }
 

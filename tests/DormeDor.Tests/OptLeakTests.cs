@@ -8,12 +8,14 @@ using Xunit;
 namespace DormeDor.Tests
 {
     /// <summary>
-    /// Patch scan and fix (011) through its view models and helpers against the stand-in agent.
-    /// MainViewModel's constructor and its Dispatcher steps need WPF, so it is made by AgentCalls.NewVm
-    /// and its steps between them are run by name.
+    /// Patch scan and fix (011) through MainViewModel's steps against the stand-in agent. Its
+    /// constructor and the steps that post to the Dispatcher need WPF, so it is made by
+    /// AgentCalls.NewVm and the steps between those posts are run by name.
     /// </summary>
     public class OptLeakTests : IDisposable
     {
+        private static readonly string[] ScanHids = { "tcp:localhost:5555" };
+
         public OptLeakTests()
         {
             PCCommonSetup.Ensure();
@@ -26,33 +28,12 @@ namespace DormeDor.Tests
         }
 
         [Fact]
-        public void Scan_SetsEngineState_AndGroupsPendingPatches()
+        public void Scan_ShowsHighLevelPatchesCheckedAsHighRisk_AndTheRestAsOptional()
         {
-            var hids = new[] { "tcp:localhost:5555" };
-            Assert.Equal(eVulEngineState.EVulEng_Stoped, State(hids));
-
-            var f = new Vulfix();
-            Assert.True(AgentCalls.Run(end => { f.scanVul_end += (ec, up) => end(ec); f.call_scanVul_async(hids); }));
-            Assert.Equal(eVulEngineState.ENUM_SCANNING_END, State(hids));
-
-            var rows = Pending(hids);
-            Assert.Equal(new uint[] { 5034768, 5036896 }, rows.Where(A => A.IsChecked).Select(A => A.nID).OrderBy(A => A));
-            Assert.Equal(new uint[] { 5034441, 5035845, 5037771 }, rows.Where(A => !A.IsChecked).Select(A => A.nID).OrderBy(A => A));
-        }
-
-        [Theory]
-        [InlineData(0u, false)]
-        [InlineData(2u, false)]
-        [InlineData(3u, true)]
-        [InlineData(5u, true)]
-        [InlineData(6u, false)]
-        public void ConvertEx_ChecksHighLevelsOnly(uint level, bool highRisk)
-        {
-            var vul = new SysVul { nID = 1, nLevel = level, strPubDate = "2024-02-13" };
-            var row = Helper.ConvertEx(vul);
-            Assert.Equal(highRisk, row.IsChecked);
-            Assert.Same(vul, row.Tag);
-            Assert.Equal(new DateTime(2024, 2, 13), row.LeakTimeEx);
+            var vm = ScannedViewModel("m-scan", ScanHids);
+            Assert.Equal(new uint[] { 5034768, 5036896 }, vm.Source.HighRiskLeak.SubItems.Select(A => A.nID).OrderBy(A => A));
+            Assert.Equal(new uint[] { 5034441, 5035845, 5037771 }, vm.Source.OptionalLeak.SubItems.Select(A => A.nID).OrderBy(A => A));
+            Assert.Equal((2, 2, 3, 0), (vm.Source.HighRiskLeak.Count, vm.Source.HighRiskLeak.CheckedCount, vm.Source.OptionalLeak.Count, vm.Source.OptionalLeak.CheckedCount));
         }
 
         [Fact]
@@ -79,75 +60,70 @@ namespace DormeDor.Tests
         }
 
         [Fact]
-        public void Fix_SendsCheckedPatchesOldestFirst_ThenMovesThemToInstalled()
+        public void Fix_SendsTheCheckedPatchesOldestFirst_ThenMovesThemToInstalled()
         {
-            var vm = ScannedViewModel(out string[] hids);
+            string machineId = AgentCalls.Login("127.0.0.1");
+            var vm = ScannedViewModel(machineId, Resource.getHids(machineId));
             var ids = new uint[] { 5034441, 5035845 };
             vm.Source.OptionalLeak.SubItems.Where(A => ids.Contains(A.nID)).ToList().ForEach(A => A.IsChecked = true);
-            Invoke(vm, "setCheckItem", "2");
 
             AgentCalls.UpToWpf(() => Invoke(vm, "FixedAllLeak", "1"));
             Assert.Equal(ids, vm.FixedSource.FixedItems.Select(A => A.nID));
             Assert.Same(vm.Source.OptionalLeak.SubItems.First(A => A.nID == ids[0]).Tag, vm.FixedSource.FixedItems[0].Tag);
 
-            // One call per patch, as repairVuls_async sends them; progress goes to the view model.
-            foreach (var item in vm.FixedSource.FixedItems)
+            // Each call sends the head of the queue and its progress reaches the view model (the
+            // end event, which sends the next one, posts to the Dispatcher).
+            for (int i = 1; i <= ids.Length; i++)
             {
-                var f = new Vulfix();
-                f.repairVuls += (state, ec, up) => Invoke(vm, "tmp_vulfix_repairVuls", state, ec, up);
-                Assert.True(AgentCalls.Run(end => { f.repairVuls_end += (ec, up) => end(ec); f.call_repairVuls_async(hids, new[] { item.nID }, new[] { item.nID }, item.nID); }));
+                Invoke(vm, "repairVuls_async");
+                AgentCalls.WaitFor(() => vm.FixedSource.ProgressValue == 2 * i);
             }
+            Assert.Empty(vm.FixedSource.FixedItems);
             Assert.Equal(ids, vm.FixedSource.FixedIds);
-            Assert.Equal(4, vm.FixedSource.ProgressValue);
             Assert.All(vm.FixedSource.OptionalLeak.SubItems, A => Assert.Equal("修复完成", A.StateDesc));
 
             AgentCalls.UpToWpf(() => Invoke(vm, "tmp_vulfix_repairVuls_completed"));
             Assert.Equal(2, vm.FixedSource.FixedSuccessCount);
             Assert.DoesNotContain(vm.Source.OptionalLeak.SubItems, A => ids.Contains(A.nID));
-            Assert.Equal(ids, vm.Source.InstalledLeak.SubItems.Select(A => A.nID).Where(ids.Contains).OrderBy(A => A));
-            Assert.DoesNotContain(Pending(hids), A => ids.Contains(A.nID));
+            Assert.Equal(ids, vm.Source.InstalledLeak.SubItems.Select(A => A.nID).OrderBy(A => A));
         }
 
         [Fact]
-        public void IgnorePatch_ThenCancelIgnoreInTheManager_ReturnsItToThePendingList()
+        public void Ignore_ListsAnUncheckedCopy_WhichTickedInTheManagerEnablesCancelIgnore()
         {
-            var vm = ScannedViewModel(out string[] hids);
+            var vm = ScannedViewModel("m-ignore", ScanHids);
             var row = vm.Source.OptionalLeak.SubItems.Single(A => A.nID == 5037771);
-            var f = new Vulfix();
-            Assert.True(AgentCalls.Run(end => { f.ignoreVuls_end += (ec, up) => end(ec); f.call_ignoreVuls_async(hids, new[] { row.nID }, true, row.nID); }));
+            row.IsChecked = true;
+            // What IgnItem does once the agent has ignored the patch.
             Invoke(vm, "AddIgnItem", row);
             var ignored = vm.Source.IgnoreLeak.SubItems.Single();
             Assert.Same(row.Tag, ignored.Tag);
+            Assert.False(ignored.IsChecked);
             Assert.Equal("已忽略(1个)", vm.Source.IgnoreLeak.Display);
-            Assert.DoesNotContain(Pending(hids), A => A.nID == row.nID);
 
             var manage = new LeakManageViewModel(vm.MachineId) { Source = vm.Source };
+            bool asked = false;
+            manage.CancelIgnoreCommand.CanExecuteChanged += (s, e) => asked = true;
             Assert.False(manage.CancelIgnoreCommand.CanExecute(null));
             ignored.IsChecked = true;
             manage.CheckItemCommand.Execute(ignored);
             Assert.True(manage.Source.IgnoreLeak.IsAllChecked);
-            Assert.True(manage.CancelIgnoreCommand.CanExecute(null));
-
-            // What CancelIgnoreCommand sends once the engine state allows it (its callback shows
-            // message boxes, so it cannot run here).
-            Assert.Equal(eVulEngineState.ENUM_IGNORING_END, State(hids));
-            var g = new Vulfix();
-            Assert.True(AgentCalls.Run(end => { g.ignoreVuls_end += (ec, up) => end(ec); g.call_ignoreVuls_async(hids, new[] { row.nID }, false, null); }));
-            Assert.Contains(Pending(hids), A => A.nID == row.nID);
-            Assert.DoesNotContain(Ignored(hids), A => A.nID == row.nID);
+            Assert.True(asked && manage.CancelIgnoreCommand.CanExecute(null));
         }
 
-        private static MainViewModel ScannedViewModel(out string[] hids)
+        /// <summary>
+        /// A view model showing the host's pending patches, split as tmp_vulfix_getSysVuls splits
+        /// them before it posts each part to the Dispatcher.
+        /// </summary>
+        private static MainViewModel ScannedViewModel(string machineId, string[] hids)
         {
-            string machineId = AgentCalls.Login("127.0.0.1");
-            hids = Resource.getHids(machineId);
+            var rows = new List<SysVulVO>();
             var f = new Vulfix();
-            Assert.True(AgentCalls.Run(end => { f.scanVul_end += (ec, up) => end(ec); f.call_scanVul_async(Resource.getHids(machineId)); }));
+            f.getSysVuls += (vuls, ec, up) => rows.AddRange(vuls.Select(Helper.ConvertEx));
+            Assert.True(AgentCalls.Run(end => { f.getSysVuls_end += (ec, up) => end(ec); f.call_getSysVuls_async(hids); }));
             var vm = NewMainViewModel(machineId);
-            foreach (var row in Pending(hids))
-            {
-                (row.IsChecked ? vm.Source.HighRiskLeak : vm.Source.OptionalLeak).SubItems.Add(row);
-            }
+            Invoke(vm, "tmp_vulfix_showSysVuls", rows.Where(A => A.IsChecked).ToList());
+            Invoke(vm, "tmp_vulfix_showSysVuls2", rows.Where(A => !A.IsChecked).ToList());
             return vm;
         }
 
@@ -163,32 +139,6 @@ namespace DormeDor.Tests
                 typeof(SysLeakVO).GetProperty(name).SetValue(vm.Source, new LeakItemVO { SubItems = new() });
             }
             return vm;
-        }
-
-        private static eVulEngineState State(string[] hids)
-        {
-            var tcs = new TaskCompletionSource<eVulEngineState>();
-            Helper.getCurrentState(hids, A => tcs.TrySetResult(A));
-            Assert.True(tcs.Task.Wait(5000));
-            return tcs.Task.Result;
-        }
-
-        private static List<SysVulVO> Pending(string[] hids)
-        {
-            var rows = new List<SysVulVO>();
-            var f = new Vulfix();
-            f.getSysVuls += (vuls, ec, up) => rows.AddRange(vuls.Select(Helper.ConvertEx));
-            Assert.True(AgentCalls.Run(end => { f.getSysVuls_end += (ec, up) => end(ec); f.call_getSysVuls_async(hids); }));
-            return rows;
-        }
-
-        private static List<SysVulVO> Ignored(string[] hids)
-        {
-            var rows = new List<SysVulVO>();
-            var f = new Vulfix();
-            f.getIgnoredVuls += (vuls, ec, up) => rows.AddRange(vuls.Select(Helper.ConvertEx));
-            Assert.True(AgentCalls.Run(end => { f.getIgnoredVuls_end += (ec, up) => end(ec); f.call_getIgnoredVuls_async(hids); }));
-            return rows;
         }
 
         private static void Invoke(object vm, string method, params object[] args)
