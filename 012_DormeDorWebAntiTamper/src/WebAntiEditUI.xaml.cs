@@ -54,8 +54,8 @@ namespace DormeDor.Web.AntiTamper
                     tmp_vm.ShowMask = false;
                 }
             };
-            // Only file items and items of other kinds fill the path. Computer and folder items
-            // clear it, so a plain folder node cannot be saved as a path.
+            // Only file items and items of other kinds fill the path. The computer and web-site
+            // roots clear it, so a root node cannot be saved as a path.
             jPathTree1.SelectItemChanged += (dt, @as) =>
             {
                 if (tmp_vm == null)
