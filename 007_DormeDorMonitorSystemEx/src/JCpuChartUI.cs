@@ -10,7 +10,7 @@ namespace DormeDor.Monitor.SystemEx
     /// sampling every 10, method 7, duration 900, threshold 60) so a fresh instance already holds a
     /// usable rule before the server answers.
     /// </summary>
-    public class CpuAlarmConfigEx : BaseVO
+    public class CpuAlarmConfigEx : BaseVO, IUsageAlarmConfig
     {
 
         #region 启动   警告
@@ -147,7 +147,7 @@ namespace DormeDor.Monitor.SystemEx
     /// Editable memory alarm rule with the same fields and defaults as the CPU rule, so code
     /// copying between them can map field for field.
     /// </summary>
-    public class MemAlarmConfigEx : BaseVO
+    public class MemAlarmConfigEx : BaseVO, IUsageAlarmConfig
     {
 
         #region 启动   警告

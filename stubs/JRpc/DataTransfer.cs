@@ -59,10 +59,11 @@ namespace JRpc.DataTransfer
         public event set_webfilter_contents_end_delegate set_webfilter_contents_end;
         public event set_webfilter_power_end_delegate set_webfilter_power_end;
 
-        // Billing stand-in: a function is unpaid until set_user_pay_function opens it.
-        private static string PayJson(bool paid)
+        // Billing stand-in: no billing service stands behind it, so opening a paid function is refused
+        // and every function answers unpaid unless a test has set the host's "pay_<code>" entry itself.
+        private static string PayJson(bool ok, string message)
         {
-            return JsonConvert.SerializeObject(paid ? new { errorcode = "0", errormeg = "", extramsg = "" } : new { errorcode = "28", errormeg = "function not opened", extramsg = "" });
+            return JsonConvert.SerializeObject(new { errorcode = ok ? "0" : "28", errormeg = ok ? "" : message, extramsg = "" });
         }
 
         public void call_add_webfilter_text_async(string[] hids, string xpath, string name, string value, object user_param = null)
@@ -78,11 +79,11 @@ namespace JRpc.DataTransfer
         public void call_get_webfilter_power_async(string[] hids, string[] xpaths, object user_param = null)
             { Rpc.Post(hids, h => (xpaths ?? new string[0]).Select(x => WebConfigs.Power(h, x)).ToArray(), r => get_webfilter_power?.Invoke(r, ECR.OK, user_param), e => get_webfilter_power_end?.Invoke(e, user_param)); }
         public void call_query_user_pay_function_async(string[] hids, string arg0, string access_token, string pay_code, object user_param = null)
-            { Rpc.Post(hids, h => PayJson(h.Get("pay_" + pay_code, () => false)), r => query_user_pay_function?.Invoke(r, ECR.OK, user_param), e => query_user_pay_function_end?.Invoke(e, user_param)); }
+            { Rpc.Post(hids, h => PayJson(h.Get("pay_" + pay_code, () => false), "function not opened"), r => query_user_pay_function?.Invoke(r, ECR.OK, user_param), e => query_user_pay_function_end?.Invoke(e, user_param)); }
         public void call_set_message_push_config_async(string[] hids, long msg_code, object user_param = null)
             { Rpc.Post(hids, h => h.Set("message_push_config", msg_code), e => set_message_push_config_end?.Invoke(e, user_param)); }
         public void call_set_user_pay_function_async(string[] hids, string arg0, string access_token, string pay_code, int open, object user_param = null)
-            { Rpc.Post(hids, h => { h.Set("pay_" + pay_code, open != 0); return PayJson(true); }, r => set_user_pay_function?.Invoke(r, ECR.OK, user_param), e => set_user_pay_function_end?.Invoke(e, user_param)); }
+            { Rpc.Post(hids, h => { if (open == 0) h.Set("pay_" + pay_code, false); return PayJson(open == 0, "no billing service"); }, r => set_user_pay_function?.Invoke(r, ECR.OK, user_param), e => set_user_pay_function_end?.Invoke(e, user_param)); }
         public void call_set_webfilter_attr_async(string[] hids, string xpath, string attribute_name, string attribute_value, object user_param = null)
             { Rpc.Post(hids, h => WebConfigs.Edit(h, xpath, (doc, node) => ((XmlElement)node).SetAttribute(attribute_name, WebConfigs.Plain(attribute_value))), e => set_webfilter_attr_end?.Invoke(e, user_param)); }
         public void call_set_webfilter_config_async(string[] hids, string xpath, uint op_code, string json, object user_param = null)

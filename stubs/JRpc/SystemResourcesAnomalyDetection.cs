@@ -27,7 +27,8 @@ namespace JRpc.SystemResourcesAnomalyDetection
     public delegate void set_mem_conf_info_end_delegate(ECR ec, object user_param);
     public delegate void set_net_conf_info_end_delegate(ECR ec, object user_param);
 
-    public class CpuAlarmConfig
+    /// <summary>The CPU and the memory alarm rule: usage above max_used % for duration seconds.</summary>
+    public class UsageAlarmConfig
     {
         public bool power { get; set; }
         public uint alarm_method { get; set; }
@@ -36,6 +37,7 @@ namespace JRpc.SystemResourcesAnomalyDetection
         public uint duration { get; set; }
         public uint max_used { get; set; }
     }
+    public class CpuAlarmConfig : UsageAlarmConfig { }
     public class DiskAlarmConfig
     {
         public string device_id { get; set; }
@@ -53,15 +55,7 @@ namespace JRpc.SystemResourcesAnomalyDetection
         public long total_bytes_size { get; set; }
         public long free_bytes_size { get; set; }
     }
-    public class MemAlarmConfig
-    {
-        public bool power { get; set; }
-        public uint alarm_method { get; set; }
-        public uint alarm_interval { get; set; }
-        public uint sampling_interval { get; set; }
-        public uint duration { get; set; }
-        public uint max_used { get; set; }
-    }
+    public class MemAlarmConfig : UsageAlarmConfig { }
     public class MemViewDataInfo
     {
         public long total_bytes_size { get; set; }
