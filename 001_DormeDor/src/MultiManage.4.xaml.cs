@@ -1,3 +1,4 @@
+using JRpc.AsveSecModelControl;
 using JRpc.SystemCheck;
 using JRpc.WebScan;
 using Microsoft.Win32;
@@ -1152,11 +1153,49 @@ namespace DormeDor
             tmp_cloud_main_vm.AddOperateLog(tmp_log);
         }
 
+        /// <summary>
+        /// 添加例外进程: one process added to the exempt processes of 操作系统加固 (zone 2) on every
+        /// checked server, as 012/013 add them to their own zones.
+        /// </summary>
+        private void SetExceptProcess()
+        {
+            List<MachineInfo> tmp_lst_servers = ItemSource.Where(A => A.IsChecked).ToList();
+            if (tmp_lst_servers.Count == 0)
+                return;
+            string tmp_title = string.Format("添加例外进程(已选中{0}台服务器)", tmp_lst_servers.Count);
+            JInputUI tmp_view = new JInputUI("例外进程");
+            bool? tmp_result;
+            if (Resource.IsMainWindowOverFlow())
+            {
+                tmp_result = DialogHelper.ShowSubDialog(tmp_view, tmp_title);
+            }
+            else
+            {
+                tmp_result = DialogHelper.ShowDialog(tmp_view, tmp_title);
+            }
+            string tmp_process = tmp_view.PropertyValue;
+            if (tmp_result != true || string.IsNullOrEmpty(tmp_process))
+                return;
+            foreach (var tmp_server in tmp_lst_servers)
+            {
+                AsveSecModelControl tmp_proxy = new AsveSecModelControl();
+                tmp_proxy.add_subjects_in_zone_end += (ECR ec, object user_param) =>
+                {
+                    OperateLogVO tmp_log = new OperateLogVO();
+                    tmp_log.Log = string.Format("服务器[名称：{0} ]  添加例外进程{1}", tmp_server.name, tmp_process) + (ec ? "成功" : "失败：" + ec.Desc());
+                    tmp_log.Success = ec;
+                    tmp_cloud_main_vm.AddOperateLog(tmp_log);
+                    ClientLog.UploadLogToCloudCenter(tmp_server.newMachineId, "AsveSecModelControl.call_add_subjects_in_zone_async", string.Format("添加例外进程{0}-操作系统加固", tmp_process), OperationLogType.Add, ec, ec.Desc());
+                };
+                tmp_proxy.call_add_subjects_in_zone_async(tmp_server.hids, 2u, new string[] { tmp_process }, null);
+            }
+            ShowOperateMsg();
+        }
+
         // What the following menu actions do is not known from this source: no RPC, view or
         // setting in the code names it (README).
         private void SetFortress(bool power) { }
         private void ServerRuleImport() { }
-        private void SetExceptProcess() { }
         private void SetPamConfig() { }
         private void SetServerListenerPort() { }
         private void SetPortScan(int type, bool power) { }

@@ -63,23 +63,11 @@ namespace PC.Login
             this.chkCloudRemember.IsChecked = user.IsRember;
         }
 
+        /// <summary>
+        /// Empty fields go to the agent like any other, which refuses them with its own message.
+        /// </summary>
         private void btnLogin_Click(object sender, RoutedEventArgs e)
         {
-            if (string.IsNullOrEmpty(this.cmbServer.Text.Trim()))
-            {
-                this.cmbServer.Focus();
-                return;
-            }
-            if (string.IsNullOrEmpty(this.txtUser.Text))
-            {
-                this.txtUser.Focus();
-                return;
-            }
-            if (string.IsNullOrEmpty(this.txtPwd.Password))
-            {
-                this.txtPwd.Focus();
-                return;
-            }
             Resource.LoginMode = eLoginMode.Single;
             this.jLoading.ShowMask = true;
             string address = this.cmbServer.Text.Trim();
