@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -104,8 +106,15 @@ namespace DormeDor
                 case eFuncType.Monitor_Web:
                     return new DormeDor.Monitor.Web.MainUI(machineId);
                 case eFuncType.HomePage:
+                    // The server page with the often-used functions (OftenFunViewModel) beside it.
+                    var tmp_menu_vm = FuncMeunViewModel.CreateInstance(machineId);
+                    return GetFuncListPage(OftenFunViewModel.CreateInstance(machineId).FuncMenus.Select(A => tmp_menu_vm.GetMeunByType(A.FuncType)), machineId, new DormeDor.ServerPage.Page_S0_TorbeTo(machineId));
                 case eFuncType.Web_TorbeToServerPage:
                     return new DormeDor.ServerPage.Page_S0_TorbeTo(machineId);
+                case eFuncType.SystemProtectEx:
+                    return GetFuncListPage(FuncMeunViewModel.CreateInstance(machineId).getSysProtectMeuns(), machineId, null);
+                case eFuncType.ToolBox:
+                    return GetFuncListPage(FuncMeunViewModel.CreateInstance(machineId).getToolBoxMeuns(), machineId, null);
                 case eFuncType.ProcessEx:
                     return new DormeDor.ProcessEx.Protect.MainSettingUI(machineId);
                 case eFuncType.Web_Security:
@@ -132,6 +141,28 @@ namespace DormeDor
                 default:
                     return null;
             }
+        }
+
+        /// <summary>
+        /// A page for an entry that groups others (系统防护, 工具箱, the home page's often-used
+        /// functions): the entries on the left and the chosen entry's page beside them.
+        /// </summary>
+        private static UIElement GetFuncListPage(IEnumerable<FuncMeunVO> menus, string machineId, UIElement firstPage)
+        {
+            Grid tmp_grid = new Grid();
+            tmp_grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(160) });
+            tmp_grid.ColumnDefinitions.Add(new ColumnDefinition());
+            ListBox tmp_list = new ListBox { DisplayMemberPath = "FuncName", ItemsSource = menus.Where(A => A != null).ToList() };
+            Border tmp_content = new Border { Child = firstPage };
+            Grid.SetColumn(tmp_content, 1);
+            tmp_list.SelectionChanged += (s, e) =>
+            {
+                FuncMeunVO menu = tmp_list.SelectedItem as FuncMeunVO;
+                tmp_content.Child = menu == null ? firstPage : GetFuncPage(menu.FType, machineId);
+            };
+            tmp_grid.Children.Add(tmp_list);
+            tmp_grid.Children.Add(tmp_content);
+            return tmp_grid;
         }
 
         private void lstMenus_SelectionChanged(object sender, SelectionChangedEventArgs e)

@@ -886,7 +886,31 @@ namespace DormeDor
         /// </summary>
         private void ResetServer()
         {
+            var tmp_lst_keys = getSelectMachineIds();
+            if (tmp_lst_keys == null ||
+                tmp_lst_keys.Count == 0)
+                return;
+            if (MessageBox.Show(string.Format("当前选中{0}项，确认需要重启服务器吗？", tmp_lst_keys.Count)
+                , MessageBoxButton.OKCancel) == MessageBoxResult.Cancel)
+                return;
 
+            foreach (var tmp_key in tmp_lst_keys)
+            {
+                ServerFilterViewModel.CreateInstance(tmp_key).Cloud_ResetSystem(tmp_result =>
+                {
+                    var tmp_info = Resource.GetMachineInfo(tmp_key);
+                    if (tmp_info == null)
+                        return;
+
+                    OperateLogVO tmp_log = new OperateLogVO();
+                    tmp_log.Log = string.Format("服务器[名称：{0}  外网IP：{1}  内网IP：{2}]  重启服务器  ", tmp_info.name,
+                        tmp_info.mIp, tmp_info.ip);
+                    tmp_log.Log += tmp_result.Result ? "成功" : "失败：" + tmp_result.Message;
+                    tmp_log.Success = tmp_result.Result;
+                    tmp_cloud_main_vm.AddOperateLog(tmp_log);
+                });
+            }
+            ShowOperateMsg();
         }
 
         /// <summary>
