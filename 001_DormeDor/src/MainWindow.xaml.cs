@@ -187,13 +187,24 @@ namespace DormeDor
         }
 
         /// <summary>
-        /// Close mode "0" exits (BaseMainWindow asks first); any other mode hides to the tray.
+        /// Close mode "0" asks how to close (003's JSingleCloseModeUI: close, or log in again);
+        /// any other mode hides to the tray.
         /// </summary>
         private void btnClose_Click(object sender, RoutedEventArgs e)
         {
             if (YSClient.ClockLockConfig.CloseMode == "0")
             {
-                this.Close();
+                PC.Controls.JSingleCloseModeUI tmp_view = new PC.Controls.JSingleCloseModeUI();
+                if (tmp_view.ShowSubDialog("关闭", this) != true)
+                {
+                    return;
+                }
+                if (tmp_view.IsResetLogin)
+                {
+                    this.Relogin(null);
+                    return;
+                }
+                this.CloseEx();
                 return;
             }
             this.Hide();
