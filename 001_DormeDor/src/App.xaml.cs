@@ -30,6 +30,19 @@ namespace DormeDor
                 return;
             }
             AppStyleHelper.SetAppSyle();
+            // A fault nothing else handled goes to the crash report (003's JClientBugUI), which can
+            // send it to the cloud centre and restart the client.
+            this.DispatcherUnhandledException += (s, args) =>
+            {
+                args.Handled = true;
+                ClientLog.ConsoleLog(args.Exception);
+                PC.Controls.JClientBugUI tmp_view = new PC.Controls.JClientBugUI { Error = args.Exception };
+                tmp_view.ShowSubDialog("程序错误");
+                if (tmp_view.IsResetClient)
+                {
+                    YSClient.RunClient();
+                }
+            };
             new WinLogin().Show();
         }
     }
