@@ -69,6 +69,8 @@ namespace DormeDor
                 this.txtTitle.Text += " - " + server.name;
                 this.txtStatus.Text = "在线";
                 this.lstMenus.ItemsSource = FuncMeunViewModel.CreateInstance(server.newMachineId).Menus;
+                // The server's version, with its check and update (003's JServerVersionUI).
+                this.panelVersion.Content = new PC.Controls.JServerVersionUI(server.newMachineId);
                 // Starts the alert polling of the server; its alerts come back as RecMessageNotify.
                 ServerNotifyViewModel.CreateInstance(server.newMachineId);
             }
