@@ -56,13 +56,13 @@ namespace DormeDor
             IMessengerEx.Register(MessageKey, this, eNotifyType.ClientCheckUpdtCompletedNotify, OnClientCheckUpdtCompleted);
             IMessengerEx.Register(MessageKey, this, eNotifyType.ClientExecUpdtBeginNotify, OnClientExecUpdtBegin);
             IMessengerEx.Register(MessageKey, this, eNotifyType.ClientExecUpdtCompletedNotify, OnClientExecUpdtCompleted);
-            this.RegisterPopupDialog();
+            IMessengerEx.Register(MessageKey, this, eNotifyType.POPUPDIALOG, OnPopupDialog);
 
             if (server == null)
             {
                 this.gridSingle.Visibility = Visibility.Collapsed;
                 YSCloudLogin.CreateInstance().OnLoginDisconnect += (s, msg) => this.Relogin(msg as string);
-                this.ShowMultiManage();
+                this.panelCloud.Child = new MultiManage();
             }
             else
             {
@@ -81,19 +81,8 @@ namespace DormeDor
         }
 
         /// <summary>
-        /// Cloud mode: the multi-server console (MainWindow.Cloud.cs, built with MultiManage).
-        /// </summary>
-        partial void ShowMultiManage();
-
-        /// <summary>
-        /// POPUPDIALOG handler (MainWindow.Popup.cs, built with JWebSettingUI).
-        /// </summary>
-        partial void RegisterPopupDialog();
-
-        /// <summary>
         /// The page for one function-menu entry of a server, used by the main window and by
-        /// WinManageServer; null for an entry with no page in the build. Each part adds the case
-        /// of its own entry: case eFuncType.X: return new Part.MainUI(machineId);
+        /// WinManageServer; null for an entry with no page in the build.
         /// </summary>
         public static UIElement GetFuncPage(eFuncType type, string machineId)
         {
@@ -241,6 +230,28 @@ namespace DormeDor
                 return;
             }
             WindowHelper.ShowWinSingleMessageNotify(notify.Target);
+        }
+
+        /// <summary>
+        /// Target names the page, Notification the server. The page reads the server from its
+        /// BaseWindow, so it gets a window of its own; JWebSettingUI itself refuses a module it
+        /// has no settings for.
+        /// </summary>
+        private void OnPopupDialog(NotificationMessage notify)
+        {
+            // 014's white-list button names POP_MICROPC_PROTECT, the module pages of 009 their module.
+            eFuncType type = (eFuncType)notify.Target;
+            type = type == eFuncType.POP_MICROPC_PROTECT ? eFuncType.Web_Security : type;
+            this.Dispatcher.BeginInvoke(new Action(() => new BaseWindow
+            {
+                machineId = notify.Notification,
+                Owner = this,
+                Title = "白名单设置",
+                Width = 500,
+                Height = 450,
+                WindowStartupLocation = WindowStartupLocation.CenterOwner,
+                Content = new JWebSettingUI { WebFuncType = type }
+            }.ShowDialog()));
         }
 
         private void OnSignleOffLine(NotificationMessage notify)

@@ -368,7 +368,6 @@ namespace DormeDor.Log
             };
             rpc_query.query_log_end += (ECR ec, object user_param) =>
             {
-                tmp_lst_logs = tmp_logs;
                 callBack(ec, tmp_logs);
             };
             rpc_query.call_query_log_async(hids, (uint)SelectLogType, limit);
