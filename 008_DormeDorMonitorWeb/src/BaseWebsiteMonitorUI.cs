@@ -735,7 +735,7 @@ namespace DormeDor.Monitor.Web
             // the dispatcher.
             this.Dispatcher.BeginInvoke(new Action(() =>
                 {
-                    // Error code "0" means the IIS pay right is active and the sortable paid
+                    // Error code "0" means the site-traffic right is active and the sortable paid
                     // headers are shown.
                     if (pay_vo.PayResult.errorcode == "0")
                     {

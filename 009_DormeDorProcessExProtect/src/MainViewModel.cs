@@ -8,19 +8,7 @@ namespace DormeDor.ProcessEx.Protect
     /// </summary>
     public class MainViewModel : DialogViewModel
     {
-        private eFuncType requestFuncType = eFuncType.None;
-        public eFuncType RequestFuncType
-        {
-            get { return requestFuncType; }
-            set
-            {
-                if (requestFuncType != value)
-                {
-                    requestFuncType = value;
-                    RaisePropertyChanged("RequestFuncType");
-                }
-            }
-        }
+        public eFuncType RequestFuncType { get; set; } = eFuncType.None;
 
         public MainViewModel(string machineId)
             : base(machineId)

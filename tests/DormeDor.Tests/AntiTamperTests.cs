@@ -68,11 +68,11 @@ namespace DormeDor.Tests
             var vm = FileMonitor(machineId);
 
             vm.Power = true;
-            Invoke(vm, "execute_Save", "99");
+            AgentCalls.Invoke(vm, "execute_Save", "99");
             AgentCalls.WaitFor(() => ZoneEnabled(Resource.getHids(machineId), 4));
 
             vm.Power = false;
-            Invoke(vm, "execute_Save", "99");
+            AgentCalls.Invoke(vm, "execute_Save", "99");
             AgentCalls.WaitFor(() => !ZoneEnabled(Resource.getHids(machineId), 4));
         }
 
@@ -81,7 +81,7 @@ namespace DormeDor.Tests
         {
             var vm = FileMonitor("m-not-connected");
             vm.Power = false;
-            Invoke(vm, "execute_Save", "99");
+            AgentCalls.Invoke(vm, "execute_Save", "99");
             AgentCalls.WaitFor(() => vm.Power);
         }
 
@@ -120,7 +120,7 @@ namespace DormeDor.Tests
 
             var vm = AgentCalls.NewVm<FileMonitorViewModel>(machineId);
             typeof(FileMonitorViewModel).GetField("website_vm", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(vm, WebSiteViewModel.CreateInstance(machineId));
-            Invoke(vm, "exec_Loaded", rules);
+            AgentCalls.Invoke(vm, "exec_Loaded", rules);
             return vm;
         }
 
@@ -150,11 +150,6 @@ namespace DormeDor.Tests
             ctrl.query_subjects_in_zone += (s, ec, up) => subjects.AddRange(s);
             Assert.True(AgentCalls.Run(end => { ctrl.query_subjects_in_zone_end += (ec, up) => end(ec); ctrl.call_query_subjects_in_zone_async(hids, zone); }));
             return subjects;
-        }
-
-        private static void Invoke(object vm, string method, params object[] args)
-        {
-            vm.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(vm, args);
         }
     }
 }

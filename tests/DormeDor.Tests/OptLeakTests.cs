@@ -46,15 +46,15 @@ namespace DormeDor.Tests
             }
 
             vm.Source.HighRiskLeak.SubItems[0].IsChecked = false;
-            Invoke(vm, "setCheckItem", "2");
+            AgentCalls.Invoke(vm, "setCheckItem", "2");
             Assert.Null(vm.Source.HighRiskLeak.IsAllChecked);
             Assert.Equal(2, vm.Source.HighRiskLeak.CheckedCount);
 
-            Invoke(vm, "setCheckItem", "0");
+            AgentCalls.Invoke(vm, "setCheckItem", "0");
             Assert.Equal(2, vm.Source.HighRiskLeak.CheckedCount);
 
             vm.Source.HighRiskLeak.IsAllChecked = false;
-            Invoke(vm, "setCheckItem", "0");
+            AgentCalls.Invoke(vm, "setCheckItem", "0");
             Assert.Equal(0, vm.Source.HighRiskLeak.CheckedCount);
             Assert.False(vm.Source.HighRiskLeak.IsAllChecked);
         }
@@ -67,7 +67,7 @@ namespace DormeDor.Tests
             var ids = new uint[] { 5034441, 5035845 };
             vm.Source.OptionalLeak.SubItems.Where(A => ids.Contains(A.nID)).ToList().ForEach(A => A.IsChecked = true);
 
-            AgentCalls.UpToWpf(() => Invoke(vm, "FixedAllLeak", "1"));
+            AgentCalls.UpToWpf(() => AgentCalls.Invoke(vm, "FixedAllLeak", "1"));
             Assert.Equal(ids, vm.FixedSource.FixedItems.Select(A => A.nID));
             Assert.Same(vm.Source.OptionalLeak.SubItems.First(A => A.nID == ids[0]).Tag, vm.FixedSource.FixedItems[0].Tag);
 
@@ -75,14 +75,14 @@ namespace DormeDor.Tests
             // end event, which sends the next one, posts to the Dispatcher).
             for (int i = 1; i <= ids.Length; i++)
             {
-                Invoke(vm, "repairVuls_async");
+                AgentCalls.Invoke(vm, "repairVuls_async");
                 AgentCalls.WaitFor(() => vm.FixedSource.ProgressValue == 2 * i);
             }
             Assert.Empty(vm.FixedSource.FixedItems);
             Assert.Equal(ids, vm.FixedSource.FixedIds);
             Assert.All(vm.FixedSource.OptionalLeak.SubItems, A => Assert.Equal("修复完成", A.StateDesc));
 
-            AgentCalls.UpToWpf(() => Invoke(vm, "tmp_vulfix_repairVuls_completed"));
+            AgentCalls.UpToWpf(() => AgentCalls.Invoke(vm, "tmp_vulfix_repairVuls_completed"));
             Assert.Equal(2, vm.FixedSource.FixedSuccessCount);
             Assert.DoesNotContain(vm.Source.OptionalLeak.SubItems, A => ids.Contains(A.nID));
             Assert.Equal(ids, vm.Source.InstalledLeak.SubItems.Select(A => A.nID).OrderBy(A => A));
@@ -95,7 +95,7 @@ namespace DormeDor.Tests
             var row = vm.Source.OptionalLeak.SubItems.Single(A => A.nID == 5037771);
             row.IsChecked = true;
             // What IgnItem does once the agent has ignored the patch.
-            Invoke(vm, "AddIgnItem", row);
+            AgentCalls.Invoke(vm, "AddIgnItem", row);
             var ignored = vm.Source.IgnoreLeak.SubItems.Single();
             Assert.Same(row.Tag, ignored.Tag);
             Assert.False(ignored.IsChecked);
@@ -122,8 +122,8 @@ namespace DormeDor.Tests
             f.getSysVuls += (vuls, ec, up) => rows.AddRange(vuls.Select(Helper.ConvertEx));
             Assert.True(AgentCalls.Run(end => { f.getSysVuls_end += (ec, up) => end(ec); f.call_getSysVuls_async(hids); }));
             var vm = NewMainViewModel(machineId);
-            Invoke(vm, "tmp_vulfix_showSysVuls", rows.Where(A => A.IsChecked).ToList());
-            Invoke(vm, "tmp_vulfix_showSysVuls2", rows.Where(A => !A.IsChecked).ToList());
+            AgentCalls.Invoke(vm, "tmp_vulfix_showSysVuls", rows.Where(A => A.IsChecked).ToList());
+            AgentCalls.Invoke(vm, "tmp_vulfix_showSysVuls2", rows.Where(A => !A.IsChecked).ToList());
             return vm;
         }
 
@@ -139,18 +139,6 @@ namespace DormeDor.Tests
                 typeof(SysLeakVO).GetProperty(name).SetValue(vm.Source, new LeakItemVO { SubItems = new() });
             }
             return vm;
-        }
-
-        private static void Invoke(object vm, string method, params object[] args)
-        {
-            try
-            {
-                vm.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(vm, args);
-            }
-            catch (TargetInvocationException e)
-            {
-                System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
-            }
         }
     }
 
@@ -196,6 +184,21 @@ namespace DormeDor.Tests
             var vm = (T)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(T));
             typeof(DialogViewModel).GetProperty("MachineId").SetValue(vm, machineId);
             return vm;
+        }
+
+        /// <summary>
+        /// Runs a non-public step of a view model by name; what it throws is thrown as is.
+        /// </summary>
+        public static void Invoke(object vm, string method, params object[] args)
+        {
+            try
+            {
+                vm.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(vm, args);
+            }
+            catch (TargetInvocationException e)
+            {
+                System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+            }
         }
 
         /// <summary>
