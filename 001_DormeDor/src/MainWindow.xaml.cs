@@ -120,9 +120,6 @@ namespace DormeDor
                     // The other 应用防护 features open as their tab of the toolbox.
                     (DialogViewModel.CreateViewModel(machineId, typeof(DormeDor.ProcessEx.Protect.MainViewModel)) as DormeDor.ProcessEx.Protect.MainViewModel).RequestFuncType = type;
                     return new DormeDor.ProcessEx.Protect.MainSettingUI(machineId);
-                case eFuncType.ToolBox_Desktop:
-                    WindowHelper.ShowWinMstsc(Resource.GetMachineInfo(machineId));
-                    return null;
                 case eFuncType.Opt_ServerLeak:
                     return new DormeDor.ToolBox.OptLeak.MainUI(machineId);
                 case eFuncType.Web_AntiTamper:
