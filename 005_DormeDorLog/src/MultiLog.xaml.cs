@@ -34,7 +34,7 @@ namespace DormeDor.Log
 		{
 			this.InitializeComponent();
 
-            IMessengerEx.Register("SYVIZA-DORMEDOR-2015", this, eNotifyType.WindowSizeChangeNotify, OnWindowSizeChangeNotify);
+            IMessengerEx.Register("SYVIZA-DORMEDOR-2015", this, eNotifyType.WindowSizeChangeNotify, A => Dispatcher.BeginInvoke(new Action(() => OnWindowSizeChangeNotify(A))));
             multiLogVM = DialogViewModel.CreateViewModel(typeof(MultiLogViewModel)) as MultiLogViewModel;
             this.DataContext = multiLogVM;
 
@@ -329,7 +329,7 @@ namespace DormeDor.Log
 
         private void ResetLocation()
         {
-            double windowWidth = Application.Current.MainWindow.Width;
+            double windowWidth = Application.Current.Dispatcher.Invoke(() => Application.Current.MainWindow.Width);
             // At a width of 1600 this is 1600 - 590 = 1010.
             colDesc.MinWidth = windowWidth - 80 - 360 - 150;
 
