@@ -129,6 +129,8 @@ namespace DormeDor
                     return new DormeDor.Web.AntiTamper.MainUI(machineId);
                 case eFuncType.Web_AntiTamperFileMonitor:
                     return new DormeDor.Web.AntiTamperFileMonitor.MainUI(machineId);
+                case eFuncType.ToolBox_ip_white_black_list:
+                    return new PC.Controls.JIPBlackWhiteListUI(machineId);
                 default:
                     return null;
             }

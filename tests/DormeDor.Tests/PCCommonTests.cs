@@ -199,6 +199,23 @@ namespace DormeDor.Tests
         }
 
         [Fact]
+        public void BlackList_TwoAddedOneDeleted_TheServerKeepsTheOther()
+        {
+            string[] hids = LogTests.Host("ip-lists", 0);
+            var lists = IPBlackWhiteListViewModel.CreateInstance(LogTests.LoggedIn("ip-lists"));
+            // Its load and its answers post to the WPF dispatcher: the list counts as loaded, and
+            // what the next query lists is read from the agent.
+            lists.State.is_Loaded_IpBlackList = true;
+            var stored = Agent.Find(hids).List<JRpc.IpBlackListManager.IpScope2>("ip_control_0");
+
+            lists.call_add_ip_black_list_async(new List<IpScopeEx> { new IpScopeEx { IPAddress = "10.8.0.1" }, new IpScopeEx { IPAddress = "10.8.1.0-10.8.1.255" } }, _ => { });
+            Assert.True(SpinWait.SpinUntil(() => stored.Count == 2, 5000));
+            lists.call_delete_ip_black_list_async(new List<IpScopeEx> { new IpScopeEx { IPAddress = "10.8.0.1" } }, _ => { });
+            Assert.True(SpinWait.SpinUntil(() => stored.Count == 1, 5000));
+            Assert.Equal("10.8.1.0".ConvertIPToInt(), stored.Single().AddrBegin);
+        }
+
+        [Fact]
         public void CpuSampler_ReachesTheChartsThatListenUnderTheOtherName()
         {
             var vm = Login("127.0.0.1", "admin", "Admin@123", "");
