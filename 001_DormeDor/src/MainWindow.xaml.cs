@@ -31,6 +31,7 @@ namespace DormeDor
             InitializeComponent();
             this.server = server;
             this.txtTitle.Text = YSClient.OEMConfig.Title;
+            this.btnFeedback.Visibility = YSClient.OEMConfig.ShowReback ? Visibility.Visible : Visibility.Collapsed;
             this.Width = YSClient.ClockLockConfig.WindowSize.Width;
             this.Height = YSClient.ClockLockConfig.WindowSize.Height;
 
@@ -170,6 +171,11 @@ namespace DormeDor
         private void btnSetting_Click(object sender, RoutedEventArgs e)
         {
             new JSingleSettingUI().ShowDialog("客户端设置");
+        }
+
+        private void btnFeedback_Click(object sender, RoutedEventArgs e)
+        {
+            new PC.Controls.JFeedback().ShowDialog("意见反馈");
         }
 
         private void btnMin_Click(object sender, RoutedEventArgs e)

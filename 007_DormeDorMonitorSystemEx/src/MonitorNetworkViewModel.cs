@@ -265,7 +265,7 @@ namespace DormeDor.Monitor.SystemEx
                     var tranData = JsonHelper.FromJsonString<List<AlertNotifyVO>>(tmp_result.data.ToString());
                     // Only the entry whose eType matches this constant is shown; when none
                     // matches, the previous name and checked state stay.
-                    AlertNotifyVO source = tranData.FirstOrDefault<AlertNotifyVO>(A => A.eType == 0x400000000);
+                    AlertNotifyVO source = tranData.SelectMany(A => A.SubItems).FirstOrDefault<AlertNotifyVO>(A => A.eType == 0x400000000);
                     if (source == null)
                     {
                         return;

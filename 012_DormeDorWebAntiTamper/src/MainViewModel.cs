@@ -171,6 +171,7 @@ namespace DormeDor.Web.AntiTamper
             var tmp_add_vm = new WebAntiEditViewModel(MachineId);
             tmp_add_vm.EditMode = true;
             tmp_add_vm.item = subItem_copy;
+            tmp_add_vm.item2.WebAntiPath = tmp_add_vm.item3.WebAntiPath = subItem_copy.WebAntiPath;
             (subItem_copy.SubItems ?? new ObservableCollection<string>()).ToList().ForEach(A =>
             {
                 tmp_add_vm.ItemSource.Add(new ListBoxItemExVO { item = A, type = eColumnType.Data });

@@ -350,6 +350,7 @@ namespace DormeDor.Web.AntiTamperFileMonitor
             var tmp_add_vm = new WebAntiEditViewModel(MachineId);
             tmp_add_vm.EditMode = true;
             tmp_add_vm.item = subItem_copy;
+            tmp_add_vm.item2.WebAntiPath = tmp_add_vm.item3.WebAntiPath = subItem_copy.WebAntiPath;
 
             // The dialog edits its own ItemSource list. Exceptions are copied into it here and
             // read back after OK.
