@@ -118,6 +118,8 @@ namespace PC.Common
                 ItemSource.Add(A);
             });
             SelectGroup = ItemSource.FirstOrDefault(A => A.id == tmp_select_id) ?? tmp_all;
+            // Starts the alert polling of each server (once per server); its alerts come back as RecMessageNotify.
+            tmp_all.promotionMachineList.ToList().ForEach(A => ServerNotifyViewModel.CreateInstance(A.newMachineId));
         }
         #endregion
 

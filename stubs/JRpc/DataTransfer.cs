@@ -66,6 +66,9 @@ namespace JRpc.DataTransfer
             return JsonConvert.SerializeObject(new { errorcode = ok ? "0" : "28", errormeg = ok ? "" : message, extramsg = "" });
         }
 
+        /// <summary>The host's message-push mask; a host with none set yet pushes every type (all bits on).</summary>
+        internal static long PushMask(Host h) { return h.Get("message_push_config", () => -1L); }
+
         public void call_add_webfilter_text_async(string[] hids, string xpath, string name, string value, object user_param = null)
             { Rpc.Post(hids, h => WebConfigs.Edit(h, xpath, (doc, node) => node.AppendChild(doc.CreateElement(name)).InnerText = WebConfigs.Plain(value)), e => add_webfilter_text_end?.Invoke(e, user_param)); }
         public void call_del_webfilter_config_by_xpath_async(string[] hids, string xpath, object user_param = null)
@@ -75,7 +78,7 @@ namespace JRpc.DataTransfer
         public void call_get_adv_protect_status_async(string[] hids, uint[] ids, object user_param = null)
             { Rpc.Post(hids, h => (ids ?? new uint[0]).Select(id => { uint v; return h.Map<uint>("adv_protect_status").TryGetValue(id.ToString(), out v) ? v : 0u; }).ToArray(), r => get_adv_protect_status?.Invoke(r, ECR.OK, user_param), e => get_adv_protect_status_end?.Invoke(e, user_param)); }
         public void call_get_message_push_config_async(string[] hids, object user_param = null)
-            { Rpc.Post(hids, h => h.Get("message_push_config", () => 0L), r => get_message_push_config?.Invoke(r, ECR.OK, user_param), e => get_message_push_config_end?.Invoke(e, user_param)); }
+            { Rpc.Post(hids, PushMask, r => get_message_push_config?.Invoke(r, ECR.OK, user_param), e => get_message_push_config_end?.Invoke(e, user_param)); }
         public void call_get_webfilter_power_async(string[] hids, string[] xpaths, object user_param = null)
             { Rpc.Post(hids, h => (xpaths ?? new string[0]).Select(x => WebConfigs.Power(h, x)).ToArray(), r => get_webfilter_power?.Invoke(r, ECR.OK, user_param), e => get_webfilter_power_end?.Invoke(e, user_param)); }
         public void call_query_user_pay_function_async(string[] hids, string arg0, string access_token, string pay_code, object user_param = null)

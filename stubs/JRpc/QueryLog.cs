@@ -85,6 +85,18 @@ namespace JRpc.QueryLog
             if (m.Success) rows = rows.Skip(int.Parse(m.Groups[1].Value)).Take(int.Parse(m.Groups[2].Value));
             return rows.Select(l => new QueryLogInfo { type = l.name ?? l.type.ToString(), time = l.time, desc = l.desc }).ToArray();
         }
+        /// <summary>A pending warning; code is its type's bit in the message-push mask.</summary>
+        internal sealed class PendingWarning : JRpc.Public.WarningWindow { public long code { get; set; } }
+        /// <summary>Hands each pending warning over once: the store is emptied and only the warnings whose
+        /// type bit is on in the host's push mask are pushed.</summary>
+        private static JRpc.Public.WarningWindow[] TakeWarnings(Host h)
+        {
+            var pending = h.List<PendingWarning>("warnings");
+            long mask = JRpc.DataTransfer.DataTransfer.PushMask(h);
+            var pushed = pending.Where(w => (w.code & mask) != 0).ToArray();
+            pending.Clear();
+            return pushed;
+        }
         private static (long, long) Attacks(Host h)
         {
             var rows = Logs(h).Where(l => attack_types.Contains(l.type)).ToList();
@@ -99,8 +111,8 @@ namespace JRpc.QueryLog
         public void call_query_preview_log_async(string[] hids, uint type, string condition, object user_param = null)
             { Rpc.Post(hids, h => { var rows = Select(h, type, condition).ToList(); return (rows.Count == 0 ? 0u : rows.Max(l => l.id), (uint)rows.Count); }, r => query_preview_log?.Invoke(r.Item1, r.Item2, ECR.OK, user_param), e => query_preview_log_end?.Invoke(e, user_param)); }
         public void call_show_warning_window_async(string[] hids, object user_param = null)
-            { Rpc.Post(hids, h => h.List<JRpc.Public.WarningWindow>("warnings").ToArray(), r => show_warning_window?.Invoke(r, ECR.OK, user_param), e => show_warning_window_end?.Invoke(e, user_param)); }
+            { Rpc.Post(hids, TakeWarnings, r => show_warning_window?.Invoke(r, ECR.OK, user_param), e => show_warning_window_end?.Invoke(e, user_param)); }
         public void call_undo_warning_window_async(string[] hids, bool flag, object user_param = null)
-            { Rpc.Post(hids, h => { if (flag) h.List<JRpc.Public.WarningWindow>("warnings").Clear(); }, e => undo_warning_window_end?.Invoke(e, user_param)); }
+            { Rpc.Post(hids, h => { if (flag) h.List<PendingWarning>("warnings").Clear(); }, e => undo_warning_window_end?.Invoke(e, user_param)); }
     }
 }

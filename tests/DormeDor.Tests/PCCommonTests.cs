@@ -215,6 +215,43 @@ namespace DormeDor.Tests
 
         private readonly TaskCompletionSource<MonitorCPUVO> cpuSample = new TaskCompletionSource<MonitorCPUVO>();
 
+        [Fact]
+        public void Alerts_ArePushedOnce_OnlyOfTypesOnInThePushSettings()
+        {
+            var vm = Login("127.0.0.1", "admin", "Admin@123", "");
+            try
+            {
+                IMessengerEx.Register(vm.MachineId, this, eNotifyType.RecMessageNotify, OnAlerts);
+                var notify = ServerNotifyViewModel.CreateInstance(vm.MachineId);
+                var loaded = new TaskCompletionSource<bool>();
+                notify.getNotifyMeunItemsAsync(A => loaded.TrySetResult(true));
+                Assert.True(loaded.Task.Wait(5000));
+                Assert.All(notify.getNotifyMeunItems(), A => Assert.True(A.IsChecked));
+
+                // 不再提醒 on 防SQL注入, as the alert popup saves it, before the first poll (10 s).
+                var sql = notify.getNotifyType("防SQL注入");
+                sql.IsChecked = false;
+                var saved = new TaskCompletionSource<HttpsResult>();
+                notify.SaveNotifySetting(new List<AlertNotifyVO> { sql }, A => saved.TrySetResult(A));
+                Assert.True(saved.Task.Wait(5000) && saved.Task.Result.errorcode == "0");
+                Assert.False(notify.getNotifyType("防SQL注入").IsChecked);
+
+                Assert.True(SpinWait.SpinUntil(() => alerts.Count > 0, 15000));
+                Thread.Sleep(11000);
+                var pushed = Assert.Single(alerts);
+                Assert.Equal(new[] { "CC攻击", "登录防护" }, pushed.subItems.Select(A => A.type));
+                IMessengerEx.Unregister(vm.MachineId, this, eNotifyType.RecMessageNotify);
+            }
+            finally { vm.Release(); }
+        }
+
+        private readonly List<WarningWindowEx2> alerts = new List<WarningWindowEx2>();
+
+        private void OnAlerts(GalaSoft.MvvmLight.Messaging.NotificationMessage notify)
+        {
+            lock (alerts) alerts.Add(notify.Target as WarningWindowEx2);
+        }
+
         /// <summary>
         /// A method of a live object, as the charts register: the messenger holds handlers weakly.
         /// </summary>
