@@ -30,9 +30,9 @@ namespace DormeDor
             TabItem tab = this.tabServers.Items.OfType<TabItem>().FirstOrDefault(A => (A.Tag as MachineInfo).newMachineId == server.newMachineId);
             if (tab == null)
             {
-                // The server's filter state, as the direct login loads it (IsInitDrive for the driver entries).
-                server.LoadStatus(null);
-                ListBox menus = new ListBox { Width = 180, DisplayMemberPath = "FuncName", ItemsSource = FuncMeunViewModel.CreateInstance(server.newMachineId).Menus };
+                ListBox menus = new ListBox { Width = 180, DisplayMemberPath = "FuncName" };
+                // The menu is listed once the server's filter state (IsInitDrive for the driver entries) is loaded, as the direct login waits for it.
+                server.LoadStatus(A => menus.Dispatcher.BeginInvoke(new System.Action(() => menus.ItemsSource = FuncMeunViewModel.CreateInstance(server.newMachineId).Menus)));
                 Border content = new Border();
                 menus.SelectionChanged += (s, e) =>
                 {
