@@ -155,7 +155,7 @@ namespace DormeDor {
                 }
                 var tmp_list = tmp_view.CommonItemSource.ToList();
                 tmp_list.ForEach(kv => {
-                    if (kv.Value.StartsWith("*:80")) {
+                    if (kv.Value.StartsWith("*:80") && (kv.Value.Length == 4 || !char.IsDigit(kv.Value[4]))) {
                         kv.Key = kv.Key.Replace("*:80", "*");
                         kv.Value = kv.Value.Replace("*:80", "*");
                     }
