@@ -826,9 +826,9 @@ namespace DormeDor
         private void BeginScanB(MachineInfo machineInfo)
         {
 
-            // The whole poll is queued on the UI thread. Thread.Sleep therefore blocks the UI for
+            // The whole poll is queued on a thread-pool thread. Thread.Sleep waits there for
             // one second before the query is sent.
-            this.Dispatcher.BeginInvoke(new Action(() =>
+            ThreadPool.QueueUserWorkItem(new WaitCallback(tmp_state =>
             {
                 Thread.Sleep(1000);
                 WebScan tmp_scan = new WebScan();
