@@ -140,7 +140,7 @@ namespace DormeDor
             finally {
                 // The finally block also removes the key when the entry is missing or has the
                 // wrong type, so a stale key never blocks future opens.
-                tmp_dic_win.Remove(eWindowType.WinManageServer.ToString());
+                lock (WinServerLock) tmp_dic_win.Remove(eWindowType.WinManageServer.ToString());
                 GC2.Collect();
             }
         }
@@ -148,7 +148,7 @@ namespace DormeDor
 
         #region  远程桌面
 
-        private static object WinMstscLock = new object();
+        private static object WinMstscLock = WinServerLock;
         public static void ShowWinMstsc(MachineInfo param)
         {
             InitWindows();
@@ -241,7 +241,7 @@ namespace DormeDor
             catch
             { }
             finally {
-                tmp_dic_win.Remove(eWindowType.WinManageMstsc.ToString());
+                lock (WinMstscLock) tmp_dic_win.Remove(eWindowType.WinManageMstsc.ToString());
                 GC2.Collect();
             }
         }
@@ -267,9 +267,10 @@ namespace DormeDor
             {
                 return;
             }
+            lock (WinServerLock)
+            {
             WinMultiServerUpdt tmp_win = null;
-            // Unlike the other sections, the lookup, the add and the removal on close here take no
-            // lock.
+            // The lookup, the add and the removal on close here take the shared window lock.
             if (tmp_dic_win.ContainsKey(eWindowType.WinManageUpdt.ToString()))
             {
                 tmp_win = tmp_dic_win[eWindowType.WinManageUpdt.ToString()] as WinMultiServerUpdt;
@@ -283,7 +284,7 @@ namespace DormeDor
             tmp_dic_win.Add(eWindowType.WinManageUpdt.ToString(), tmp_win);
             tmp_win.Closed += new EventHandler((a, b) =>
             {
-                tmp_dic_win.Remove(eWindowType.WinManageUpdt.ToString());
+                lock (WinServerLock) tmp_dic_win.Remove(eWindowType.WinManageUpdt.ToString());
                 try
                 {
                     Dispatcher.CurrentDispatcher.InvokeShutdown();
@@ -297,12 +298,13 @@ namespace DormeDor
                 GC2.Collect();
             });
             tmp_win.Show();
+            }
             System.Windows.Threading.Dispatcher.Run();
         }
         #endregion
 
         #region  单服务器通知
-        private static object WinSingleNotifyLock = new object();
+        private static object WinSingleNotifyLock = WinServerLock;
         public static void ShowWinSingleMessageNotify(object param)
         {
             InitWindows();
@@ -430,6 +432,8 @@ namespace DormeDor
             // type of the first message, and there is one window per type.
             string tmp_machineId = "SYVIZA-DORMEDOR-2015";
             string win_key_machineId = "CLOUD_NOTIFY_" + tmp_machineId.ToUpper() + notify_vo[0].type;
+            lock (WinServerLock)
+            {
             if (tmp_dic_win.ContainsKey(win_key_machineId))
             {
                 WinCloudNotifyUI tmp_win = tmp_dic_win[win_key_machineId] as WinCloudNotifyUI;
@@ -443,7 +447,7 @@ namespace DormeDor
             tmp_dic_win.Add(win_key_machineId, win);
             win.Closed += new EventHandler((a, b) =>
             {
-                tmp_dic_win.Remove(win_key_machineId);
+                lock (WinServerLock) tmp_dic_win.Remove(win_key_machineId);
                 try
                 {
                     Dispatcher.CurrentDispatcher.InvokeShutdown();
@@ -465,6 +469,7 @@ namespace DormeDor
                 }
             }
             win.AddNotify(notify_vo);
+            }
             Dispatcher.Run();
         }
         #endregion
