@@ -221,8 +221,8 @@ namespace PC.Common
             Point mouseLocation = new Point(0, 0);
             // The screen coordinates are packed into lParam as low and high words; for example
             // 0x00C80064 gives X 100, Y 200.
-            mouseLocation.X = (lParam.ToInt32() & 0xFFFF);
-            mouseLocation.Y = (lParam.ToInt32() >> 16);
+            mouseLocation.X = (short)(lParam.ToInt64() & 0xFFFF);
+            mouseLocation.Y = (short)((lParam.ToInt64() >> 16) & 0xFFFF);
             //left-top
             if (mouseLocation.Y - this.Top <= fix && mouseLocation.X - this.Left <= fix)
             {
