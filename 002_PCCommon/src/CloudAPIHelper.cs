@@ -54,8 +54,8 @@ namespace PC.Common
             string jstr = "";
             para.ForEach(A =>
             {
-                // Values are joined by hand, not escaped: ints and anything that parses as JSON go
-                // in raw, and the rest are quoted. For example token "ab" and id 5 give
+                // Values are joined by hand: ints and anything that parses as JSON go in raw, and
+                // the rest are quoted and escaped. For example token "ab" and id 5 give
                 // {"token":"ab","id":5}.
                 if (A.IsInt32)
                 {
@@ -67,7 +67,7 @@ namespace PC.Common
                 }
                 else
                 {
-                    jstr += "\"" + A.Key + "\":\"" + A.Value + "\",";
+                    jstr += "\"" + A.Key + "\":" + JsonConvert.ToString(A.Value) + ",";
                 }
             });
 
@@ -128,7 +128,7 @@ namespace PC.Common
             bool isAutoMsg =false,
             Action<HttpsResult> callBack = null)
         {
-            ExecAPI(cloudType, (List<HttpsPostParam>)null, token, isBase64, isRights, false, callBack);
+            ExecAPI(cloudType, (List<HttpsPostParam>)null, token, isBase64, isRights, isAutoMsg, callBack);
         }
 
         public static void ExecAPI(eCloudAPIType cloudType,
@@ -142,14 +142,14 @@ namespace PC.Common
             if(null == para)
             {
                 ExecAPI(cloudType,
-                 (List<HttpsPostParam>)null, token, isBase64, isRights, false, callBack);
+                 (List<HttpsPostParam>)null, token, isBase64, isRights, isAutoMsg, callBack);
             }
             else
             {
                 var paras = new List<HttpsPostParam>();
                 paras.Add(para);
                 ExecAPI(cloudType,
-                 paras, token, isBase64, isRights, false, callBack);
+                 paras, token, isBase64, isRights, isAutoMsg, callBack);
             }
         }
 
