@@ -252,10 +252,14 @@ namespace PC.Common
                 new_call_query_ip_list_async(ip_type, (HttpsResult tmp_result, List<IpScopeEx> tmp_black_list) =>
                 {
                     // Also covers the case where the new call returned early (machine offline)
-                    // before isNewRpc was set. That case is then treated as old-style.
+                    // before isNewRpc was set. That result is passed on and the choice is left open.
                     if (State.isNewRpc == null)
                     {
-                        State.isNewRpc = false;
+                        if (callBack != null)
+                        {
+                            callBack(tmp_result, tmp_black_list);
+                        }
+                        return;
                     }
                     if (State.isNewRpc.Value)
                     {
@@ -1016,12 +1020,12 @@ namespace PC.Common
                 // 开始执行申请批次
                 if (ip_type == eIPListType.BlackList)
                 {
-                    this.exec_call_import_ip_black_list_async(tmp_import_param, 0, need_to_add_ip_list.Count, import_delegate_end);
+                    this.exec_call_import_ip_black_list_async(tmp_import_param, this.tmp_import_black_list_fail_items.Count, need_to_add_ip_list.Count + this.tmp_import_black_list_fail_items.Count, import_delegate_end);
                     return;
                 }
                 if (ip_type == eIPListType.WhiteList)
                 {
-                    this.exec_call_import_ip_white_list_async(tmp_import_param, 0, need_to_add_ip_list.Count, import_delegate_end);
+                    this.exec_call_import_ip_white_list_async(tmp_import_param, this.tmp_import_white_list_fail_items.Count, need_to_add_ip_list.Count + this.tmp_import_white_list_fail_items.Count, import_delegate_end);
                     return;
                 }
             });
@@ -1431,6 +1435,10 @@ namespace PC.Common
                 return null;
             }
             IpScope tmp_convert_item = this.ConvertEx(tmp_ipscope.IPAddress);
+            if (tmp_convert_item == null)
+            {
+                return null;
+            }
             return new IpScopeEx { AddrBegin = tmp_convert_item.AddrBegin, AddrEnd = tmp_convert_item.AddrEnd, IPAddress = tmp_ipscope.IPAddress, Desc = tmp_ipscope.Desc, IsChecked = tmp_ipscope.IsChecked, TimeOut = tmp_ipscope.TimeOut};
         }
         #endregion
