@@ -54,8 +54,8 @@ namespace PC.Common
             }
 
             tmp_exist_lst_keys = lstContent.Select(A => A.Key).ToList();
-            // The cache is replaced only here. If this method has not loaded the file yet,
-            // SaveUseServer starts from an empty cache and overwrites the stored counts.
+            // The cache is replaced here. If this method has not loaded the file yet,
+            // SaveUseServer and DeleteUseServer load it from disk first.
             cacheUseServer = lstContent;
             SaveContent();
 
@@ -74,7 +74,7 @@ namespace PC.Common
         {
             if (cacheUseServer == null)
             {
-                cacheUseServer = new List<IntKeyValue>();
+                cacheUseServer = LoadCache();
             }
             IntKeyValue intKV = cacheUseServer.FirstOrDefault(A => A.Key == newMachineId);
             if (intKV == null)
@@ -89,11 +89,15 @@ namespace PC.Common
         }
 
         /// <summary>
-        /// This assumes the cache has already been created by GetCommonUseServer or SaveUseServer;
-        /// otherwise cacheUseServer is null here.
+        /// If the cache has not been created by GetCommonUseServer or SaveUseServer, it is loaded
+        /// from disk first.
         /// </summary>
         public static void DeleteUseServer(String newMachineId)
         {
+            if (cacheUseServer == null)
+            {
+                cacheUseServer = LoadCache();
+            }
             IntKeyValue intKV = cacheUseServer.FirstOrDefault(A => A.Key == newMachineId);
             if (intKV == null)
             {
@@ -101,6 +105,13 @@ namespace PC.Common
             }
             cacheUseServer.Remove(intKV);
             SaveContent();
+        }
+
+        private static List<IntKeyValue> LoadCache()
+        {
+            String configPath = Resource.GetUserConfigPath(ConfigName);
+            List<IntKeyValue> lst = File.Exists(configPath) ? FileOperate.ReadDecryptFile<List<IntKeyValue>>(configPath) : null;
+            return lst ?? new List<IntKeyValue>();
         }
 
         private static void SaveContent()
