@@ -182,7 +182,7 @@ namespace PC.Common
                 {
                     targetEncoding = System.Text.Encoding.BigEndianUnicode;
                 }
-                else if (bytes[0] == 0xFF && bytes[1] == 0xFE && bytes[2] == 0x41)
+                else if (bytes[0] == 0xFF && bytes[1] == 0xFE)
                 {
                     targetEncoding = System.Text.Encoding.Unicode;
                 }
@@ -1307,8 +1307,15 @@ namespace PC.Common
                     htmlFileEnd = logContent.IndexOf("未拦截");
                 }
 
-                match2 = logContent.Substring(modleNameIndex, htmlFileEnd - modleNameIndex - 2);
-                match3 = logContent.Substring(htmlFileEnd - 2);
+                if (htmlFileEnd == -1)
+                {
+                    match1 = logContent;
+                }
+                else
+                {
+                    match2 = logContent.Substring(modleNameIndex, htmlFileEnd - modleNameIndex - 2);
+                    match3 = logContent.Substring(htmlFileEnd - 2);
+                }
             }
             else
             {
