@@ -123,14 +123,14 @@ namespace PC.Common
             // delegate may depend on the other having run.
             query_all_zones(delegate
             {
-                tmp_count++;
-                AsyncLoadedCompleted(tmp_count, callBack);
+                int tmp_done = System.Threading.Interlocked.Increment(ref tmp_count);
+                AsyncLoadedCompleted(tmp_done, callBack);
             });
 
             query_ip_persis_blacklist(delegate
             {
-                tmp_count++;
-                AsyncLoadedCompleted(tmp_count, callBack);
+                int tmp_done = System.Threading.Interlocked.Increment(ref tmp_count);
+                AsyncLoadedCompleted(tmp_done, callBack);
             });
         }
 
