@@ -878,7 +878,7 @@ namespace PC.Common
 					if(callBack != null)
 					{
 						callBack( new HttpsResult(){
-							errorcode = "0",
+							errorcode = NotifyTypeConfigStatus == AsyncStatus.ExecCompleted ? "0" : "-1",
 							data = JsonHelper.ToJsonString(this.cacheNotifyItems),
 						});
 					}
@@ -904,7 +904,7 @@ namespace PC.Common
 					if (!ec)
 					{
 						// On failure the mask is treated as 0, so every category shows as
-						// unchecked, and the status still becomes ExecCompleted.
+						// unchecked, and the status returns to Normal so a later call loads again.
 						msg_code = 0;
 						err_msg.errorcode = "-1";
 					}
@@ -920,7 +920,7 @@ namespace PC.Common
 
 					// Later calls return the cache until the status is reset, which the query-end
 					// handler in the constructor does on each poll cycle.
-					NotifyTypeConfigStatus = AsyncStatus.ExecCompleted;
+					NotifyTypeConfigStatus = ec ? AsyncStatus.ExecCompleted : AsyncStatus.Normal;
 
 					if (callBack != null)
 					{
@@ -971,6 +971,14 @@ namespace PC.Common
 			// merged onto it rather than clearing every unspecified category.
 			getNotifysAsync2(tmp_result =>
 			{
+				if (tmp_result == null || tmp_result.errorcode != "0")
+				{
+					if (callBack != null)
+					{
+						callBack(tmp_result);
+					}
+					return;
+				}
 				List<AlertNotifyVO> tmp_cahce_lst_types = new List<AlertNotifyVO>();
 				cacheNotifyItems.ForEach(A =>
 				{
@@ -1074,8 +1082,8 @@ namespace PC.Common
 			if (this.QueryMsg != null && this.hids != null && !string.IsNullOrEmpty(this.hids[0]) && Resource.LoginMode == default(eLoginMode))
 			{
 				QueryMsg.call_undo_warning_window_async(this.hids, true, null);
-				this.QueryMsg = null;
 			}
+			this.QueryMsg = null;
 
 			//执行清理作业
 			base.Dispose();
