@@ -101,6 +101,7 @@ namespace PC.Common
             Storyboard board = new Storyboard();
             board.Children.Add(animation);
             board.Children.Add(animation1);
+            board.Children.Add(animation2);
             return board;
         }
 
@@ -173,6 +174,7 @@ namespace PC.Common
             Storyboard board = new Storyboard();
             board.Children.Add(animation);
             board.Children.Add(animation1);
+            board.Children.Add(animation2);
             return board;
         }
 
@@ -244,6 +246,7 @@ namespace PC.Common
             Storyboard board = new Storyboard();
             board.Children.Add(animation);
             board.Children.Add(animation1);
+            board.Children.Add(animation2);
             return board;
         }
 
