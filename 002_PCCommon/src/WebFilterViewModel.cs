@@ -215,6 +215,11 @@ namespace PC.Common
                 return;
             }
 
+            if (asyncLoad == AsyncStatus.ExecAsync)
+            {
+                AsyncLoaded(tmp_load_result => Cloud_Reset_Common_WebService(param_web_type, param_call_back));
+                return;
+            }
             // Every installed service of the requested type is restarted together as one group.
             var tmp_http_list = WebServers.Where(A => A.Type == param_web_type).ToList();
 
@@ -246,6 +251,7 @@ namespace PC.Common
             // the last one comes back. With 3 services, the first two callbacks return early and
             // the third finishes the group.
             int tmp_services_cpunt = tmp_http_list.Count;
+            JResult tmp_failed_result = null;
             tmp_reset_status.Add(tmp_web_type);
             tmp_http_list.ForEach(A=>
                 {
@@ -254,6 +260,10 @@ namespace PC.Common
                    delegate(JResult tmp_call_back)
                         {
                             tmp_services_cpunt--;
+                            if (tmp_failed_result == null && tmp_call_back != null && !tmp_call_back.Result)
+                            {
+                                tmp_failed_result = tmp_call_back;
+                            }
                             // The log entry records the online check result held in tmp_result,
                             // not the restart's own result in tmp_call_back.
                             ClientLog.UploadLogToCloudCenter(MachineId,
@@ -264,11 +274,11 @@ namespace PC.Common
 		                        return;
 	                        }
 
-                                    // Only the last callback's result is handed to the caller.
+                                    // The first failure is handed to the caller, else the last callback's result.
                                     tmp_reset_status.Remove(tmp_web_type);
                             if (param_call_back != null)
                             {
-                                param_call_back(tmp_call_back);
+                                param_call_back(tmp_failed_result ?? tmp_call_back);
                             }
                         }
                     );
@@ -377,6 +387,11 @@ namespace PC.Common
                 }
                 return;
             }
+            if (asyncLoad == AsyncStatus.ExecAsync)
+            {
+                AsyncLoaded(tmp_load_result => Cloud_Reset_WebService(param_web_name, param_call_back));
+                return;
+            }
             // Name matching ignores case, and every service with that name is restarted.
             var tmp_http_list = WebServers.Where(A => A.Name.ToLower() == param_web_name.ToLower()).ToList();
             if (tmp_http_list == null || tmp_http_list.Count == 0)
@@ -470,9 +485,9 @@ namespace PC.Common
         {
              eServiceOpCode tmp_service_op_code = eServiceOpCode.eRestartService;
 
-            // Looks the service up again by Key in the reloaded list. If it has vanished since the
+            // Looks the service up again by Key and Name in the reloaded list. If it has vanished since the
             // caller picked it, a parameter error is returned.
-            var tmp_param = WebServers.FirstOrDefault(A => A.Key == param_web_service.Key);
+            var tmp_param = WebServers.FirstOrDefault(A => A.Key == param_web_service.Key && A.Name == param_web_service.Name);
             if (tmp_param == null || tmp_param.WebServiceRpc == null)
             {
                 callBack(new JResult
