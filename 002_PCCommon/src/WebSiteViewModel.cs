@@ -273,14 +273,29 @@ namespace PC.Common
             {
                 return null;
             }
-            // The first cached site whose root starts the path wins, case-insensitively, so with
-            // nested roots the result depends on the sorted order.
-            WebSiteInfo tmp_webSite = CacheWebSites.FirstOrDefault(A => param.ToLower().IndexOf(A.Path.ToLower()) == 0);
+            // The cached site with the longest root that starts the path at a folder boundary
+            // wins, case-insensitively, so with nested roots the innermost site is chosen.
+            WebSiteInfo tmp_webSite = CacheWebSites.Where(A => isUnderRoot(param, A.Path)).OrderByDescending(A => A.Path.Length).FirstOrDefault();
             if (tmp_webSite == null)
             {
                 return null;
             }
             return tmp_webSite;
+        }
+        private static bool isUnderRoot(String param, String root)
+        {
+            String tmp_path = param.ToLower();
+            String tmp_root = root.ToLower();
+            if (tmp_path.IndexOf(tmp_root) != 0)
+            {
+                return false;
+            }
+            if (tmp_path.Length == tmp_root.Length || tmp_root.EndsWith("\\") || tmp_root.EndsWith("/"))
+            {
+                return true;
+            }
+            char tmp_next = tmp_path[tmp_root.Length];
+            return tmp_next == '\\' || tmp_next == '/';
         }
         public String getWebPathByPath(String param)
         {
