@@ -130,7 +130,7 @@ namespace PC.Common
             dt.get_webfilter_power += (conf_power, ec, user_param) =>
             {
                 // A reply that is null or not exactly six flags is ignored, so the dictionary
-                // keeps no entries for this call while the end event still reports completion.
+                // keeps no entries for this call and the end event treats it as a failure.
                 if (conf_power == null || conf_power.Length != 6)
                 {
                     return;
@@ -147,13 +147,18 @@ namespace PC.Common
             };
             dt.get_webfilter_power_end += (ec, user_param) =>
             {
-                // The status becomes completed even when ec is false, so later calls get the
-                // cached dictionary without retrying.
-                get_webfilter_power_status = AsyncStatus.ExecCompleted;
+                // The status becomes completed only when all six flags arrived; otherwise the
+                // cache is cleared and the status reset so a later call retries.
+                bool tmp_ok = ec && tmp_dic_power.Count == 6;
+                if (!tmp_ok)
+                {
+                    tmp_dic_power.Clear();
+                }
+                get_webfilter_power_status = tmp_ok ? AsyncStatus.ExecCompleted : AsyncStatus.Normal;
 
                 if (callBack != null)
                 {
-                    if (!ec)
+                    if (!tmp_ok)
                     {
                         callBack(null);
                         return;
