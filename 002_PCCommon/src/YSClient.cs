@@ -442,17 +442,19 @@ namespace PC.Common
             string path = Resource.GetCurrentDirectory();
             path += CONFIG_NAME;
             CONFIG_DOCUMENT = XmlOperate.ReadXmlDocument(path);
-            // On an empty document ClientConfig is left unset, and LoadOEMConfig would then fail
-            // on ClientConfig.ClientType.
-            if (CONFIG_DOCUMENT == null || string.IsNullOrEmpty(CONFIG_DOCUMENT.InnerXml))
-            {
-                return;
-            }
-
+            // On an empty document ClientConfig keeps its defaults plus the detected client type
+            // and mode, so LoadOEMConfig can still read ClientConfig.ClientType.
             if (ClientConfig == null)
             {
                 ClientConfig = new ClientConfigVO();
             }
+            if (CONFIG_DOCUMENT == null || string.IsNullOrEmpty(CONFIG_DOCUMENT.InnerXml))
+            {
+                getClientType();
+                getClientMode();
+                return;
+            }
+
             getClientConfig();
             getClientType();
             getClientMode();
