@@ -51,7 +51,7 @@ namespace PC.Controls
             this.id = this.MachineId;
             this.tmp_vm = PC.Common.ServerVersionViewModel.CreateInstance(MachineId);
 
-            // Handlers are registered on the first Loaded only, because isInit is never reset.
+            // Handlers are registered once per load; Unloaded resets isInit.
             if (!this.isInit)
             {
                 PC.Common.IMessengerEx.Register(this.MachineId, this.message_recipient_key, eNotifyType.CheckServerVersionCompleted, OnCheckServerVersionCompleted);
@@ -68,6 +68,7 @@ namespace PC.Controls
             PC.Common.IMessengerEx.Unregister(this.id, this.message_recipient_key, eNotifyType.CheckServerVersionCompleted);
             PC.Common.IMessengerEx.Unregister(this.id, this.message_recipient_key, eNotifyType.ServerSendUpdtCompleted);
             PC.Common.IMessengerEx.Unregister(this.id, this.message_recipient_key, eNotifyType.ServerOffLine);
+            this.isInit = false;
 
             PC.Common.DialogViewModel.ClearViewModel(MachineId, typeof(PC.Common.ServerVersionViewModel));
         }
