@@ -173,7 +173,7 @@ namespace PC.Controls
 				}
 			}
 
-			if (e.Key == Key.Space || e.Key == Key.Decimal)
+			if (e.Key == Key.Space || e.Key == Key.Decimal || e.Key == Key.OemPeriod)
 			{
 				// With a selection present the key falls through to the digit filter below and is
 				// dropped there.
