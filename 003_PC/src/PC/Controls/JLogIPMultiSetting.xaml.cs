@@ -222,7 +222,7 @@ namespace PC.Controls
             };
 
             // If no server gets a view model, tmp_count reaches 0 without any callback running, so
-            // the mask stays up and the control does not close.
+            // the check after the loop removes the mask and closes the control.
             contains_newmachine_lst.ForEach(A =>
             {
                 var tmp_vm = IPBlackWhiteListViewModel.CreateInstance(A.newMachineId);
@@ -247,6 +247,11 @@ namespace PC.Controls
                     }));
                 });
             });
+            if (tmp_count <= 0)
+            {
+                this.jMask1.ShowMask = false;
+                this.Close();
+            }
         }
         void AddToWhiteList()
         {
@@ -316,6 +321,11 @@ namespace PC.Controls
                     }));
                 });
             });
+            if (tmp_count <= 0)
+            {
+                this.jMask1.ShowMask = false;
+                this.Close();
+            }
         }
 
         private bool IsMatch()
