@@ -143,13 +143,13 @@ namespace PC.Controls
         }
 
         /// <summary>
-        /// Pattern check only; IPAddress must be non-null here, as Regex.IsMatch throws on null.
+        /// Pattern check only; a null IPAddress does not match.
         /// </summary>
         private bool IsMatch()
         {
             var regex = new Regex(@"^(\d{1,3})\.(\d{1,3})\.(\d{1,3})\.(\d{1,3})$");
 
-            var result = regex.IsMatch(this.IPAddress);
+            var result = this.IPAddress != null && regex.IsMatch(this.IPAddress);
             return result;
         }
 
