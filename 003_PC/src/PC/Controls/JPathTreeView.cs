@@ -703,9 +703,10 @@ namespace PC.Controls
                 {
                     if (this.DefaultMode == JCusPathType.MIX)
                     {
-                        // In MIX mode the mask is cleared only after both the web and system first
-                        // loads have finished.
-                        if (isWebFirstLoaded == false || isSysFirstLoaded == false)
+                        // In MIX mode the mask is cleared only after the first loads of the web and
+                        // system roots present in the tree have finished.
+                        if ((isWebFirstLoaded == false && ItemsSource.Any(A => A.JType == eTreeItemType.WebRoot))
+                            || (isSysFirstLoaded == false && ItemsSource.Any(A => A.JType == eTreeItemType.PhyRoot)))
                             return;
                     }
                     // When an OnRefreshEnd handler is attached, it replaces hiding the built-in
