@@ -128,6 +128,11 @@ namespace Valnenix.PowerControls.Controls
                     childCount = PcObject.GetChildCount(PowerControlsObjectTypes.Lesson);
                     break;
                 }
+                case PowerControlsObjectType.DataStoreGroup:
+                {
+                    childCount = PcObject.GetChildCount(PowerControlsObjectTypes.Snapshot);
+                    break;
+                }
                 case PowerControlsObjectType.Snapshot:
                 {
                     childCount = PcObject.GetChildCount(PowerControlsObjectTypes.SnapshotList);
