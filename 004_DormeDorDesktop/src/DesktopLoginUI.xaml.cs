@@ -164,7 +164,8 @@ namespace DormeDor.Desktop
                     return;
                 }
             }
-            if (string.IsNullOrEmpty(txtPort.Text.Trim()))
+            int port;
+            if (string.IsNullOrEmpty(txtPort.Text.Trim()) || !int.TryParse(txtPort.Text.Trim(), out port))
             {
                 txtPort.Focus();
                 return;
@@ -188,7 +189,7 @@ namespace DormeDor.Desktop
             SingleLoginUserVO node = new SingleLoginUserVO()
             {
                 machineId = server.newMachineId,
-                Port = Convert.ToInt32(txtPort.Text.Trim()),
+                Port = port,
                 UserName = txtUserName.Text,
                 PassWord = txtPwd.Password,
                 IsRember = chkRemeber.IsChecked.Value,
