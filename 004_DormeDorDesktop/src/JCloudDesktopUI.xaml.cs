@@ -76,10 +76,16 @@ namespace DormeDor.Desktop {
             })));
             // Selecting a group raises SelectionChanged, which fills the server list for the first
             // time.
-            this.lstGroup.SelectedItem = this.GroupItems[0];
+            if ((this.GroupItems.Count > 0)) {
+                this.lstGroup.SelectedItem = this.GroupItems[0];
+            }
         }
         
         private void resetGroupData() {
+            // Before Loaded the collections do not exist yet; Loaded reads the current groups.
+            if ((this.GroupItems == null)) {
+                return;
+            }
             string tmp_select_group_id = "";
             if (((this.lstGroup.SelectedItem != null) 
                         && (this.lstGroup.SelectedItem is PC.Common.BaseServerGroup))) {
