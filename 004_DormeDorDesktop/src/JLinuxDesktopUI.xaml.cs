@@ -161,12 +161,17 @@ namespace DormeDor.Desktop
                     ClientLog.ConsoleLog("Linux 远程连接错误 ERROR_CODE（" + __w32ErrorCode + "）");
                 }
                 MoveWindow(this.linuxProcess.MainWindowHandle, -8, -30, __linuxUI.Width, __linuxUI.Height, true);
-                // After a fixed 3 s delay the session is treated as connected, with no check of
-                // the SSH state. The callback is marshalled back to the UI thread.
+                var __process = this.linuxProcess;
+                // After a fixed 3 s delay the session is treated as connected if the client is still
+                // running, with no check of the SSH state. The callback is marshalled back to the UI thread.
                 Resource.ThreadSleep(3000, new Action(() =>
                 {
                     this.Dispatcher.BeginInvoke(new Action(() =>
                     {
+                        if (__process != this.linuxProcess || __process.HasExited)
+                        {
+                            return;
+                        }
                         linuxClient_OnConnected();
                     }));
                 }));
@@ -270,12 +275,12 @@ namespace DormeDor.Desktop
             {
                 return;
             }
-            if (this.linuxProcess.HasExited)
-            {
-                return;
-            }
             try
             {
+                if (this.linuxProcess.HasExited)
+                {
+                    return;
+                }
                 this.linuxProcess.Kill();
             }
             catch
