@@ -131,7 +131,7 @@ namespace DormeDor.LoginProtect
         /// </summary>
         private uint linuxSSHPort;
         /// <summary>
-        /// Starts at 0 until assigned; the separate LinuxSSHDefaultPort holds 21.
+        /// Starts at 0 until assigned; the separate LinuxSSHDefaultPort holds 22.
         /// </summary>
         public uint LinuxSSHPort
         {
@@ -153,7 +153,7 @@ namespace DormeDor.LoginProtect
         /// <summary>
         /// SSH端口默认值
         /// </summary>
-        private uint linuxSSHDefaultPort = 21;
+        private uint linuxSSHDefaultPort = 22;
         /// <summary>
         /// Like the Windows default, this setter raises no change notification.
         /// </summary>
