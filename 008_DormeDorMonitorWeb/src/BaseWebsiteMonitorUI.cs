@@ -352,6 +352,7 @@ namespace DormeDor.Monitor.Web
         /// </summary>
         private eShortColumn tmp_select_tag = eShortColumn.PV;
         private bool sortDesc = true;
+        private bool userSorted;
         /// <summary>
         /// Name of the selected site, kept so the selection can be restored after the source list
         /// is replaced.
@@ -554,9 +555,17 @@ namespace DormeDor.Monitor.Web
                 if (this.tmp_vm.PayResult != null && this.tmp_vm.PayResult.errorcode == "0" && tmp_btn_dic.Count >= 7)//开了
                 {
                     // With paid rights, the default sort switches to outbound total, descending.
-                    tmp_select_tag = eShortColumn.NetFlowOutTotal;
-                    this.sortDesc = true;
-                    ResetDefaultUI();
+                    if (!this.userSorted)
+                    {
+                        tmp_select_tag = eShortColumn.NetFlowOutTotal;
+                        this.sortDesc = true;
+                        ResetDefaultUI();
+                        this.tmp_vm.SortRows(tmp_select_tag, sortDesc);
+                    }
+                    else
+                    {
+                        ResetDefaultUI();
+                    }
                 }
                 else if (tmp_btn_dic.Count >= 4)
                 {
@@ -663,6 +672,7 @@ namespace DormeDor.Monitor.Web
             // as the sort direction.
             tmp_btn_dic[tmp_sl].IsChecked = !tmp_btn_dic[tmp_sl].IsChecked.Value;
             tmp_select_tag = tmp_sl;
+            this.userSorted = true;
             this.sortDesc = tmp_btn_dic[tmp_sl].IsChecked.Value;
             ResetDefaultUI();
 
