@@ -1245,10 +1245,12 @@ namespace DormeDor.Monitor.Web
                 {
                     // The row is looked up in cacheSource by name. If the site has disappeared
                     // from the cache in the meantime, the result is ignored, and the mask and
-                    // suspend flag are left as they are.
+                    // suspend flag are released.
                     var tmp_site = this.cacheSource.Where(A => A.Name == sender.Name).FirstOrDefault();
                     if (tmp_site == null)
                     {
+                        this.RemoveMaskEx();
+                        this.IsSuppend = false;
                         return;
                     }
                     if (!ec)
@@ -1719,6 +1721,12 @@ namespace DormeDor.Monitor.Web
 
             // Setting this makes any further timer tick return at once.
             this.IsSuppend = true;
+            if (this.timer != null)
+            {
+                this.timer.Stop();
+                this.timer.Dispose();
+                this.timer = null;
+            }
             if (this.cacheSource != null)
             {
                 this.cacheSource.Clear();
