@@ -372,19 +372,8 @@ namespace DormeDor.Monitor.Web
             {
                 long tmp = long.Parse(value.ToString());
 
-                // Integer division truncates. For example, 1572864 gives 1 and 2047 gives 1.
-                if (tmp >= 1024 * 1024)
-                {
-                    return tmp / 1024 / 1024;
-                }
-                else if (tmp >= 1024)
-                {
-                    return tmp / 1024;
-                }
-                else
-                {
-                    return tmp;
-                }
+                // Integer division truncates. For example, 1572864 gives 1 and 2047 gives 0.
+                return tmp / 1024 / 1024;
 
             }
             catch (Exception)
