@@ -74,6 +74,7 @@ namespace DormeDor.Monitor.Web
                 // A second Loaded event, such as after switching tabs, only lifts the suspension
                 // instead of reloading the data.
                 IsSuppend = false;
+                exec_TimerThread_State_Async();
                 return;
             }
             isLoaded = true;
@@ -464,13 +465,16 @@ namespace DormeDor.Monitor.Web
                 WebServerMonitor conf = new WebServerMonitor();
                 ECR ec = conf.call_get_iis_app_pool_status(hids, pools);
                 // On a failed call or an empty pool list, both lists are cleared on the UI thread
-                // and the timer restarts, so the grid empties until the next good poll.
+                // unless suspended, and the timer restarts, so the grid empties until the next good poll.
                 if (!ec || pools == null || pools.Count == 0)
                 {
                     Dispatcher.BeginInvoke(new Action(() =>
                     {
-                        cacheSource.Clear();
-                        Source.Clear();
+                        if (!IsSuppend && IsActive)
+                        {
+                            cacheSource.Clear();
+                            Source.Clear();
+                        }
                         if (timer != null) { timer.Start(); }
                     }));
                     return;
