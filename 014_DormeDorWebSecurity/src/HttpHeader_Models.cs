@@ -65,8 +65,8 @@ namespace DormeDor.Web.Security
                 //再判断属性值      
                 if (tmp_vo.description == this.description &&
                         tmp_vo.rule == this.rule &&
-                        tmp_vo._attributes.http_key == this._attributes.http_key &&
-                        tmp_vo._attributes.max_len == this._attributes.max_len
+                        tmp_vo._attributes?.http_key == this._attributes?.http_key &&
+                        tmp_vo._attributes?.max_len == this._attributes?.max_len
 
                     )
                 {
