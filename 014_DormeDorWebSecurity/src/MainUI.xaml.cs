@@ -84,12 +84,15 @@ namespace DormeDor.Web.Security
                     this.Dispatcher.BeginInvoke((Action)delegate()
                     {
                         // Removing the last column leaves three, so index 2 becomes the last one;
-                        // it is widened to a fixed 142 px to take up the freed space. Each
-                        // "ClearColumn" message removes one more column, so repeated messages
-                        // shrink the grid further.
-                        dataGridRule.Columns.RemoveAt(dataGridRule.Columns.Count - 1);
-                        dataGridRule.Columns[2].MinWidth = 142;
-                        dataGridRule.Columns[2].Width = new DataGridLength(142, DataGridLengthUnitType.Pixel);
+                        // it is widened to a fixed 142 px to take up the freed space. Once only
+                        // three columns remain, further "ClearColumn" messages leave the grid
+                        // as it is.
+                        if (dataGridRule.Columns.Count > 3)
+                        {
+                            dataGridRule.Columns.RemoveAt(dataGridRule.Columns.Count - 1);
+                            dataGridRule.Columns[2].MinWidth = 142;
+                            dataGridRule.Columns[2].Width = new DataGridLength(142, DataGridLengthUnitType.Pixel);
+                        }
                     });
                 }
             }));
