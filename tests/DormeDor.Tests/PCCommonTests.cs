@@ -27,6 +27,11 @@ namespace DormeDor.Tests
             Assert.StartsWith("message=", body);
             string json = Encoding.UTF8.GetString(Convert.FromBase64String(Uri.UnescapeDataString(body.Substring("message=".Length))));
             Assert.Equal("{\"token\":\"tok\",\"func\":\"machine_restart\"}", json);
+
+            // A text value such as a Windows path is escaped, so the body stays valid JSON.
+            body = new List<HttpsPostParam> { new HttpsPostParam { Key = "path", Value = @"D:\web" } }.getCloudPostParamData();
+            json = Encoding.UTF8.GetString(Convert.FromBase64String(Uri.UnescapeDataString(body.Substring("message=".Length))));
+            Assert.Equal(@"D:\web", (string)Newtonsoft.Json.Linq.JObject.Parse(json)["path"]);
         }
 
         [Fact]
@@ -170,6 +175,8 @@ namespace DormeDor.Tests
                 var site = Assert.Single(sites.CacheWebSites);
                 Assert.Equal(("www.example.local", @"C:\inetpub\wwwroot", "80", eWebserverType.IIS), (site.SiteName, site.Path, site.Port, site.WebType));
                 Assert.Equal("www.example.local/img/a.png", sites.getWebPathByPath(@"C:\inetpub\wwwroot\img\a.png"));
+                // A folder that only begins with the root's name lies outside the site.
+                Assert.Equal(@"C:\inetpub\wwwroot2\a.png", sites.getWebPathByPath(@"C:\inetpub\wwwroot2\a.png"));
             }
             finally { vm.Release(); }
         }
@@ -213,6 +220,11 @@ namespace DormeDor.Tests
             lists.call_delete_ip_black_list_async(new List<IpScopeEx> { new IpScopeEx { IPAddress = "10.8.0.1" } }, _ => { });
             Assert.True(SpinWait.SpinUntil(() => stored.Count == 1, 5000));
             Assert.Equal("10.8.1.0".ConvertIPToInt(), stored.Single().AddrBegin);
+
+            // An import file saved as Unicode (UTF-16 with its byte order mark) is read as such.
+            string file = Path.GetTempFileName();
+            File.WriteAllText(file, "10.8.2.1\r\n", Encoding.Unicode);
+            Assert.Equal(Encoding.Unicode, Resource.GetEncoding(file));
         }
 
         [Fact]

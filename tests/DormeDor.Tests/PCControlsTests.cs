@@ -35,6 +35,10 @@ namespace DormeDor.Tests
 
             var file = "网页浏览实时防护:D:\\site\\x.html 文件已被拦截".SplitLog();
             Assert.Equal("D:\\site\\x.html", file.Single(A => A.IsFile).KeyWord.Trim());
+
+            // A protection line with neither verdict is shown whole.
+            string passed = "网页浏览实时防护:D:\\site\\x.html 已放行";
+            Assert.Equal(passed, Assert.Single(passed.SplitLog()).KeyWord);
         }
 
         [Fact]
