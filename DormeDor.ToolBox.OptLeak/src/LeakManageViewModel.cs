@@ -89,7 +89,7 @@ namespace DormeDor.ToolBox.OptLeak
 				{
 					return;
 				}
-				this.Source.IgnoreLeak.SubItems.ToList<SysVulVO>().ForEach(delegate(SysVulVO A)
+				this.Source.IgnoreLeak.SubItems.ToList().ForEach(delegate(SysVulVO A)
 				{
 					A.IsChecked = this.Source.IgnoreLeak.IsAllChecked.Value;
 				});
@@ -105,12 +105,12 @@ namespace DormeDor.ToolBox.OptLeak
 				// checked. Otherwise it becomes null. For example, 2 of 5 checked gives null.
 				if (this.Source.IgnoreLeak.SubItems.Where(A => A.IsChecked).Count<SysVulVO>() == 0)
 				{
-					this.Source.IgnoreLeak.IsAllChecked = new bool?(false);
+					this.Source.IgnoreLeak.IsAllChecked = false;
 					return;
 				}
 				if (this.Source.IgnoreLeak.SubItems.Where(A => A.IsChecked).Count<SysVulVO>() == this.Source.IgnoreLeak.SubItems.Count)
 				{
-					this.Source.IgnoreLeak.IsAllChecked = new bool?(true);
+					this.Source.IgnoreLeak.IsAllChecked = true;
 					return;
 				}
 				this.Source.IgnoreLeak.IsAllChecked = null;
@@ -132,7 +132,7 @@ namespace DormeDor.ToolBox.OptLeak
 			List<SysVulVO> sub_lst_Checked = (
 				from A in this.Source.IgnoreLeak.SubItems
 				where A.IsChecked
-				select A).ToList<SysVulVO>();
+				select A).ToList();
 			List<uint> tmp_lst_sys_vul_Ids = (
 				from A in sub_lst_Checked
 				select A.nID).ToList<uint>();
@@ -200,7 +200,7 @@ namespace DormeDor.ToolBox.OptLeak
 		/// </summary>
 		protected override void execute_Closed(object param)
 		{
-			base.DialogResult = new bool?(false);
+			base.DialogResult = false;
 		}
 	}
 }

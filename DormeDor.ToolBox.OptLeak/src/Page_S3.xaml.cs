@@ -24,7 +24,7 @@ namespace DormeDor.ToolBox.OptLeak
 			}
 			if (checkBox != null)
 			{
-				checkBox.IsChecked = new bool?(!checkBox.IsChecked.Value);
+				checkBox.IsChecked = !checkBox.IsChecked.Value;
 			}
 		}
 	}

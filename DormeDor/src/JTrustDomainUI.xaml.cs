@@ -46,7 +46,7 @@ namespace DormeDor
             // shown for zero items.
             if ((this.LstSource.Count != 0) && (Enumerable.Count<CheckKeyValue>(Enumerable.Where<CheckKeyValue>((IEnumerable<CheckKeyValue>) this.LstSource, A => A.IsChecked)) != 0))
             {
-                List<CheckKeyValue> list = Enumerable.ToList<CheckKeyValue>(Enumerable.Where<CheckKeyValue>((IEnumerable<CheckKeyValue>) this.LstSource, A => A.IsChecked));
+                List<CheckKeyValue> list = this.LstSource.Where(A => A.IsChecked).ToList();
                 MessageBoxResult result = PC.Common.MessageBox.Show(this.baseWin, string.Format("当前已选中{0}项，是否确认删除？", list.Count), MessageBoxButton.OKCancel);
                 // Any result other than Cancel, including OK, goes ahead with the delete.
                 if (result != MessageBoxResult.Cancel)
@@ -183,7 +183,7 @@ namespace DormeDor
                 this.btnDelAll.IsEnabled = this.chkAll.IsChecked.Value;
                 // The list is copied before iterating, and every item gets the same checked state
                 // as the header box.
-                Enumerable.ToList<CheckKeyValue>(this.LstSource).ForEach(delegate (CheckKeyValue A) {
+                this.LstSource.ToList().ForEach(delegate (CheckKeyValue A) {
                     A.IsChecked = this.chkAll.IsChecked.Value;
                 });
                 this.setCheckedText();

@@ -250,8 +250,7 @@ namespace DormeDor
 			List<string> list = (from A in ItemSource
 			where A.IsChecked
 			select A.newMachineId).ToList();
-			bool flag = list == null;
-			if (flag)
+			if (list == null)
 			{
 				list = new List<string>();
 			}
@@ -265,45 +264,38 @@ namespace DormeDor
 			string tmp_groupid = (tmp_cloud_main_vm.SelectGroup == null) ? "-2" : tmp_cloud_main_vm.SelectGroup.id;
 			list = (from A in tmp_cloud_main_vm.ItemSource
 			where A.id == tmp_groupid
-			select A).FirstOrDefault<PC.Common.ServerGroup>().promotionMachineList.ToList<PC.Common.MachineInfo>();
-			bool flag = list == null;
-			if (flag)
+			select A).FirstOrDefault().promotionMachineList.ToList();
+			if (list == null)
 			{
 				list = new List<PC.Common.MachineInfo>();
 			}
 			// A condition of only spaces counts as no condition, so the whole group is listed.
-			bool flag2 = !string.IsNullOrEmpty(SearchCondition) && !string.IsNullOrEmpty(SearchCondition.Trim());
-			if (flag2)
+			if (!string.IsNullOrEmpty(SearchCondition) && !string.IsNullOrEmpty(SearchCondition.Trim()))
 			{
 				list = (from A in list
 				where A.name.ToLower().Contains(SearchCondition) || A.ip.Contains(SearchCondition) || A.mIp.Contains(SearchCondition)
-				select A).ToList<PC.Common.MachineInfo>();
-				bool flag3 = list == null;
-				if (flag3)
+				select A).ToList();
+				if (list == null)
 				{
 					list = new List<PC.Common.MachineInfo>();
 				}
-				bool flag4 = list.Count == 0;
-				if (flag4)
+				if (list.Count == 0)
 				{
 					// An empty filter result is returned at once, since there is nothing to sort.
 					return list;
 				}
 			}
 			// With one server there is nothing to order, so sorting is skipped.
-			bool flag5 = list.Count < 2;
 			List<PC.Common.MachineInfo> result;
-			if (flag5)
+			if (list.Count < 2)
 			{
 				result = list;
 			}
 			else
 			{
-				bool flag6 = SortColumn == MultiManage.eDataGridColumnSort.Name;
-				if (flag6)
+				if (SortColumn == MultiManage.eDataGridColumnSort.Name)
 				{
-					bool sortDesc = SortDesc;
-					if (sortDesc)
+					if (SortDesc)
 					{
 						// Each extra orderby clause re-sorts the whole sequence instead of adding
 						// a tie-breaker. LINQ's sort is stable, so the last clause becomes the
@@ -312,119 +304,109 @@ namespace DormeDor
 						list = (from A in list
 						orderby A.name descending
 						orderby A.onlineStatus descending
-						select A).ToList<PC.Common.MachineInfo>();
+						select A).ToList();
 					}
 					else
 					{
 						list = (from A in list
 						orderby A.name
 						orderby A.onlineStatus descending
-						select A).ToList<PC.Common.MachineInfo>();
+						select A).ToList();
 					}
 				}
 				else
 				{
-					bool flag7 = SortColumn == MultiManage.eDataGridColumnSort.Group;
-					if (flag7)
+					if (SortColumn == MultiManage.eDataGridColumnSort.Group)
 					{
-						bool sortDesc2 = SortDesc;
-						if (sortDesc2)
+						if (SortDesc)
 						{
 							list = (from A in list
 							orderby A.GroupID descending
 							orderby A.onlineStatus descending
-							select A).ToList<PC.Common.MachineInfo>();
+							select A).ToList();
 						}
 						else
 						{
 							list = (from A in list
 							orderby A.GroupID
 							orderby A.onlineStatus descending
-							select A).ToList<PC.Common.MachineInfo>();
+							select A).ToList();
 						}
 					}
 					else
 					{
-						bool flag8 = SortColumn == MultiManage.eDataGridColumnSort.mIp;
-						if (flag8)
+						if (SortColumn == MultiManage.eDataGridColumnSort.mIp)
 						{
-							bool sortDesc3 = SortDesc;
-							if (sortDesc3)
+							if (SortDesc)
 							{
 								list = (from A in list
 								orderby A.mIp descending
 								orderby A.onlineStatus descending
-								select A).ToList<PC.Common.MachineInfo>();
+								select A).ToList();
 							}
 							else
 							{
 								list = (from A in list
 								orderby A.mIp
 								orderby A.onlineStatus descending
-								select A).ToList<PC.Common.MachineInfo>();
+								select A).ToList();
 							}
 						}
 						else
 						{
-							bool flag9 = SortColumn == MultiManage.eDataGridColumnSort.Ip;
-							if (flag9)
+							if (SortColumn == MultiManage.eDataGridColumnSort.Ip)
 							{
-								bool sortDesc4 = SortDesc;
-								if (sortDesc4)
+								if (SortDesc)
 								{
 									list = (from A in list
 									orderby A.ip descending
 									orderby A.onlineStatus descending
-									select A).ToList<PC.Common.MachineInfo>();
+									select A).ToList();
 								}
 								else
 								{
 									list = (from A in list
 									orderby A.ip
 									orderby A.onlineStatus descending
-									select A).ToList<PC.Common.MachineInfo>();
+									select A).ToList();
 								}
 							}
 							else
 							{
-								bool flag10 = SortColumn == MultiManage.eDataGridColumnSort.OS_Version;
-								if (flag10)
+								if (SortColumn == MultiManage.eDataGridColumnSort.OS_Version)
 								{
-									bool sortDesc5 = SortDesc;
-									if (sortDesc5)
+									if (SortDesc)
 									{
 										list = (from A in list
 										orderby A.os_version descending
 										orderby A.onlineStatus descending
-										select A).ToList<PC.Common.MachineInfo>();
+										select A).ToList();
 									}
 									else
 									{
 										list = (from A in list
 										orderby A.os_version
 										orderby A.onlineStatus descending
-										select A).ToList<PC.Common.MachineInfo>();
+										select A).ToList();
 									}
 								}
 								else
 								{
-									bool flag11 = SortColumn == MultiManage.eDataGridColumnSort.Server_Version;
-									if (flag11)
+									if (SortColumn == MultiManage.eDataGridColumnSort.Server_Version)
 									{
-										bool sortDesc6 = SortDesc;
-										if (sortDesc6)
+										if (SortDesc)
 										{
 											list = (from A in list
 											orderby A.softwareVersion descending
 											orderby A.onlineStatus descending
-											select A).ToList<PC.Common.MachineInfo>();
+											select A).ToList();
 										}
 										else
 										{
 											list = (from A in list
 											orderby A.softwareVersion
 											orderby A.onlineStatus descending
-											select A).ToList<PC.Common.MachineInfo>();
+											select A).ToList();
 										}
 									}
 									else
@@ -432,14 +414,13 @@ namespace DormeDor
 										// This branch handles any other column value. Because of
 										// the clause order, online status is the primary key, then
 										// ServerOS, then GroupID.
-										bool sortDesc7 = SortDesc;
-										if (sortDesc7)
+										if (SortDesc)
 										{
 											list = (from A in list
 											orderby A.GroupID descending
 											orderby A.ServerOS
 											orderby A.onlineStatus descending
-											select A).ToList<PC.Common.MachineInfo>();
+											select A).ToList();
 										}
 										else
 										{
@@ -447,7 +428,7 @@ namespace DormeDor
 											orderby A.GroupID
 											orderby A.ServerOS
 											orderby A.onlineStatus descending
-											select A).ToList<PC.Common.MachineInfo>();
+											select A).ToList();
 										}
 									}
 								}
@@ -467,8 +448,7 @@ namespace DormeDor
 		private void resetBindItems()
 		{
 			List<PC.Common.MachineInfo> list = this.getItemsByCondition();
-			bool flag = list == null;
-			if (flag)
+			if (list == null)
 			{
 				list = new List<PC.Common.MachineInfo>();
 			}
@@ -493,7 +473,7 @@ namespace DormeDor
 			// could react to the sync. It must be set back on at the end.
 			IsServerSelectionChangedEnable = false;
 			dataGridServer.SelectedItems.Clear();
-			List<PC.Common.MachineInfo> selectedMachines = ItemSource.Where((PC.Common.MachineInfo A) => A.IsChecked).ToList<PC.Common.MachineInfo>();
+			List<PC.Common.MachineInfo> selectedMachines = ItemSource.Where(A => A.IsChecked).ToList();
 			selectedMachines.ForEach(delegate(PC.Common.MachineInfo A)
 			{
 				dataGridServer.SelectedItems.Add(A);
@@ -515,21 +495,18 @@ namespace DormeDor
 			CheckBox CheckBox_chkAllServer = VisualTreeTool.GetChildObjects<CheckBox>(dataGridServer, typeof(CheckBox), "chkAllServer");
 			// The header box is looked up in the visual tree and may not exist yet. In that case
 			// nothing is changed.
-			bool flag = CheckBox_chkAllServer == null;
-			if (!flag)
+			if (CheckBox_chkAllServer != null)
 			{
-				int SelectedServerNumber = ItemSource.Where((PC.Common.MachineInfo A) => A.IsChecked).Count<PC.Common.MachineInfo>();
-				bool flag2 = SelectedServerNumber == 0;
-				if (flag2)
+				int SelectedServerNumber = ItemSource.Where(A => A.IsChecked).Count();
+				if (SelectedServerNumber == 0)
 				{
-					CheckBox_chkAllServer.IsChecked = new bool?(false);
+					CheckBox_chkAllServer.IsChecked = false;
 				}
 				else
 				{
-					bool flag3 = SelectedServerNumber == ItemSource.Count;
-					if (flag3)
+					if (SelectedServerNumber == ItemSource.Count)
 					{
-						CheckBox_chkAllServer.IsChecked = new bool?(true);
+						CheckBox_chkAllServer.IsChecked = true;
 					}
 					else
 					{
