@@ -127,7 +127,7 @@ namespace DormeDor.Desktop
                 {
                     continue;
                 }
-                if (((this.tabDesktop.Items[i] as TabItem).Header as MachineInfo).onlineStatus != 1)
+                if (((this.tabDesktop.Items[i] as TabItem).Header as MachineInfo).onlineStatus != (Int32)eOnLineStatus.Online)
                 {
                     continue;
                 }
@@ -341,7 +341,7 @@ namespace DormeDor.Desktop
             {
                 return;
             }
-            if (tmp_server.onlineStatus != 1)
+            if (tmp_server.onlineStatus != (Int32)eOnLineStatus.Online)
             {
                 server_item_close(tmp_server);
                 return;

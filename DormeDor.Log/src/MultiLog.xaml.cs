@@ -414,7 +414,7 @@ namespace DormeDor.Log
                 serverItems = serverItems.Where(A => A.name.ToLower().Contains(condition.ToLower())).ToList();
             }
             // Only servers whose onlineStatus is 1 are listed, ordered by ServerOS.
-            serverItems = serverItems.Where(A => A.onlineStatus == 1).ToList();
+            serverItems = serverItems.Where(A => A.onlineStatus == (Int32)eOnLineStatus.Online).ToList();
             serverItems = serverItems.OrderBy(A => A.ServerOS).ToList();
             serverItems.ForEach(A =>
             {

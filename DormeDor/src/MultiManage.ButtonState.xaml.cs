@@ -18,7 +18,7 @@ namespace DormeDor
         private void SetOtherBtnEnable()
         {
             // An empty ItemSource or no checked online item yields zero, disabling all three.
-            var selectAndOnline = ItemSource.Where(A => A.IsChecked && A.onlineStatus==1).Count();
+            var selectAndOnline = ItemSource.Where(A => A.IsChecked && A.onlineStatus == (Int32)eOnLineStatus.Online).Count();
             btnResetServer.IsEnabled = btnResetWEB.IsEnabled = btnCommonSet.IsEnabled=selectAndOnline>0;
         }
     }

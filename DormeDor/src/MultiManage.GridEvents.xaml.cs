@@ -106,7 +106,7 @@ namespace DormeDor
 
 				// Batch actions are offered only if at least one checked server is online;
 				// otherwise an empty menu opens.
-				if (ItemSource.Where(A => A.IsChecked && A.onlineStatus == 1).Count() > 0)
+				if (ItemSource.Where(A => A.IsChecked && A.onlineStatus == (Int32)eOnLineStatus.Online).Count() > 0)
 				{
 					Right_Context_Menus.Items.Add(getRightMenus(eMultiOperateType.Server_CommonSet));
 					Right_Context_Menus.Items.Add(getRightMenus(eMultiOperateType.Server_Scan));
@@ -154,7 +154,7 @@ namespace DormeDor
 				MachineInfo tmp_item = tmp_btn.Tag as MachineInfo;
 				// The settings button stays hidden for servers that are not online, even while the
 				// mouse is over the row.
-				if (tmp_item == null || tmp_item.onlineStatus != 1)
+				if (tmp_item == null || tmp_item.onlineStatus != (Int32)eOnLineStatus.Online)
 				{
 					visable = false;
 				}

@@ -663,7 +663,7 @@ namespace DormeDor
                 BeginScanA(tmp_info);
 
                 OperateLogVO tmp_log = new OperateLogVO();
-                if (tmp_info.onlineStatus == 1)
+                if (tmp_info.onlineStatus == (Int32)eOnLineStatus.Online)
                 {
                     tmp_log.Log = string.Format("服务器[名称：{0} ]  启动巡检成功  ", tmp_info.name);
                 }
@@ -1001,7 +1001,7 @@ namespace DormeDor
         /// </summary>
         private void EnterManageView()
         {
-            ItemSource.Where(A => A.IsChecked && A.onlineStatus == 1).ToList().ForEach(A => ShowServer(A));
+            ItemSource.Where(A => A.IsChecked && A.onlineStatus == (Int32)eOnLineStatus.Online).ToList().ForEach(A => ShowServer(A));
         }
 
         /// <summary>

@@ -114,7 +114,7 @@ namespace PC.Common
             param_groups.ForEach(A =>
             {
                 A.subCount = A.promotionMachineList.Count;
-                A.openCount = A.promotionMachineList.Count(B => B.onlineStatus == 1);
+                A.openCount = A.promotionMachineList.Count(B => B.onlineStatus == (Int32)eOnLineStatus.Online);
                 ItemSource.Add(A);
             });
             SelectGroup = ItemSource.FirstOrDefault(A => A.id == tmp_select_id) ?? tmp_all;

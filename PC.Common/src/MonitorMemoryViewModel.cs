@@ -112,7 +112,7 @@ namespace PC.Common
             }
             var tmp_server = Resource.GetMachineInfo(MachineId);
 
-            if (tmp_server == null || tmp_server.onlineStatus != 1 || tmp_server.hids == null)
+            if (tmp_server == null || tmp_server.onlineStatus != (Int32)eOnLineStatus.Online || tmp_server.hids == null)
             {
                 StartTimer();
                 return;

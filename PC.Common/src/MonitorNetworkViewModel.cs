@@ -119,7 +119,7 @@ namespace PC.Common
             }
             // 取配置机器的信息
             MachineInfo tmp_server = Resource.GetMachineInfo(this.MachineId);
-            if (tmp_server == null || tmp_server.hids == null || tmp_server.onlineStatus != 1)
+            if (tmp_server == null || tmp_server.hids == null || tmp_server.onlineStatus != (Int32)eOnLineStatus.Online)
             {
                 StartTimer();
                 return;

@@ -390,7 +390,7 @@ namespace PC.Common
                 return progress;
             }
 
-            if (tmp_server.onlineStatus != 1)
+            if (tmp_server.onlineStatus != (Int32)eOnLineStatus.Online)
             {
                 progress.Message = "服务器不在线.";
                 return progress;

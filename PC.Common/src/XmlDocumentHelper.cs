@@ -21,7 +21,7 @@ namespace PC.Common
             // Returns null without any transfer when the host is unknown, not exactly onlineStatus
             // 1, or has no hids; the first hid must be non-empty, though every hid is passed to
             // the download.
-            if (machineInfo == null || machineInfo.onlineStatus != 1 || null == machineInfo.hids || String.IsNullOrEmpty(machineInfo.hids[0]))
+            if (machineInfo == null || machineInfo.onlineStatus != (Int32)eOnLineStatus.Online || null == machineInfo.hids || String.IsNullOrEmpty(machineInfo.hids[0]))
             {
                 return null;
             }
@@ -67,7 +67,7 @@ namespace PC.Common
             MachineInfo machineInfo = Resource.GetMachineInfo(machineId);
             // This check is repeated before queuing so an unreachable host is reported to the
             // callback at once, on the calling thread, with no worker started.
-            if (machineInfo == null || machineInfo.onlineStatus != 1 || null == machineInfo.hids || String.IsNullOrEmpty(machineInfo.hids[0]))
+            if (machineInfo == null || machineInfo.onlineStatus != (Int32)eOnLineStatus.Online || null == machineInfo.hids || String.IsNullOrEmpty(machineInfo.hids[0]))
             {
                 if (callBack != null)
                 {

@@ -101,7 +101,7 @@ namespace PC.Common
             MachineInfo tmp_machine_info = Resource.GetMachineInfo(MachineId);
             // A machine that is neither online nor has hids set gets a null result and no request
             // is sent.
-            if (tmp_machine_info == null || (tmp_machine_info.onlineStatus != 1 && tmp_machine_info.hids == null))
+            if (tmp_machine_info == null || (tmp_machine_info.onlineStatus != (Int32)eOnLineStatus.Online && tmp_machine_info.hids == null))
             {
                 if (callBack != null)
                 {
@@ -179,7 +179,7 @@ namespace PC.Common
             MachineInfo tmp_machine_info = Resource.GetMachineInfo(MachineId);
             // Same reachability rule as the power query; an unreachable machine reports false at
             // once.
-            if (tmp_machine_info == null || (tmp_machine_info.onlineStatus != 1 && tmp_machine_info.hids == null))
+            if (tmp_machine_info == null || (tmp_machine_info.onlineStatus != (Int32)eOnLineStatus.Online && tmp_machine_info.hids == null))
             {
                 if (callBack != null)
                 {

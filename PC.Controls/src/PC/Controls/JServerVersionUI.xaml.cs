@@ -226,7 +226,7 @@ namespace PC.Controls
             }
 
             // Only onlineStatus 1 counts as online. Every other value shows the offline view.
-            if (tmp_info.onlineStatus != 1)
+            if (tmp_info.onlineStatus != (Int32)eOnLineStatus.Online)
             {
                 setOffLineUI();
                 return;
