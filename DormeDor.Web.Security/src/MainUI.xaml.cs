@@ -48,14 +48,6 @@ namespace DormeDor.Web.Security
         {
             // Every load downloads the rules and switches again.
             tmp_vm.LoadCommand.Execute(e);
-            // Loaded can fire again when the control is re-parented; the flag keeps handlers and
-            // registrations from being added twice.
-            if (true == isInit)
-            {
-                return;
-            }
-            isInit = true;
-
             // Only messages whose Notification equals this control's MachineId and whose Sender
             // reads "WEB_SECURITY_PROTECT_FIRST" hide the guide; other instances sharing the
             // messenger are ignored.
@@ -73,6 +65,14 @@ namespace DormeDor.Web.Security
                     });
                 }
             }));
+
+            // Loaded can fire again when the control is re-parented. The registration above is made
+            // on every Loaded, as Unloaded removes it; the flag keeps the rest from being added twice.
+            if (true == isInit)
+            {
+                return;
+            }
+            isInit = true;
 
             // ClearColumn
             IMessengerEx.Register(tmp_vm.MachineId, "ClearColumn", eNotifyType.PROGRESSSTATUSCHANGED, (notify =>
