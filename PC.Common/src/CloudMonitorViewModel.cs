@@ -200,7 +200,8 @@ namespace PC.Common
             {
                 cacheItems = new List<CloudMonitorVO>();
             }
-            cacheItems.Clear();
+            // A new list, so a param that is the cache list itself is not emptied before it is copied.
+            cacheItems = new List<CloudMonitorVO>();
             if (param == null)
             {
                 param = new List<CloudMonitorVO>();

@@ -228,6 +228,20 @@ namespace DormeDor.Tests
         }
 
         [Fact]
+        public void CloudMonitorAlerts_OnePerMachineAndType_KeptWhenTheirOwnListIsSaved()
+        {
+            Resource.LoginCloudUser = new CloudUser { userName = "cloud-monitor-user" };
+            var monitors = CloudMonitorViewModel.CreateInstance();
+            monitors.GetItems();
+            monitors.Add(new CloudMonitorVO { Key = "k1", MachineId = "m-cloud-monitor", MonitorType = eCloudMonitorType.MonitorCPU });
+            monitors.Add(new CloudMonitorVO { Key = "k2", MachineId = "m-cloud-monitor", MonitorType = eCloudMonitorType.MonitorCPU });
+            Assert.Equal("k2", monitors.GetItems().Single(A => A.MachineId == "m-cloud-monitor").Key);
+
+            monitors.Save(monitors.GetItems());
+            Assert.Equal("k2", monitors.GetItems().Single(A => A.MachineId == "m-cloud-monitor").Key);
+        }
+
+        [Fact]
         public void CpuSampler_ReachesTheChartsThatListenUnderTheOtherName()
         {
             var vm = Login("127.0.0.1", "admin", "Admin@123", "");
