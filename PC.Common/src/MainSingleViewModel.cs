@@ -451,6 +451,7 @@ namespace PC.Common
         /// </summary>
         public void Release()
         {
+            this.isRelease = true;
             if (this.LoginMachine != null)
             {
                 JMutex.ReleaseMutex(this.LoginMachine.ip);
