@@ -126,7 +126,8 @@ namespace PC.Common
         }
         public static bool? ShowSubDialog(this FrameworkElement dialogContent, string caption, object dialogViewModel, Window owner,bool allowTransparent = false)
         {
-            caption = string.IsNullOrEmpty(caption) ? YSClient.OEMConfig.Title : caption;
+            // Without a caption a dialog view model's title is shown once the window loads.
+            caption = string.IsNullOrEmpty(caption) && !(dialogViewModel is DialogViewModel) ? YSClient.OEMConfig.Title : caption;
             WinSubDialog window = new WinSubDialog() { };
             // Window size is the content's explicit size plus 8 wide and 48 high for the frame;
             // e.g. 400x300 content gives a 408x348 window. NaN (Auto) content size gives a NaN

@@ -141,10 +141,10 @@ namespace PC.Common
                     CommandManager.RequerySuggested -= requerySave;
                 };
             }
-            if (string.IsNullOrEmpty(txtCaption.Text))
+            if (string.IsNullOrEmpty(txtCaption.Text) && !(this.DataContext is DialogViewModel))
             {
-                // The OEM title fills an empty caption, so the check below always returns early.
-                txtCaption.Text = YSClient.OEMConfig.Title;
+                // Without a view model the OEM title fills an empty caption and the window title.
+                Caption = YSClient.OEMConfig.Title;
             }
 
             if (!string.IsNullOrEmpty(this.Caption))
