@@ -89,16 +89,16 @@ namespace DormeDor.Log
             jMask1.ShowMask = true;
             IPBlackWhiteListViewModel.CreateInstance(this._machineId).call_add_ip_white_list_async(lst, (r) =>
             {
-                // The callback may run off the UI thread, so the mask is hidden through the
-                // dispatcher.
+                // The callback may run off the UI thread, so the mask and the error are shown through
+                // the dispatcher.
                 Dispatcher.BeginInvoke(new Action(() =>
                 {
                     jMask1.ShowMask = false;
+                    if (r.errorcode != "0")
+                    {
+                        MessageBox.Show(Resource.GetWindow(this), "添加到白名单失败！" + r.errormeg);
+                    }
                 }));
-                if (r.errorcode != "0")
-                {
-                    MessageBox.Show(Resource.GetWindow(this), "添加到白名单失败！" + r.errormeg);
-                }
             });
 
         }
@@ -116,11 +116,11 @@ namespace DormeDor.Log
                 Dispatcher.BeginInvoke(new Action(() =>
                 {
                     jMask1.ShowMask = false;
+                    if (r.errorcode != "0")
+                    {
+                        MessageBox.Show(Resource.GetWindow(this), "添加到黑名单失败！" + r.errormeg);
+                    }
                 }));
-                if (r.errorcode != "0")
-                {
-                    MessageBox.Show(Resource.GetWindow(this), "添加到黑名单失败！" + r.errormeg);
-                }
             });
         }
 
