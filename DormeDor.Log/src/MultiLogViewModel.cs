@@ -38,6 +38,7 @@ namespace DormeDor.Log
         private uint _maxCount;
         private int _writeCount;
         private int _fileIndex;
+        private bool _writeFailed;
 
         public MultiLogViewModel()
         {}
@@ -167,25 +168,47 @@ namespace DormeDor.Log
             this.ShowMask = true;
             tmp_lst_logs = new List<QueryLogInfoEx>();
             int count = 0;
+            // Each server counts once, skipped or answered, under one lock; the last one shows the
+            // page, so a page that skips every server still ends.
+            Action tmp_query_end = () =>
+            {
+                lock (_lockQueryLogB)
+                {
+                    count++;
+                    if (count == this.Servers.Count)
+                    {
+                        this.Dispatcher.BeginInvoke(new Action(() =>
+                        {
+                            this.LogSource.Clear();
+                            tmp_lst_logs.OrderByDescending(a => a.LogTime).ToList().ForEach(A =>
+                            {
+                                LogSource.Add(A);
+                            });
+                            CurrentPgInfo.CurPageCount = (uint)LogSource.Count;
+                            this.ShowMask = false;
+                        }));
+                    }
+                }
+            };
             foreach (MachineInfo info in Servers)
             {
                 var current = info;
                 if (current.name == "所有服务器")
                 {
-                    count++;
+                    tmp_query_end();
                     continue;
                 }
                 uint type = (uint)SelectLogType;
                 uint index = ((CurrentPgInfo.CurPage - 1) * 100);
                 if (!_machineLogCountDic.ContainsKey(info.newMachineId))
                 {
-                    count++;
+                    tmp_query_end();
                 }
                 else
                 {
                     if (index > _machineLogCountDic[info.newMachineId])
                     {
-                        count++;
+                        tmp_query_end();
                         continue;
                     }
                     string limit = string.Format("id <= {0} and {1} order by id desc limit {2},{3}", _machineMaxIdDic[info.newMachineId], Condition, index, 100);
@@ -215,26 +238,7 @@ namespace DormeDor.Log
                             });
                         }
                     };
-                    rpc_Query.query_log_end += (ec2, user_param2) =>
-                    {
-                        lock (_lockQueryLogB)
-                        {
-                            count++;
-                            if (count == this.Servers.Count)
-                            {
-                                this.Dispatcher.BeginInvoke(new Action(() =>
-                                {
-                                    this.LogSource.Clear();
-                                    tmp_lst_logs.OrderByDescending(a => a.LogTime).ToList().ForEach(A =>
-                                    {
-                                        LogSource.Add(A);
-                                    });
-                                    CurrentPgInfo.CurPageCount = (uint)LogSource.Count;
-                                    this.ShowMask = false;
-                                }));
-                            }
-                        }
-                    };
+                    rpc_Query.query_log_end += (ec2, user_param2) => tmp_query_end();
                     rpc_Query.call_query_log_async(current.hids, type, limit);
                 }
             }
@@ -264,6 +268,7 @@ namespace DormeDor.Log
 
                 this.ShowMask = true;
                 this.MaskMessage = "正在导出服务器日志数据……";
+                this._writeFailed = false;
                 ExportAllLog();
                 return;
             }
@@ -280,7 +285,7 @@ namespace DormeDor.Log
 
                 Dispatcher.BeginInvoke(new Action(() => 
                 {
-                    MessageBox.Show("导出日志完成！");
+                    MessageBox.Show(_writeFailed ? "导出日志失败：写入文件出错。" : "导出日志完成！");
                 }));
                 return;
             }
@@ -379,6 +384,7 @@ namespace DormeDor.Log
             }
             catch (Exception ex)
             {
+                _writeFailed = true;
                 ClientLog.ConsoleLog(ex);
             }
         }
