@@ -421,19 +421,20 @@ namespace DormeDor.Log
                 {
                     ShowMask = false;
                     MaskMessage = "";
-                    MessageBox.Show(ec ? "导出日志完成！" : "导出日志失败：" + ec.Desc());
+                    MessageBox.Show(!ec ? "导出日志失败：" + ec.Desc() : count < 0 ? "导出日志失败：写入文件出错。" : "导出日志完成！");
                 }));
             });
         }
 
         /// <summary>
         /// Writes every log matching the type and condition to a CSV file, newest first; reports the
-        /// number of rows written.
+        /// number of rows written, or -1 when the file could not be written.
         /// </summary>
         public void call_export_log_async(string[] tmp_hids, string filePath, Action<ECR, int> callBack)
         {
             uint tmp_max_id = 0;
             int tmp_count = 0;
+            bool tmp_failed = false;
             string tmp_server = SelectServer == null ? null : SelectServer.name;
             QueryLog rpc_query = new QueryLog();
             rpc_query.query_preview_log += (uint max_id, uint max_count, ECR ec, object user_param) =>
@@ -470,12 +471,13 @@ namespace DormeDor.Log
                 }
                 catch (Exception ex)
                 {
+                    tmp_failed = true;
                     ClientLog.ConsoleLog(ex);
                 }
             };
             rpc_query.query_log_end += (ECR ec, object user_param) =>
             {
-                callBack(ec, tmp_count);
+                callBack(ec, tmp_failed ? -1 : tmp_count);
             };
             rpc_query.call_query_preview_log_async(tmp_hids, (uint)SelectLogType, Condition, null);
         }

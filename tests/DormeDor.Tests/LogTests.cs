@@ -69,6 +69,10 @@ namespace DormeDor.Tests
             string[] lines = File.ReadAllLines(file);
             Assert.Equal(151, lines.Length);
             Assert.Equal("2024-06-01 00:00:00,operate,a， b", lines[0]);
+
+            // A file that cannot be written is a failed export, not a completed one.
+            string unwritable = Path.Combine(Path.GetTempPath(), System.Guid.NewGuid().ToString(), "log.csv");
+            Assert.Equal((true, -1), Wait<(bool, int)>(done => vm.call_export_log_async(hids, unwritable, (ec, count) => done((ec, count)))));
         }
 
         [Fact]
