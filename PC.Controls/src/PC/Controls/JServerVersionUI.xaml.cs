@@ -81,19 +81,13 @@ namespace PC.Controls
             this.setGetVersionUI();
 
             // The callback may come from another thread, so the redraw is sent to the Dispatcher.
-            // On a null or failed result the control stays in the "checking" state.
+            // A failed check redraws too, so the check button comes back for a retry.
             tmp_vm.GetNewVersionByRPCAsync((JResult tmp_callback_result) =>
             {
-                if (tmp_callback_result != null)
+                this.Dispatcher.BeginInvoke(new Action(()=>
                 {
-                    if (tmp_callback_result.Result)
-                    {
-                        this.Dispatcher.BeginInvoke(new Action(()=>
-                        {
-                            this.setContentUI();
-                        }));
-                    }
-                }
+                    this.setContentUI();
+                }));
             });
         }
 
@@ -238,8 +232,8 @@ namespace PC.Controls
                 return;
             }
 
-            // isFirstInit is cleared only after the check starts. If the check fails, the spinner
-            // stays up until a later redraw.
+            // isFirstInit is cleared right after the check starts, so its answer redraws the online
+            // view.
             this.btnCheckUpdt_Click(null, new RoutedEventArgs());
             this.isFirstInit = false;
         }
