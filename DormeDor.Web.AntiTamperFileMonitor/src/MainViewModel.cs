@@ -40,7 +40,7 @@ namespace DormeDor.Web.AntiTamperFileMonitor
         }
         #endregion
         #region 列表源
-        private ObservableCollection<WebAntiTamperInfoVO> itemsSource;
+        private ObservableCollection<WebAntiTamperInfoVO> itemsSource = new ObservableCollection<WebAntiTamperInfoVO>();
         public ObservableCollection<WebAntiTamperInfoVO> ItemsSource
         {
             get
