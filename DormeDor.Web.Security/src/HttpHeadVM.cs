@@ -231,7 +231,7 @@ namespace DormeDor.Web.Security
         }
 
         /// <summary>
-        /// Sends the edited rule as a modify request and, on success, copies rule, description,
+        /// Sends the edited rule as a modify request and, on success, copies id, rule, description,
         /// http_key and max_len back into the selected row so the list updates without a reload.
         /// </summary>
         private void webfilter_config_async(HttpHeaderProtectRuleVO param)
@@ -261,6 +261,7 @@ namespace DormeDor.Web.Security
                         {
                             ShowMask = false;
                             if (tmp_result == null || tmp_result.Result == false) { return; }
+                            SelectedItem._attributes.id = param._attributes.id;
                             SelectedItem.rule = param.rule;
                             SelectedItem.description = param.description;
                             SelectedItem._attributes.http_key = param._attributes.http_key;
