@@ -200,13 +200,13 @@ namespace PC.Common
             {
                 cacheItems = new List<CloudMonitorVO>();
             }
-            // A new list, so a param that is the cache list itself is not emptied before it is copied.
-            cacheItems = new List<CloudMonitorVO>();
+            // Copied before the clear, as param may be the cache list itself.
+            param = JsonHelper.JsonCopy<List<CloudMonitorVO>>(param);
+            cacheItems.Clear();
             if (param == null)
             {
                 param = new List<CloudMonitorVO>();
             }
-            param = JsonHelper.JsonCopy<List<CloudMonitorVO>>(param);
 
             // Duplicates are collapsed before the items enter the cache, keeping only the newest
             // per machine and type.
